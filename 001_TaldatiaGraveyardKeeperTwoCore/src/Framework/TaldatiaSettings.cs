@@ -80,3 +80,80 @@ public sealed class TaldatiaSettingTags
 	public Func<string, object> StrToObj;
 }
 }
+namespace Taldatia.GraveyardKeeperTwo.Core.Framework
+{
+    using BepInEx.Logging;
+
+    /// <summary>
+    /// Ties work to a setting's edges: Toggle applies on the on edge and reverts on the off edge,
+    /// While subscribes on each on edge and disposes on each off edge, Changed passes each new
+    /// value. Disposing one unhooks it and undoes what is still applied.
+    /// </summary>
+    internal static class TaldatiaSettings
+    {
+        internal static IDisposable Toggle<T>(ConfigEntry<T> entry, Func<T, bool> isOn, Action apply, Action revert, ManualLogSource logger)
+        {
+            string what = $"TaldatiaSettings|{entry.Definition}";
+            return Edges(entry, isOn, on => TaldatiaSafe.Run(on ? apply : revert, logger, what), logger);
+        }
+
+        internal static IDisposable While<T>(ConfigEntry<T> entry, Func<T, bool> isOn, Func<IDisposable> subscribe, ManualLogSource logger)
+        {
+            string what = $"TaldatiaSettings|{entry.Definition}";
+            IDisposable current = null;
+            return Edges(entry, isOn, on =>
+            {
+                if (on)
+                {
+                    TaldatiaSafe.Run(() => current = subscribe(), logger, what);
+                }
+                else
+                {
+                    IDisposable held = current;
+                    current = null;
+                    TaldatiaSafe.Run(() => held?.Dispose(), logger, what);
+                }
+            }, logger);
+        }
+
+        internal static IDisposable Changed<T>(ConfigEntry<T> entry, Action<T> handler, ManualLogSource logger)
+        {
+            EventHandler changed = (_, _) =>
+                TaldatiaSafe.Run(() => handler(entry.Value), logger, $"TaldatiaSettings|{entry.Definition}");
+            entry.SettingChanged += changed;
+            return new TaldatiaUndo(() => entry.SettingChanged -= changed);
+        }
+
+        /// <summary>Calls edge(true) now if on, then on every change of isOn, and edge(false) on dispose if on.</summary>
+        private static IDisposable Edges<T>(ConfigEntry<T> entry, Func<T, bool> isOn, Action<bool> edge, ManualLogSource logger)
+        {
+            bool IsOn() => TaldatiaSafe.Check(() => isOn(entry.Value), logger, $"TaldatiaSettings|{entry.Definition}");
+
+            bool on = IsOn();
+            if (on)
+            {
+                edge(true);
+            }
+
+            EventHandler changed = (_, _) =>
+            {
+                bool now = IsOn();
+                if (now != on)
+                {
+                    on = now;
+                    edge(now);
+                }
+            };
+            entry.SettingChanged += changed;
+            return new TaldatiaUndo(() =>
+            {
+                entry.SettingChanged -= changed;
+                if (on)
+                {
+                    on = false;
+                    edge(false);
+                }
+            });
+        }
+    }
+}

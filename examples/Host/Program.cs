@@ -1,0 +1,37 @@
+// The host's part and no more: puts the built plug-ins in a plugins folder, loads them with the
+// stand-in Chainloader, steps frames on the title screen, starts a new game, steps frames, sleeps,
+// leaves, and prints what the plug-ins logged along the way (their logs go to the console).
+using BepInEx;
+using BepInEx.Bootstrap;
+using UnityEngine;
+
+Paths.GameRootPath = Path.Combine(Path.GetTempPath(), "taldatia-host");
+if (Directory.Exists(Paths.GameRootPath)) Directory.Delete(Paths.GameRootPath, true);
+Directory.CreateDirectory(Paths.PluginPath);
+foreach (string dll in Directory.GetFiles(AppContext.BaseDirectory, "Taldatia.GraveyardKeeperTwo.*.dll"))
+    File.Copy(dll, Path.Combine(Paths.PluginPath, Path.GetFileName(dll)));
+
+Console.WriteLine("== Loading plug-ins from " + Paths.PluginPath);
+Chainloader.Start(Paths.PluginPath);
+foreach (PluginInfo info in Chainloader.PluginInfos.Values)
+    Console.WriteLine($"   loaded {info.Metadata.GUID} {info.Metadata.Version}");
+
+Console.WriteLine("== Title screen");
+for (int i = 0; i < 10; i++) PlayerLoop.Step();
+
+Console.WriteLine("== New game");
+new GameObject("MainGame").AddComponent<MainGame>();
+PlayerLoop.Step();
+MainGame.Instance.CreateGameSaveAndStart();
+for (int i = 0; i < 60; i++) PlayerLoop.Step();
+
+Console.WriteLine("== Sleeping");
+GlobalEventsSystem.FireTrigger(GlobalEventsSystem.Event.Type.QEventSleep, "");
+PlayerLoop.Step();
+
+Console.WriteLine("== Back to the title screen, then quitting");
+UnityEngine.Object.Destroy(MainGame.Instance.gameObject);
+for (int i = 0; i < 2; i++) PlayerLoop.Step();
+Chainloader.Stop();
+PlayerLoop.Quit();
+Console.WriteLine("== Done");

@@ -1,0 +1,51 @@
+using System.Reflection;
+using BepInEx;
+using BepInEx.Bootstrap;
+using UnityEngine;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Taldatia.Tests;
+
+/// <summary>
+/// Does the host's part for one test: puts the built plug-ins in a fresh plugins folder, loads them
+/// through the stand-in Chainloader and steps frames; disposing quits the game.
+/// </summary>
+internal sealed class TestGame : IDisposable
+{
+    private readonly string _root = Path.Combine(Path.GetTempPath(), "taldatia-tests-" + Guid.NewGuid().ToString("N"));
+
+    public TestGame(params Assembly[] extraPlugins)
+    {
+        Paths.GameRootPath = _root;
+        Directory.CreateDirectory(Paths.PluginPath);
+        var plugins = Directory.GetFiles(AppContext.BaseDirectory, "Taldatia.GraveyardKeeperTwo.*.dll")
+            .Concat(extraPlugins.Select(a => a.Location));
+        foreach (string dll in plugins)
+            File.Copy(dll, Path.Combine(Paths.PluginPath, Path.GetFileName(dll)));
+        GameBalance.Me = new GameBalance();
+        Chainloader.Start(Paths.PluginPath);
+        Step();
+    }
+
+    /// <summary>Loads the game scene and starts a new game in it, as the title screen's New Game does.</summary>
+    public void StartNewGame()
+    {
+        new GameObject("MainGame").AddComponent<MainGame>();
+        Step();
+        MainGame.Instance.CreateGameSaveAndStart();
+        Step();
+    }
+
+    public void Step(int frames = 1)
+    {
+        for (int i = 0; i < frames; i++) PlayerLoop.Step();
+    }
+
+    public void Dispose()
+    {
+        Chainloader.Stop();
+        PlayerLoop.Quit();
+        Directory.Delete(_root, true);
+    }
+}
