@@ -1,6 +1,7 @@
 // Stand-in for BepInEx's configuration: a ConfigFile binds typed entries by section and key,
 // raises SettingChanged when a value changes, and reads and writes a plain .cfg file.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -139,7 +140,7 @@ namespace BepInEx.Configuration
         public ConfigEntryBase ChangedSetting { get; }
     }
 
-    public class ConfigFile
+    public class ConfigFile : IEnumerable<KeyValuePair<ConfigDefinition, ConfigEntryBase>>
     {
         private readonly Dictionary<ConfigDefinition, ConfigEntryBase> _entries = new Dictionary<ConfigDefinition, ConfigEntryBase>();
 
@@ -163,6 +164,10 @@ namespace BepInEx.Configuration
         public event EventHandler<SettingChangedEventArgs> SettingChanged;
 
         public ConfigEntryBase this[ConfigDefinition key] => _entries[key];
+
+        public IEnumerator<KeyValuePair<ConfigDefinition, ConfigEntryBase>> GetEnumerator() => _entries.ToList().GetEnumerator();
+
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
         public bool ContainsKey(ConfigDefinition key) => _entries.ContainsKey(key);
 
@@ -243,6 +248,7 @@ namespace BepInEx.Configuration
         {
             if (value == null) return "";
             if (valueType == typeof(bool)) return (bool)value ? "true" : "false";
+            if (value is KeyboardShortcut shortcut) return shortcut.Serialize();
             return Convert.ToString(value, CultureInfo.InvariantCulture);
         }
 
@@ -250,6 +256,7 @@ namespace BepInEx.Configuration
         {
             if (valueType == typeof(string)) return value;
             if (valueType.IsEnum) return Enum.Parse(valueType, value, true);
+            if (valueType == typeof(KeyboardShortcut)) return KeyboardShortcut.Deserialize(value);
             return Convert.ChangeType(value, valueType, CultureInfo.InvariantCulture);
         }
     }

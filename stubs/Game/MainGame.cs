@@ -1,8 +1,11 @@
-// Stand-in for the game's MainGame, GameSave, PlayerData, PlayerController and GlobalEventsSystem
-// (the game's own assembly is not available here): plain state holders; starting a game raises
-// GameStarted, and leaving destroys MainGame.
+// Stand-in for the game's MainGame, its save (GameSave, SaveSlotData, the player's PlayerData and
+// the save's systems) and GlobalEventsSystem: plain state holders. Starting a new or continued game
+// prepares the save, puts the player and the scene's managers in place and raises GameStarted;
+// each frame the world's objects take a step of their walks; leaving destroys MainGame.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 
@@ -16,6 +19,9 @@ public class MainGame : MonoBehaviour
 
     public GameSave GameSave { get; private set; }
 
+    /// <summary>Runs the villagers' days: where they go and what they do there.</summary>
+    public NPCLifeSimulator npcLifeSimulator = new NPCLifeSimulator();
+
     /// <summary>Raised once a new or continued game is ready to play.</summary>
     public event Action GameStarted;
 
@@ -25,6 +31,7 @@ public class MainGame : MonoBehaviour
     public void Start() => GameStarted += () => Debug.Log("MainGame|The game has started.");
 
     /// <summary>Makes a fresh save in its first scene and starts it.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
     public void CreateGameSaveAndStart()
     {
         var save = new GameSave();
@@ -32,14 +39,34 @@ public class MainGame : MonoBehaviour
         Begin(save);
     }
 
-    public void ContinueGame(SaveSlotData slot, GameSave save) => Begin(save);
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void ContinueGame(SaveSlotData saveSlotData, GameSave gameSave) => Begin(gameSave);
 
     private void Begin(GameSave save)
     {
         GameSave = save;
+        save.PrepareForGame();
         if (PlayerController == null) PlayerController = new GameObject("Player").AddComponent<PlayerController>();
         PlayerController.MovablePosition = save.playerData.position ?? Vector3.zero;
+        if (AstarPath.active == null) new GameObject("Pathfinding").AddComponent<AstarPath>();
+        if (WgoDataScriptsManager.Instance == null) new GameObject("WgoDataScriptsManager").AddComponent<WgoDataScriptsManager>();
         GameStarted?.Invoke();
+    }
+
+    /// <summary>The villagers' days go on, zombies see to their work and every world object on a walk takes its step.</summary>
+    private void Update()
+    {
+        if (GameSave == null)
+        {
+            return;
+        }
+
+        npcLifeSimulator.Tick(Time.deltaTime);
+        foreach (WgoData data in GameSave.worldData.Cache.wgoDataByUidCache.Values.ToList())
+        {
+            (data as ZombieWgoData)?.UpdateBehaviour();
+            data.MovementComponent.Tick(Time.deltaTime);
+        }
     }
 
     private void OnDestroy()
@@ -51,6 +78,10 @@ public class MainGame : MonoBehaviour
 public class SaveSlotData
 {
     public string saveDateTime;
+    public string slotName;
+
+    /// <summary>The name of the culture the slot's date was written in.</summary>
+    public string serializedCulture;
 }
 
 public class GameSave
@@ -58,28 +89,209 @@ public class GameSave
     public PlayerData playerData = new PlayerData();
     public WorldData worldData = new WorldData();
     public EnvironmentData environmentData = new EnvironmentData();
+    public NPCLifeSimulatorData npcLifeSimulatorData = new NPCLifeSimulatorData();
+    public KnowledgeSystem knowledgeSystem = new KnowledgeSystem();
+    public QuestSystemData questSystemData = new QuestSystemData();
+    public PerkSystemData perkSystemData = new PerkSystemData();
+    public CraftSystemData craftSystemData = new CraftSystemData();
+    public ConveyorSystemData conveyorSystemData = new ConveyorSystemData();
+    public VendorSystem vendorSystem = new VendorSystem();
+    public TownSystem townSystem = new TownSystem();
+
+    /// <summary>Readies the loaded save for play: the world's lookup of objects is built afresh.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void PrepareForGame() => worldData.RebuildCache();
 }
 
+/// <summary>The perks the player has on.</summary>
+public class PerkSystemData
+{
+    public List<PerkData> activePerks = new List<PerkData>();
+}
+
+/// <summary>The crafts going on at stations, with the zombies working them.</summary>
+public class CraftSystemData
+{
+    public List<ZombieCraftActivity> zombieCraftActivities = new List<ZombieCraftActivity>();
+}
+
+/// <summary>The conveyors' work, with the zombies working them.</summary>
+public class ConveyorSystemData
+{
+    public List<ZombieCraftActivity> zombieCraftActivities = new List<ZombieCraftActivity>();
+}
+
+/// <summary>Every vendor of the world.</summary>
+public class VendorSystem
+{
+    public List<Vendor> vendors = new List<Vendor>();
+}
+
+/// <summary>The player's side of the save: where the player is and what the player holds.</summary>
 public class PlayerData
 {
+    private readonly Dictionary<string, float> _res = new Dictionary<string, float>();
+    private readonly Dictionary<string, float> _npcRep = new Dictionary<string, float>();
+    private List<Item> overheadItems = new List<Item>();
+    private Item _interactingItem;
+
     public string currentGameSceneId = "graveyard";
     public Vector3? position;
-    public InventoryComponent Inventory = new InventoryComponent();
+    public Inventory inventory = new Inventory(new Item("player_inventory", 1), 0, false, null);
+
+    /// <summary>The items pinned to the hotbar, by id; an empty slot is an empty string.</summary>
+    public string[] pinnedItems = new string[10];
+
+    public Inventory Inventory => inventory;
+
+    /// <summary>Everything carried overhead, first picked up first.</summary>
+    public IReadOnlyList<Item> OverheadItems => overheadItems;
+
+    /// <summary>The item carried overhead on top, or null.</summary>
+    public Item overheadItem => overheadItems.Count > 0 ? overheadItems[overheadItems.Count - 1] : null;
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void AddOverheadItem(Item item)
+    {
+        if (item != null && !item.IsEmpty)
+        {
+            overheadItems.Add(item);
+        }
+    }
+
+    /// <summary>Puts the item down from overhead onto the ground where the player stands.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void DropOverheadItem(Item item)
+    {
+        if (item == null || !overheadItems.Remove(item))
+        {
+            return;
+        }
+
+        Vector3 at = MainGame.PlayerController != null ? MainGame.PlayerController.MovablePosition : position ?? Vector3.zero;
+        MainGame.WorldData?.GetGameSceneDataById(currentGameSceneId)?.droppedItems.Add(new DropData(item, at, currentGameSceneId));
+    }
+
+    /// <summary>Takes the item from overhead without putting it anywhere.</summary>
+    public void RemoveOverheadItem(Item item) => overheadItems.Remove(item);
+
+    /// <summary>The item the player is using on what is in front of them.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void SetInteractingItem(Item item) => _interactingItem = item;
+
+    /// <summary>Adds to one of the player's resources (money, tech points, ...).</summary>
+    public void AddRes(string id, float value) => _res[id] = (_res.TryGetValue(id, out float held) ? held : 0f) + value;
+
+    /// <summary>Adds every resource of <paramref name="res"/>.</summary>
+    public void AddRes(GameRes res)
+    {
+        foreach ((string id, float value) in Atoms(res))
+        {
+            AddRes(id, value);
+        }
+    }
+
+    /// <summary>Sets every resource of <paramref name="res"/> to its amount there.</summary>
+    public void SetRes(GameRes res)
+    {
+        foreach ((string id, float value) in Atoms(res))
+        {
+            _res[id] = value;
+        }
+    }
+
+    public void AddNPCRep(string npcId, float value) =>
+        _npcRep[npcId] = (_npcRep.TryGetValue(npcId, out float held) ? held : 0f) + value;
+
+    /// <summary>
+    /// The resources a GameRes lists. GameRes belongs to the balance, so its list and each atom's
+    /// type and value are read by those names.
+    /// </summary>
+    private static IEnumerable<(string id, float value)> Atoms(GameRes res)
+    {
+        if (res == null || Member(res, "List") is not System.Collections.IEnumerable atoms)
+        {
+            yield break;
+        }
+
+        foreach (object atom in atoms)
+        {
+            if (atom != null && Member(atom, "type") is string id)
+            {
+                yield return (id, Convert.ToSingle(Member(atom, "value") ?? 0f));
+            }
+        }
+    }
+
+    private static object Member(object owner, string name)
+    {
+        Type type = owner.GetType();
+        return type.GetProperty(name, BindingFlags.Instance | BindingFlags.Public)?.GetValue(owner)
+            ?? type.GetField(name, BindingFlags.Instance | BindingFlags.Public)?.GetValue(owner);
+    }
 }
 
-public class InventoryComponent
+/// <summary>A place that holds items: its items are the inventory of its <see cref="Data"/> item.</summary>
+public class Inventory
 {
-    public InventoryData Data = new InventoryData();
-}
+    [Newtonsoft.Json.JsonProperty]
+    private int _size;
 
-public class InventoryData
-{
-    public List<Item> Inventory = new List<Item>();
-}
+    [Newtonsoft.Json.JsonProperty]
+    private bool _unlimited;
 
-public class PlayerController : MonoBehaviour
-{
-    public Vector3 MovablePosition { get; set; }
+    [Newtonsoft.Json.JsonProperty]
+    private WhiteListItemFilter _filter;
+
+    [Newtonsoft.Json.JsonConstructor]
+    private Inventory()
+    {
+    }
+
+    internal Inventory(Item data, int size, bool unlimited, WhiteListItemFilter filter)
+    {
+        Data = data;
+        _size = size;
+        _unlimited = unlimited;
+        _filter = filter;
+    }
+
+    /// <summary>The item whose inventory holds this inventory's items.</summary>
+    public Item Data;
+
+    public event Action<List<Item>> OnItemsAdd;
+    public event Action<List<Item>> OnItemsRemove;
+
+    /// <summary>A new inventory of <paramref name="size"/> slots that takes only what the filter lets in.</summary>
+    public static Inventory Create(int size, bool unlimited, WhiteListItemFilter filter, string ownerId, string nameKey) =>
+        new Inventory(new Item(nameKey ?? ownerId ?? "inventory", 1), size, unlimited, filter);
+
+    /// <summary>Puts the item in a free slot, when one is free and the filter lets it in.</summary>
+    public bool AddItemToInventory(Item item, List<Item> added)
+    {
+        if (item == null || item.IsEmpty || (_filter != null && !_filter.itemsIds.Contains(item.id))
+            || (!_unlimited && Data.Inventory.Count >= _size))
+        {
+            return false;
+        }
+
+        Data.Inventory.Add(item);
+        added?.Add(item);
+        OnItemsAdd?.Invoke(new List<Item> { item });
+        return true;
+    }
+
+    /// <summary>Takes the item out; false when it was not in.</summary>
+    public bool RemoveItemFromInventory(Item item)
+    {
+        if (!Data.Inventory.Remove(item))
+        {
+            return false;
+        }
+
+        OnItemsRemove?.Invoke(new List<Item> { item });
+        return true;
+    }
 }
 
 public class GlobalEventsSystem

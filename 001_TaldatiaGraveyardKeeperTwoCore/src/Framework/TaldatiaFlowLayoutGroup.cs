@@ -75,7 +75,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
 
         public override void SetLayoutVertical()
         {
-            var y = padding.top;
+            float y = padding.top;
             foreach (var line in Measure(rectTransform.rect.width - padding.horizontal))
             {
                 foreach (var (child, _) in line.Children)
