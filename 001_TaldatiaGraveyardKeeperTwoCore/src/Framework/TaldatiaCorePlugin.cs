@@ -9,10 +9,34 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
     [BepInPlugin(MyPluginInfo.PLUGIN_GUID, MyPluginInfo.PLUGIN_NAME, MyPluginInfo.PLUGIN_VERSION)]
     public sealed class TaldatiaCorePlugin : TaldatiaFrameworkPlugin<TaldatiaCorePlugin>
     {
+        protected override void OnAwake()
+        {
+            Subscriptions.Add(TaldatiaGameEvents.GameStarted(OnGameStarted));
+            Subscriptions.Add(TaldatiaGameEvents.SaveClosed(OnLeftGame));
+        }
+
         internal override void Tick()
         {
             TaldatiaGameEvents.Tick();
             base.Tick();
+        }
+
+        internal override void FixedTick()
+        {
+        }
+
+        internal override void DrawGui()
+        {
+        }
+
+        /// <summary>Each time a save is loaded and the game has started.</summary>
+        private static void OnGameStarted()
+        {
+        }
+
+        /// <summary>Each time the loaded save is left.</summary>
+        private static void OnLeftGame()
+        {
         }
     }
 }

@@ -59,6 +59,10 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
 
         internal virtual void Tick() => Events.Tick();
 
+        internal virtual void FixedTick() { }
+
+        internal virtual void DrawGui() { }
+
         private void Awake()
         {
             SetStatics(false);
@@ -126,6 +130,22 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             if (IsRunning)
             {
                 Tick();
+            }
+        }
+
+        private void FixedUpdate()
+        {
+            if (IsRunning)
+            {
+                FixedTick();
+            }
+        }
+
+        private void OnGUI()
+        {
+            if (IsRunning)
+            {
+                DrawGui();
             }
         }
 
