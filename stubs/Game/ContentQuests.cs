@@ -15,12 +15,6 @@ public enum QuestStatus
     InProgress,
     Completed,
     Cancelled,
-
-    /// <summary>The same state as <see cref="InProgress"/>.</summary>
-    Active = InProgress,
-
-    /// <summary>The same state as <see cref="Completed"/>.</summary>
-    Done = Completed,
 }
 
 /// <summary>One thing a quest phrase asks of the player.</summary>
@@ -49,8 +43,8 @@ public class QuestPhraseRequirement
     public ItemCount itemCount;
     public GameResAtom gameResAtom;
 
-    /// <summary>The id of the constant that holds the day's number.</summary>
-    public string dayNumber;
+    /// <summary>The number of the weekday.</summary>
+    public int dayNumber;
 
     public string order;
 }
@@ -81,8 +75,7 @@ public class QuestFinishCheck
                 GameResAtom atom = requirement.gameResAtom;
                 return atom == null || PlayerRes(atom.type) >= atom.value;
             case QuestPhraseRequirement.Entity.day:
-                int? day = ConstDef.Get(requirement.dayNumber ?? "")?.IntValue;
-                return day != null && day == MainGame.Instance?.GameSave?.environmentData?.CurrentDayNumber;
+                return requirement.dayNumber == MainGame.Instance?.GameSave?.environmentData?.CurrentDayNumber;
             default:
                 // No record of completed orders is kept here, so an order is never done.
                 return false;
@@ -124,6 +117,14 @@ public class QuestDef : BalanceBaseObject
 
     /// <summary>The reward shown for the quest.</summary>
     public GameRes repVisualisationRes = new GameRes();
+
+    /// <summary>The quests that must be completed before this one opens; the quest book hangs it under them.</summary>
+    public List<string> parentQuestIds = new List<string>();
+
+    /// <summary>The quest's cell in the quest book, when it has one.</summary>
+    public Vector2Int treeCell;
+
+    public bool hasTreeCell;
 }
 
 /// <summary>The save's state of one quest.</summary>
@@ -131,6 +132,12 @@ public class QuestData
 {
     public string id;
     public QuestStatus status;
+
+    /// <summary>Where the quest book draws the quest, the quests it also hangs under, and whether a later step covers it.</summary>
+    public Vector2Int treeCell;
+
+    public List<string> treeParents = new List<string>();
+    public bool hiddenInTree;
 }
 
 /// <summary>The quests a save holds.</summary>
@@ -157,6 +164,28 @@ public class QuestSystemData
         foreach (QuestDef def in defs.Where(def => def != null && quests.All(quest => quest.id != def.id)))
         {
             quests.Add(new QuestData { id = def.id, status = QuestStatus.NotStarted });
+        }
+    }
+
+    /// <summary>Starts a quest not started yet, running its start expressions.</summary>
+    public void StartQuest(string id) => Move(id, QuestStatus.InProgress, def => def.execExpressionsStart);
+
+    /// <summary>Completes a quest in progress, running its finish expressions.</summary>
+    public void CompleteQuest(string id) => Move(id, QuestStatus.Completed, def => def.execExpressionsFinish);
+
+    private void Move(string id, QuestStatus to, Func<QuestDef, List<LazyExpression>> expressions)
+    {
+        QuestData quest = questCollection.quests.Find(each => each.id == id);
+        QuestStatus from = to == QuestStatus.InProgress ? QuestStatus.NotStarted : QuestStatus.InProgress;
+        if (quest == null || !(quest.status == from || (to == QuestStatus.InProgress && quest.status == QuestStatus.Available)))
+        {
+            return;
+        }
+
+        quest.status = to;
+        foreach (LazyExpression expression in expressions(GameBalance.Me?.GetDataOrNull<QuestDef>(id) ?? new QuestDef()))
+        {
+            expression.Evaluate();
         }
     }
 }

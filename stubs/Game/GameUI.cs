@@ -603,6 +603,60 @@ public class UIMultiAnswerOption : MonoBehaviour
     public void ChangeColor(Color color) => this.color = color;
 }
 
+/// <summary>An answer offered in a dialogue: its words, whether the player meets what it asks, and the rewards it shows.</summary>
+public class UIMultiAnswerOptionData
+{
+    public UIMultiAnswerOptionData(string text, bool isAvailable, GameRes rewards)
+    {
+        Text = text;
+        IsAvailable = isAvailable;
+        Rewards = rewards;
+    }
+
+    public string Text { get; }
+
+    public bool IsAvailable { get; }
+
+    public GameRes Rewards { get; }
+}
+
+/// <summary>The answers of a dialogue the player picks one of; an answer whose asks are unmet is greyed and cannot be picked.</summary>
+public class UIMultiAnswer : MonoBehaviour
+{
+    private readonly List<UIMultiAnswerOption> options = new List<UIMultiAnswerOption>();
+    private List<UIMultiAnswerOptionData> answers = new List<UIMultiAnswerOptionData>();
+    private Action<int> picked;
+
+    /// <summary>Whether answers are up to pick from.</summary>
+    public bool IsShown => picked != null;
+
+    public IReadOnlyList<UIMultiAnswerOptionData> Answers => answers;
+
+    public void Show(List<UIMultiAnswerOptionData> answers, Action<int> onPicked)
+    {
+        this.answers = answers;
+        picked = onPicked;
+        foreach (UIMultiAnswerOption option in options) UIPrefabsPooler.Instance.ReleaseElementToPool(option);
+        options.Clear();
+        foreach (UIMultiAnswerOptionData answer in answers)
+        {
+            UIMultiAnswerOption option = UIPrefabsPooler.Instance.GetElementFromPool<UIMultiAnswerOption>(transform);
+            options.Add(option);
+            option.Show(answer.Text);
+            if (!answer.IsAvailable) option.ChangeColor(Color.gray);
+        }
+    }
+
+    /// <summary>The player picks the answer at <paramref name="index"/>.</summary>
+    public void Pick(int index)
+    {
+        if (picked == null || !answers[index].IsAvailable) return;
+        Action<int> then = picked;
+        picked = null;
+        then(index);
+    }
+}
+
 /// <summary>The short notifications at the edge of the screen; each one shown is kept.</summary>
 public class UINotificator : LazySingleton<UINotificator>
 {

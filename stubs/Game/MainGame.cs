@@ -98,9 +98,13 @@ public class GameSave
     public VendorSystem vendorSystem = new VendorSystem();
     public TownSystem townSystem = new TownSystem();
 
-    /// <summary>Readies the loaded save for play: the world's lookup of objects is built afresh.</summary>
+    /// <summary>Readies the loaded save for play: the world's lookup of objects is built afresh and the quests are readied.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void PrepareForGame() => worldData.RebuildCache();
+    public void PrepareForGame()
+    {
+        worldData.RebuildCache();
+        questSystemData.PrepareForGame();
+    }
 }
 
 /// <summary>The perks the player has on.</summary>
@@ -279,6 +283,22 @@ public class Inventory
         added?.Add(item);
         OnItemsAdd?.Invoke(new List<Item> { item });
         return true;
+    }
+
+    /// <summary>Takes up to <paramref name="count"/> of the item out of the stacks that hold it; how many were taken.</summary>
+    public int RemoveItems(string itemId, int count)
+    {
+        int taken = 0;
+        foreach (Item stack in Data.Inventory.Where(item => item != null && item.id == itemId).ToList())
+        {
+            int take = Math.Min(count - taken, stack.Count);
+            stack.Count -= take;
+            taken += take;
+            if (stack.Count == 0) RemoveItemFromInventory(stack);
+            if (taken == count) break;
+        }
+
+        return taken;
     }
 
     /// <summary>Takes the item out; false when it was not in.</summary>

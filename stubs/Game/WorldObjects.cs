@@ -140,6 +140,9 @@ public class WgoData : ObjectLinkedToDefinition<WGODef>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void AddInteractionEvent(string id) => _interactionEvents.Add(new InteractionEvent(id));
 
+    /// <summary>Takes the first queued interaction event of that id off the object.</summary>
+    public void RemoveInteractionEvent(string id) => _interactionEvents.Remove(_interactionEvents.Find(each => each.str == id));
+
     /// <summary>The interaction event queued first, or null.</summary>
     public InteractionEvent PeekFirstAddedEvent() => _interactionEvents.FirstOrDefault();
 

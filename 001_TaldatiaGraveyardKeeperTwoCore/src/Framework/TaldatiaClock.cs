@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Linq;
 using LazyBearTechnology;
 using UnityEngine;
 
@@ -106,8 +107,9 @@ public static class TaldatiaClock
     }
 
     /// <summary>
-    /// First throws if the weekday is missing from the table.
+    /// The game's number of the weekday, read from its constant. First throws if the weekday is
+    /// missing from the table.
     /// </summary>
-    internal static string WeekdayId(TaldatiaWeekday day) =>
-        _weekdayIds.First(pair => pair.Weekday == day).ConstId;
+    internal static int WeekdayId(TaldatiaWeekday day) =>
+        ConstDef.Get(_weekdayIds.First(pair => pair.Weekday == day).ConstId).IntValue;
 }

@@ -85,7 +85,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
                     $"{_owner.Metadata.Name} and {taken} both add the quest '{id}', so {_owner.Metadata.Name}'s was skipped.");
                 // The quest is still handed back, unregistered, so the plugin's code can use it
                 // without a null check.
-                return new TaldatiaQuest(runtimes, builder.StageNames, registered: false, cycle, builder.Repeats);
+                return new TaldatiaQuest(runtimes, builder.StageNames, added: false, cycle, builder.Repeats);
             }
 
             // Registering inside one batch refreshes the quest caches once for all the steps
@@ -102,7 +102,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
                 _owner.Subscriptions.Add(cycle.Register());
             }
 
-            return new TaldatiaQuest(runtimes, builder.StageNames, registered: true, cycle, builder.Repeats);
+            return new TaldatiaQuest(runtimes, builder.StageNames, added: true, cycle, builder.Repeats);
         }
     }
 }

@@ -472,7 +472,7 @@ public sealed class TaldatiaQuestBuilder
     /// <summary>What this part's rewards are for the run, see <see cref="NeedsFor"/>.</summary>
     internal TaldatiaRewards RewardsFor(TaldatiaQuestRun run)
     {
-        if (HasRunRewards && run == null) {
+        if (!HasRunRewards || run == null) {
             return RewardsOf;
         }
 

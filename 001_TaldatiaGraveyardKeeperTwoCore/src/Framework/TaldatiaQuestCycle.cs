@@ -32,7 +32,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
         /// <summary>
         /// False while no steps are set, so a cycle before Use never counts as finished.
         /// </summary>
-        internal bool IsFinished => _steps.Count > 0 && _steps[_steps.Count - 1].Status == QuestStatus.Done;
+        internal bool IsFinished => _steps.Count > 0 && _steps[_steps.Count - 1].Status == QuestStatus.Completed;
 
         /// <summary>The run picked for this save, or null while none is rolled.</summary>
         internal TaldatiaQuestRun Run
@@ -111,9 +111,9 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
         /// <summary>Ends a run the player has not finished, before it starts over.</summary>
         internal bool Cancel(string reason)
         {
-            if (!TaldatiaGame.IsInGame || _steps[_steps.Count - 1].Status == QuestStatus.Done) { return false; }
+            if (!TaldatiaGame.IsInGame || _steps[_steps.Count - 1].Status == QuestStatus.Completed) { return false; }
             // Nothing to cancel when there is neither a run nor an active step.
-            if (Run == null && !_steps.Exists(step => step.Status == QuestStatus.Active)) { return false; }
+            if (Run == null && !_steps.Exists(step => step.Status == QuestStatus.InProgress)) { return false; }
             Log("was canceled (" + reason + ").");
             Action<TaldatiaQuestRun> canceled = _quest.WhenCanceled;
             if (canceled != null)
@@ -162,14 +162,14 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
         {
             // A repeating quest saved after its last step ended is reset here, so the next roll
             // can start it again.
-            if (_quest.Repeats && _steps[_steps.Count - 1].Status == QuestStatus.Done)
+            if (_quest.Repeats && _steps[_steps.Count - 1].Status == QuestStatus.Completed)
             {
                 TaldatiaQuests.SetRun(Id, null);
                 ResetSteps();
             }
             // An active step with no run data means the save lost the chosen setup; the texts
             // could not be filled, so the run is canceled.
-            if (HasSetup && Run == null && _steps.Exists(step => step.Status == QuestStatus.Active))
+            if (HasSetup && Run == null && _steps.Exists(step => step.Status == QuestStatus.InProgress))
             {
                 Cancel("its run data is missing from the Taldatia save file");
                 return false;

@@ -342,7 +342,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             // What the quest holds the player to, and its price too.
             check.phraseReqs =
                 wants.ToRequirements(ReputationFor(wants, talkNpc))
-                    .Concat(Cost.ToRequirements())
+                    .Concat(Cost.ToRequirements(null))
                     .ToList();
 
             // While the quest is running, it belongs to the NPC it is handed in
@@ -611,7 +611,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             }
 
             TaldatiaWants wants = Needs;
-            return wants.IsMet(ReputationFor(wants, TalkNpcNow)) && Cost.IsMet();
+            return wants.IsMet(ReputationFor(wants, TalkNpcNow)) && Cost.IsMet(null);
         }
 
         private string SeenKey => Id + "/talk";
@@ -786,7 +786,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
         private TaldatiaAnswer AcceptAnswer()
         {
             TaldatiaAnswer answer = new TaldatiaAnswer(_quest.TalkOf!.AcceptKey);
-            Cost.ApplyTo(answer);
+            Cost.ApplyTo(answer, null);
             Rewards.ApplyTo(answer, TaldatiaNpcs.ReputationOf(TalkNpcNow));
             return answer;
         }
