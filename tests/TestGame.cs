@@ -18,6 +18,7 @@ internal sealed class TestGame : IDisposable
     public TestGame(params Assembly[] extraPlugins)
     {
         Paths.GameRootPath = _root;
+        Application.persistentDataPath = _root;
         Directory.CreateDirectory(Paths.PluginPath);
         var plugins = Directory.GetFiles(AppContext.BaseDirectory, "Taldatia.GraveyardKeeperTwo.*.dll")
             .Concat(extraPlugins.Select(a => a.Location));
@@ -34,6 +35,30 @@ internal sealed class TestGame : IDisposable
         new GameObject("MainGame").AddComponent<MainGame>();
         Step();
         MainGame.Instance.CreateGameSaveAndStart();
+        Step();
+    }
+
+    /// <summary>Saves the game into the slot, as the game's save menu does.</summary>
+    public SaveSlotData Save(string slotName)
+    {
+        var slot = new SaveSlotData { slotName = slotName };
+        MainGame.Instance.SaveGame(slot);
+        return slot;
+    }
+
+    /// <summary>Goes back to the title screen: the game scene and its MainGame are destroyed.</summary>
+    public void Leave()
+    {
+        UnityEngine.Object.Destroy(MainGame.Instance.gameObject);
+        Step(2);
+    }
+
+    /// <summary>Loads the game scene and continues the slot's save, as the title screen's Continue does.</summary>
+    public void Continue(SaveSlotData slot)
+    {
+        new GameObject("MainGame").AddComponent<MainGame>();
+        Step();
+        MainGame.Instance.ContinueGame(slot, MainGame.LoadGameSave(slot));
         Step();
     }
 

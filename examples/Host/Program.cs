@@ -1,6 +1,6 @@
 // The host's part and no more: puts the built plug-ins in a plugins folder, loads them with the
 // stand-in Chainloader, steps frames on the title screen, starts a new game, steps frames, sleeps,
-// leaves, and prints what the plug-ins logged along the way (their logs go to the console).
+// saves, leaves, and prints what the plug-ins logged along the way (their logs go to the console).
 using BepInEx;
 using BepInEx.Bootstrap;
 using UnityEngine;
@@ -8,6 +8,7 @@ using UnityEngine;
 Paths.GameRootPath = Path.Combine(Path.GetTempPath(), "taldatia-host");
 if (Directory.Exists(Paths.GameRootPath)) Directory.Delete(Paths.GameRootPath, true);
 Directory.CreateDirectory(Paths.PluginPath);
+Application.persistentDataPath = Paths.GameRootPath;
 foreach (string dll in Directory.GetFiles(AppContext.BaseDirectory, "Taldatia.GraveyardKeeperTwo.*.dll"))
     File.Copy(dll, Path.Combine(Paths.PluginPath, Path.GetFileName(dll)));
 
@@ -28,6 +29,9 @@ for (int i = 0; i < 60; i++) PlayerLoop.Step();
 Console.WriteLine("== Sleeping");
 GlobalEventsSystem.FireTrigger(GlobalEventsSystem.Event.Type.QEventSleep, "");
 PlayerLoop.Step();
+
+Console.WriteLine("== Saving");
+MainGame.Instance.SaveGame(new SaveSlotData { slotName = "host" });
 
 Console.WriteLine("== Back to the title screen, then quitting");
 UnityEngine.Object.Destroy(MainGame.Instance.gameObject);

@@ -1,12 +1,15 @@
 // Stand-in for the game's MainGame, its save (GameSave, SaveSlotData, the player's PlayerData and
 // the save's systems) and GlobalEventsSystem: plain state holders. Starting a new or continued game
 // prepares the save, puts the player and the scene's managers in place and raises GameStarted;
-// each frame the world's objects take a step of their walks; leaving destroys MainGame.
+// saving writes the GameSave into its slot's file through the game's serializer; each frame the world's objects take a step of their walks; leaving destroys MainGame.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using Sirenix.Serialization;
 using UnityEngine;
 
 public class MainGame : MonoBehaviour
@@ -41,6 +44,25 @@ public class MainGame : MonoBehaviour
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void ContinueGame(SaveSlotData saveSlotData, GameSave gameSave) => Begin(gameSave);
+
+    /// <summary>The folder the save slots are written to.</summary>
+    public static string SavesFolder => Path.Combine(Application.persistentDataPath, "Saves");
+
+    public static string SavePath(SaveSlotData slot) => Path.Combine(SavesFolder, slot.slotName + ".sav");
+
+    /// <summary>Writes the game's save into the slot's file, stamped with the time it was written.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void SaveGame(SaveSlotData slot)
+    {
+        slot.saveDateTime = DateTime.Now.ToString(CultureInfo.CurrentCulture);
+        slot.serializedCulture = CultureInfo.CurrentCulture.Name;
+        Directory.CreateDirectory(SavesFolder);
+        File.WriteAllBytes(SavePath(slot), SerializationUtility.SerializeValue(GameSave, DataFormat.Binary));
+    }
+
+    /// <summary>Reads the slot's save back from its file, as the load menu does before continuing it.</summary>
+    public static GameSave LoadGameSave(SaveSlotData slot) =>
+        SerializationUtility.DeserializeValue<GameSave>(File.ReadAllBytes(SavePath(slot)), DataFormat.Binary);
 
     private void Begin(GameSave save)
     {

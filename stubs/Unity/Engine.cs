@@ -12,6 +12,9 @@ namespace UnityEngine
         /// <summary>The game's version string (the stand-in game's own).</summary>
         public static string version => "1.0.0";
 
+        /// <summary>The folder the game keeps its own files in (its saves among them).</summary>
+        public static string persistentDataPath { get; set; } = System.IO.Directory.GetCurrentDirectory();
+
         /// <summary>Would open the address in the player's browser; the stand-in only logs it.</summary>
         public static void OpenURL(string url) => Console.WriteLine("[Application] OpenURL " + url);
     }

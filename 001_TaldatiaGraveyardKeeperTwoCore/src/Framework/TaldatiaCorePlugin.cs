@@ -32,6 +32,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
         /// <summary>Each time a save is loaded and the game has started.</summary>
         private static void OnGameStarted()
         {
+            TaldatiaSaves.OnGameStarted();
         }
 
         /// <summary>Each time the loaded save is left.</summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.CompilerServices;
 using HarmonyLib;
 using Taldatia.GraveyardKeeperTwo.Core.Framework;
@@ -27,5 +28,36 @@ internal static class MainGamePatch
             () => TaldatiaSaves.OnContinueGame(saveSlotData, gameSave),
             $"{nameof(MainGamePatch)}|Reading the Taldatia save file for slot {saveSlotData?.slotName}"
         );
+    }
+
+    [HarmonyPrefix]
+    [HarmonyPatch(nameof(MainGame.SaveGame))]
+    private static void SaveGamePreFix(MainGame __instance, out IDisposable __state)
+    {
+        // Prefix: the plug-ins hear of the save, and what must not be written is taken out.
+        IDisposable putBack = null;
+        TaldatiaSafe.Run(
+            () => putBack = TaldatiaSaves.BeforeWrite(__instance.GameSave),
+            $"{nameof(MainGamePatch)}|Taking mod content out of the save"
+        );
+        __state = putBack;
+    }
+
+    [HarmonyPostfix]
+    [HarmonyPatch(nameof(MainGame.SaveGame))]
+    private static void SaveGamePostFix(SaveSlotData slot)
+    {
+        TaldatiaSafe.Run(
+            () => TaldatiaSaves.Write(slot),
+            $"{nameof(MainGamePatch)}|Writing the Taldatia save file for slot {slot?.slotName}"
+        );
+    }
+
+    [HarmonyFinalizer]
+    [HarmonyPatch(nameof(MainGame.SaveGame))]
+    private static void SaveGameFinalizer(IDisposable __state)
+    {
+        // Runs even when the game's write threw, so the running game always gets it all back.
+        TaldatiaSafe.Run(() => __state?.Dispose(), $"{nameof(MainGamePatch)}|Putting mod content back after the save");
     }
 }
