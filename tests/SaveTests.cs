@@ -1,5 +1,7 @@
+using LazyBearTechnology;
 using Newtonsoft.Json.Linq;
 using Taldatia.Tests.SavesMod;
+using UnityEngine;
 using Xunit;
 
 namespace Taldatia.Tests;
@@ -29,5 +31,22 @@ public class SaveTests
         Assert.Equal(["first"], plugin.Loaded);
         Assert.Equal(2, plugin.Saving);
         Assert.Equal("changed", (string)JObject.Parse(File.ReadAllText(plugin.Shared.FilePath))["Taldatia.Tests.Saves.shared"]["Text"]);
+    }
+}
+
+public class ChestLabelsTests
+{
+    [Fact]
+    public void AChestOffersALabelAndOtherThingsOpenedLikeChestsDoNot()
+    {
+        using var game = new TestGame();
+        game.StartNewGame();
+        MainGame.WorldData.AddWgoData("chest_wood", Vector3.zero, "graveyard", null, out WgoData chest, true);
+        MainGame.WorldData.AddWgoData("barrel", Vector3.zero, "graveyard", null, out WgoData barrel, true);
+        List<InteractionInfo> Hints(WgoData data) =>
+            new ChestInteractionHandler(Resources.FindObjectsOfTypeAll<Wgo>().Single(w => w.Data == data)).GetInteractionInfos().list;
+
+        Assert.Contains(Hints(chest), hint => hint.text.EndsWith(LLBase.L("taldatia_chest_labels_label")));
+        Assert.DoesNotContain(Hints(barrel), hint => hint.text.EndsWith(LLBase.L("taldatia_chest_labels_label")));
     }
 }

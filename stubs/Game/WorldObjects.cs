@@ -449,8 +449,8 @@ public class ZombieDropInteractionHandler : WGOInteractionHandlerBase
     }
 }
 
-/// <summary>The view of a world object; it stands where its data is.</summary>
-public class Wgo : MonoBehaviour
+/// <summary>The view of a world object; it stands where its data is, with its widgets in its bubble.</summary>
+public class Wgo : MonoBehaviour, IBubbleDrawable
 {
     private bool wgoPartsLoaded;
     private Color _tint = Color.white;
@@ -505,6 +505,12 @@ public class Wgo : MonoBehaviour
     /// <summary>The widgets shown over the object; a plain object shows none.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public List<LazyBearTechnology.LazyWidgetDataBase> GetWidgetData() => new List<LazyBearTechnology.LazyWidgetDataBase>();
+
+    public SGuid BubbleDrawableUniqueId => Data?.UniqueId;
+
+    public List<LazyBearTechnology.LazyWidgetDataBase> BubbleDrawableWidgets => GetWidgetData();
+
+    public Vector3 BubbleDrawablePosition => transform.position;
 
     private void DeInitVisualBindings()
     {
