@@ -27,6 +27,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             Settings = new TaldatiaPluginSettings(this);
             Events = new TaldatiaPluginEvents(this);
             Dialog = new TaldatiaPluginDialog();
+            Saves = new TaldatiaPluginSaves(this);
         }
 
         public BepInPlugin Metadata => Info.Metadata;
@@ -50,6 +51,8 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
         public TaldatiaPluginEvents Events { get; }
 
         public TaldatiaPluginDialog Dialog { get; }
+
+        public TaldatiaPluginSaves Saves { get; }
 
         /// <summary>Whether a patch class marked with this feature key failed to apply.</summary>
         public bool IsFeatureBroken(string key) => _brokenFeatures.Contains(key);
