@@ -88,7 +88,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
 
             foreach (ItemCount reward in _rewardItems)
             {
-                TaldatiaPlayer.GiveItem(new Item(reward.itemId, reward.count), false);
+                TaldatiaItems.GiveToPlayer(new Item(reward.itemId, reward.count));
             }
 
             foreach (GameResAtom reward in _rewardResources)

@@ -64,7 +64,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             Next();
         });
 
-        internal void Give(string itemId, int count) => Do(() => TaldatiaPlayer.GiveItem(new Item(itemId, count), false));
+        internal void Give(string itemId, int count) => Do(() => TaldatiaItems.GiveToPlayer(new Item(itemId, count)));
 
         internal void Take(string itemId, int count) => Do(() => MainGame.PlayerData.Inventory.RemoveItems(itemId, count));
 
