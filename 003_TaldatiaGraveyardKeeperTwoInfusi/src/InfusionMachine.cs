@@ -28,8 +28,8 @@ internal static class InfusionMachine
     {
         var model = plugin.Models.Build("InfusionMachine", faces =>
         {
-            faces.Block("infusion_machine_table", x: 0, y: 0, width: 1, depth: 24)
-                 .Top("infusion_machine_basin", x: 5, y: 17, height: 5);
+            faces.Block("infusion_machine_table", x: 0, y: 0, z: 1, depth: 24)
+                 .Top("infusion_machine_basin", x: 5, y: 17, z: 5);
         });
 
         plugin.Sprites.AddEmbeddedPng(_buildIcon);

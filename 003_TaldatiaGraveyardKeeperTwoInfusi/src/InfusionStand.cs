@@ -41,21 +41,21 @@ internal static class InfusionStand
     {
         var open = plugin.Models.Build("InfusionStandOpen", faces =>
         {
-            faces.Block("infusion_stand_box", x: 0, y: 0, width: 1, depth: 36)
-                 .Top("infusion_stand_floor", x: 4, y: 6, height: 5)
-                 .Front("infusion_stand_backwall", x: 4, y: 6, height: 33);
+            faces.Block("infusion_stand_box", x: 0, y: 0, z: 1, depth: 36)
+                 .Top("infusion_stand_floor", x: 4, y: 6, z: 5)
+                 .Front("infusion_stand_backwall", x: 4, y: 6, z: 33);
         });
 
         var lid = plugin.Models.Build("InfusionStandLid", faces =>
         {
-            faces.Block("infusion_stand_lying_lid", x: 2, y: 16, width: 4, depth: 30);
+            faces.Block("infusion_stand_lying_lid", x: 2, y: 16, z: 4, depth: 30);
         });
 
         var glow = plugin.Models.Build("InfusionStandGlow", faces =>
         {
-            faces.Front("infusion_stand_working_gemglow", x: 8, y: 7, height: 0)
-                 .Top("infusion_stand_working_lidlines", x: 2, y: 20, height: 4)
-                 .Front("infusion_stand_working_lidedge", x: 2, y: 17, height: 3);
+            faces.Front("infusion_stand_working_gemglow", x: 8, y: 7, z: 0)
+                 .Top("infusion_stand_working_lidlines", x: 2, y: 20, z: 4)
+                 .Front("infusion_stand_working_lidedge", x: 2, y: 17, z: 3);
         });
 
         plugin.Sprites.AddEmbeddedPng(_buildIcon);

@@ -17,7 +17,7 @@ internal static class InfusionTech
             tech.Tab(TechTreeTab.Downwards)
                 .At(column: 8f, row: 2f)
                 .After("body_places_2")
-                .Cost(iron: 50, copper: 50, coal: 20)
+                .Cost(red: 50, green: 50, blue: 20)
                 .Shows(SpiritSolution.ItemId(TechColor.Red), "taldatia_infusion_machine", "taldatia_infusion_stand");
         });
     }

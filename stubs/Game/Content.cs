@@ -1,6 +1,7 @@
 // Stand-in for the game's balance: the definitions it loads (items, crafts, buildings, world objects,
 // perks, techs, quests), looked up by id, and the small data types they are made of (resources,
-// needed and produced items, custom interactions), plus the player's knowledge of what is unlocked.
+// needed and produced items, custom interactions), the player's knowledge of what is unlocked, and a station's
+// craft queue, which starts a craft when its condition holds, ticks it each frame and ends it.
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -156,8 +157,24 @@ public class CraftDefBase : BalanceBaseObject
     public CraftOutput outputItems = new CraftOutput();
 }
 
+/// <summary>A recipe made at stations: where, how long it takes and whether it waits to be taken out.</summary>
 public class CraftDef : CraftDefBase
 {
+    /// <summary>The stations the craft is made at, by id.</summary>
+    public List<string> craftIn = new List<string>();
+    public string icon;
+    public int mastery;
+    public int durationTicks;
+
+    /// <summary>Whether the craft ends by itself once its ticks are done.</summary>
+    public bool isAutoFinish;
+
+    /// <summary>Whether the craft is left out of the station's list of crafts.</summary>
+    public bool isHidden;
+    public bool isNeedsUnlock;
+
+    /// <summary>What must hold at the station (the variable "wgo") for the craft to start there.</summary>
+    public LazyExpression condition;
 }
 
 public class AlchemyFormulaDef : CraftDefBase
@@ -204,7 +221,7 @@ public enum CraftComponentStatus
     UnfinishedFood,
 }
 
-/// <summary>A station's queue of crafts and where it is in it.</summary>
+/// <summary>A station's queue of crafts and where it is in it; the running craft takes a tick each frame.</summary>
 public class CraftComponent
 {
     private List<CraftElementBase> craftElementsQueue = new List<CraftElementBase>();
@@ -213,6 +230,50 @@ public class CraftComponent
     private int prevQueueCount;
     private bool hasPreFinishUpdate;
     private CraftElementBase lastStartedCraftWithRequirements;
+    private int ticksLeft;
+
+    private CraftElementBase Current => curCraftQueueIdx >= 0 && curCraftQueueIdx < craftElementsQueue.Count ? craftElementsQueue[curCraftQueueIdx] : null;
+
+    /// <summary>Starts the craft at the station when none runs there and the craft's condition holds for it.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public bool TryStartCraft(WgoData wgo, CraftDef craft)
+    {
+        if (craft == null || Current != null || (craft.condition != null && !craft.condition.EvaluateBool(wgo)))
+        {
+            return false;
+        }
+
+        var element = new CraftElementBase { CraftId = craft.id };
+        craftElementsQueue.Add(element);
+        curCraftQueueIdx = craftElementsQueue.Count - 1;
+        ticksLeft = craft.durationTicks;
+        wgo.OnCraftStart(element);
+        return true;
+    }
+
+    /// <summary>One tick of the running craft; a craft that ends by itself ends once its ticks are done.</summary>
+    public void Tick(WgoData wgo)
+    {
+        if (Current != null && --ticksLeft <= 0 && GameBalance.Me?.GetDataOrNull<CraftDef>(Current.CraftId)?.isAutoFinish == true)
+        {
+            FinishCraft(wgo);
+        }
+    }
+
+    /// <summary>Ends the running craft and takes it off the queue.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void FinishCraft(WgoData wgo)
+    {
+        CraftElementBase element = Current;
+        if (element == null)
+        {
+            return;
+        }
+
+        craftElementsQueue.Remove(element);
+        curCraftQueueIdx = -1;
+        wgo.OnCraftEnd(element);
+    }
 }
 
 // ---------------------------------------------------------------------------------------------

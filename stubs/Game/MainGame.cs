@@ -1,7 +1,7 @@
 // Stand-in for the game's MainGame, its save (GameSave, SaveSlotData, the player's PlayerData and
 // the save's systems) and GlobalEventsSystem: plain state holders. Starting a new or continued game
 // prepares the save, puts the player and the scene's managers in place and raises GameStarted;
-// each frame the world's objects take a step of their walks; leaving destroys MainGame.
+// each frame the stations' crafts tick and the world's objects take a step of their walks; leaving destroys MainGame.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -53,7 +53,7 @@ public class MainGame : MonoBehaviour
         GameStarted?.Invoke();
     }
 
-    /// <summary>The villagers' days go on, zombies see to their work and every world object on a walk takes its step.</summary>
+    /// <summary>The villagers' days go on, zombies see to their work, crafts tick and every world object on a walk takes its step.</summary>
     private void Update()
     {
         if (GameSave == null)
@@ -65,6 +65,7 @@ public class MainGame : MonoBehaviour
         foreach (WgoData data in GameSave.worldData.Cache.wgoDataByUidCache.Values.ToList())
         {
             (data as ZombieWgoData)?.UpdateBehaviour();
+            data.CraftComponent?.Tick(data);
             data.MovementComponent.Tick(Time.deltaTime);
         }
     }

@@ -117,7 +117,7 @@ public class WgoData : ObjectLinkedToDefinition<WGODef>
     [Newtonsoft.Json.JsonIgnore]
     public MovementComponent MovementComponent => _movement;
 
-    public CraftComponent CraftComponent { get; set; }
+    public CraftComponent CraftComponent { get; set; } = new CraftComponent();
 
     public List<WgoPartData> AdditionalWgoPartsData { get; set; } = new List<WgoPartData>();
 
