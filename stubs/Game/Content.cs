@@ -158,6 +158,8 @@ public class CraftDefBase : BalanceBaseObject
 
 public class CraftDef : CraftDefBase
 {
+    /// <summary>The stations the craft is made at.</summary>
+    public List<string> craftIn = new List<string>();
 }
 
 public class AlchemyFormulaDef : CraftDefBase
@@ -408,6 +410,7 @@ public class KnowledgeSystem
 {
     public List<string> unlockedCrafts = new List<string>();
     public List<string> unlockedBuildings = new List<string>();
+    public List<string> unlockedTechs = new List<string>();
 
     public void UnlockCraft(string id)
     {

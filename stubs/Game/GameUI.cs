@@ -583,6 +583,21 @@ public class UISpeechBubble : UIBasicBubble
 
     /// <summary>Whether the player may skip the bubble.</summary>
     public bool canSkipBubble = true;
+
+    /// <summary>The line the bubble shows.</summary>
+    public PhraseData phrase;
+}
+
+/// <summary>Shows speech bubbles over the world's characters.</summary>
+public static class Bubble
+{
+    /// <summary>Shows the phrase over its speaker, as the speaker's active bubble.</summary>
+    public static void Talk(PhraseData phrase)
+    {
+        UISpeechBubble bubble = new GameObject("SpeechBubble").AddComponent<UISpeechBubble>();
+        bubble.phrase = phrase;
+        UISpeechBubble.activeBubbles[phrase.speaker?.GetHashCode() ?? 0] = bubble;
+    }
 }
 
 /// <summary>One answer the player can pick in a dialogue.</summary>

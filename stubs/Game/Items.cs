@@ -24,6 +24,9 @@ public class ItemDef : BalanceBaseObject
     public int quality;
     public QualityType qualityType;
 
+    /// <summary>What a trader pays for one; 0 when it does not sell.</summary>
+    public int price;
+
     /// <summary>What using the item changes, by resource.</summary>
     public List<ItemUseEffect> gameResOnUse = new List<ItemUseEffect>();
 }

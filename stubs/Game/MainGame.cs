@@ -137,7 +137,7 @@ public class PlayerData
 
     public string currentGameSceneId = "graveyard";
     public Vector3? position;
-    public Inventory inventory = new Inventory(new Item("player_inventory", 1), 0, false, null);
+    public Inventory inventory = new Inventory(new Item("player_inventory", 1), 20, false, null);
 
     /// <summary>The items pinned to the hotbar, by id; an empty slot is an empty string.</summary>
     public string[] pinnedItems = new string[10];
@@ -180,6 +180,8 @@ public class PlayerData
     public void SetInteractingItem(Item item) => _interactingItem = item;
 
     /// <summary>Adds to one of the player's resources (money, tech points, ...).</summary>
+    public float GetRes(string id) => _res.TryGetValue(id, out float held) ? held : 0f;
+
     public void AddRes(string id, float value) => _res[id] = (_res.TryGetValue(id, out float held) ? held : 0f) + value;
 
     /// <summary>Adds every resource of <paramref name="res"/>.</summary>

@@ -181,6 +181,9 @@ public class EnvironmentData
     public int Day = 1;
     public int CurrentDayNumber = 1;
     public float TimeOfDay = 0.25f;
+
+    /// <summary>The weather now (Clear, Rain, Storm, ...).</summary>
+    public string weather = "Clear";
 }
 
 public class EnvironmentEngine : MonoBehaviour

@@ -26,6 +26,9 @@ public class GDPointData
 
     public bool Enabled { get; set; } = true;
 
+    /// <summary>What the point is marked as (a pew, a post, ...).</summary>
+    public List<string> Tags { get; set; } = new List<string>();
+
     /// <summary>The id of the game scene the point is in.</summary>
     public string GameSceneDataId { get; set; }
 
@@ -49,7 +52,7 @@ public class GDPointData
 /// <summary>The map points of the world's scenes.</summary>
 public class GdPointsData
 {
-    private List<GDPointData> scenePoints = new List<GDPointData>();
+    public List<GDPointData> scenePoints = new List<GDPointData>();
 
     public IEnumerable<GDPointData> Points => scenePoints;
 }

@@ -119,6 +119,12 @@ public class WgoData : ObjectLinkedToDefinition<WGODef>
 
     public CraftComponent CraftComponent { get; set; }
 
+    /// <summary>The craft the station is making now, or null.</summary>
+    public CraftElementBase CurrentCraft => _runningCraft;
+
+    /// <summary>The extensions attached to this station.</summary>
+    public List<SGuid> AttachedWorkbenchExtensions => attachedWorkbenchExtensions;
+
     public List<WgoPartData> AdditionalWgoPartsData { get; set; } = new List<WgoPartData>();
 
     /// <summary>The object's own map points.</summary>
@@ -900,6 +906,9 @@ public class CameraSystem : MonoBehaviour
 {
     public static CameraSystem Instance { get; private set; }
 
+    /// <summary>The camera the world is seen through.</summary>
+    public GameCamera MainCamera { get; set; }
+
     private void Awake() => Instance = this;
 
     private void OnDestroy()
@@ -909,4 +918,15 @@ public class CameraSystem : MonoBehaviour
             Instance = null;
         }
     }
+}
+
+/// <summary>One of the game's cameras, on the object of its engine camera.</summary>
+public class GameCamera : MonoBehaviour
+{
+    public Camera Camera => GetComponent<Camera>();
+}
+
+/// <summary>Loads an animator's controller from the game's assets.</summary>
+public class AssetReferenceAnimator : MonoBehaviour
+{
 }

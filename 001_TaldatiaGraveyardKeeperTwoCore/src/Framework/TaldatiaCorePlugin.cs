@@ -13,16 +13,22 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
         {
             Subscriptions.Add(TaldatiaGameEvents.GameStarted(OnGameStarted));
             Subscriptions.Add(TaldatiaGameEvents.SaveClosed(OnLeftGame));
+            Subscriptions.Add(TaldatiaPatchedEvents.WorldObjectRemoved(TaldatiaNavmeshBake.Remove));
         }
 
         internal override void Tick()
         {
             TaldatiaGameEvents.Tick();
+            TaldatiaPlayerGrid.Tick();
+            TaldatiaPlayerAnimation.Tick();
+            TaldatiaGameMoves.Tick();
+            TaldatiaOverhead.Check();
             base.Tick();
         }
 
         internal override void FixedTick()
         {
+            TaldatiaPlayerWalk.FixedTick();
         }
 
         internal override void DrawGui()
@@ -37,6 +43,10 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
         /// <summary>Each time the loaded save is left.</summary>
         private static void OnLeftGame()
         {
+            TaldatiaNavmeshBake.OnLeftGame();
+            TaldatiaPlayerGrid.Forget();
+            TaldatiaPlayerAnimation.ReleaseAll();
+            TaldatiaMovement.ReleaseAll();
         }
     }
 }

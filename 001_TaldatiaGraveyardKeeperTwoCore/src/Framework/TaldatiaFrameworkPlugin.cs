@@ -26,6 +26,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             SessionSubscriptions = new TaldatiaSubscriptions(PluginLogger);
             Settings = new TaldatiaPluginSettings(this);
             Events = new TaldatiaPluginEvents(this);
+            Player = new TaldatiaPluginPlayer(this);
         }
 
         public BepInPlugin Metadata => Info.Metadata;
@@ -47,6 +48,8 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
         public TaldatiaPluginSettings Settings { get; }
 
         public TaldatiaPluginEvents Events { get; }
+
+        public TaldatiaPluginPlayer Player { get; }
 
         /// <summary>Whether a patch class marked with this feature key failed to apply.</summary>
         public bool IsFeatureBroken(string key) => _brokenFeatures.Contains(key);

@@ -75,12 +75,12 @@ public sealed class TaldatiaNpc : IDisposable
     internal TaldatiaNpc(
         TaldatiaFrameworkPlugin owner,
         WgoData data,
-        bool spawned,
+        bool created,
         Action<TaldatiaNpc> onDisposed)
     {
         _owner = owner;
         Data = data;
-        _spawned = spawned;
+        _spawned = created;
         _onDisposed = onDisposed;
     }
 

@@ -210,7 +210,7 @@ internal static class TaldatiaNpcTalk
     {
         var talk = _gameTalk;
         // Asked once a frame, so the grace counts frames.
-        if (talk == null || !_gameWatch.Ended(TaldatiaStoryScene.GameHasPlayer())) { return; }
+        if (talk == null || !_gameWatch.Ended(TaldatiaPlayerControl.IsTakenByGame())) { return; }
 
         _gameTalk = null;
         talk.Dispose();

@@ -53,7 +53,7 @@ internal sealed class TaldatiaObjectActionRunner : IDisposable
 		}
 		if (_walking || _acting)
 		{
-			if (TaldatiaPlayer.GameHasControl(TakenControlType.Locked))
+			if (TaldatiaPlayerControl.IsTakenByGame())
 				Stop();
 			else if (TaldatiaClock.Minutes >= _until)
 			{

@@ -54,6 +54,12 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             return handle;
         }
 
+        /// <summary>Runs each handle's <see cref="OverheadHandle.Check"/>; the Core calls it each frame.</summary>
+        internal static void Check()
+        {
+            foreach (var handle in _handles.ToList()) handle.Check();
+        }
+
         /// <summary>Whether something exclusive is overhead, so that nothing else is until it is put down.</summary>
         internal static bool HandsLocked => TaldatiaGame.IsInGame && _handles.Exists(handle => handle.Rule != default && IsHeld(handle.Item));
 

@@ -16,6 +16,39 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             return new TaldatiaUndo(() => _triggered.Remove(handler));
         }
 
+        private static readonly List<Action<WgoData>> _worldObjectRemoved = new List<Action<WgoData>>();
+        private static readonly List<Action<WgoPart, ZombieWgoData>> _zombieViewReady = new List<Action<WgoPart, ZombieWgoData>>();
+
+        /// <summary>Each object that leaves the world (not a move between scenes).</summary>
+        internal static IDisposable WorldObjectRemoved(Action<WgoData> handler)
+        {
+            _worldObjectRemoved.Add(handler);
+            return new TaldatiaUndo(() => _worldObjectRemoved.Remove(handler));
+        }
+
+        /// <summary>Each zombie view once the game has set up its skin.</summary>
+        internal static IDisposable ZombieViewReady(Action<WgoPart, ZombieWgoData> handler)
+        {
+            _zombieViewReady.Add(handler);
+            return new TaldatiaUndo(() => _zombieViewReady.Remove(handler));
+        }
+
+        internal static void RaiseWorldObjectRemoved(WgoData data)
+        {
+            foreach (var handler in _worldObjectRemoved.ToArray())
+            {
+                TaldatiaSafe.Run(() => handler(data), $"TaldatiaPatchedEvents|{data.id} leaving the world");
+            }
+        }
+
+        internal static void RaiseZombieViewReady(WgoPart part, ZombieWgoData zombie)
+        {
+            foreach (var handler in _zombieViewReady.ToArray())
+            {
+                TaldatiaSafe.Run(() => handler(part, zombie), $"TaldatiaPatchedEvents|The view of {zombie.id}");
+            }
+        }
+
         internal static void RaiseTriggered(GlobalEventsSystem.Event.Type type, string id)
         {
             foreach (var handler in _triggered.ToArray())

@@ -8,7 +8,6 @@ using HarmonyLib;
 using LazyBearTechnology;
 using Pathfinding;
 using UnityEngine;
-using Object = UnityEngine.Object;
 
 namespace Taldatia.GraveyardKeeperTwo.Core.Framework;
 

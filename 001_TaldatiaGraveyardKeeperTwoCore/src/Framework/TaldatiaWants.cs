@@ -125,7 +125,7 @@ internal sealed class TaldatiaWants
         // Returns every listed cost in full on each call, so calling it twice gives back twice.
         foreach (var wanted in _costItems)
         {
-            TaldatiaPlayer.GiveItem(new Item(wanted.itemId, wanted.count), false);
+            TaldatiaItems.GiveToPlayer(new Item(wanted.itemId, wanted.count));
         }
         foreach (var resource in _costResources)
         {
@@ -332,7 +332,7 @@ public sealed class TaldatiaRewards
         }
         foreach (var reward in _items)
         {
-            TaldatiaPlayer.GiveItem(new Item(reward.itemId, reward.count), false);
+            TaldatiaItems.GiveToPlayer(new Item(reward.itemId, reward.count));
         }
         foreach (var reward in _resources)
         {
