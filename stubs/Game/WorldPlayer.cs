@@ -140,6 +140,13 @@ public class PlayerPhysicalBody : MonoBehaviour
 
     public Rigidbody Rb => GetComponent<Rigidbody>();
 
+    /// <summary>The body is a rigidbody with a small box round the feet.</summary>
+    private void Awake()
+    {
+        gameObject.AddComponent<Rigidbody>();
+        gameObject.AddComponent<BoxCollider>().size = new Vector3(0.4f, 1f, 0.3f);
+    }
+
     /// <summary>Moves the body a frame's way along <paramref name="direction"/> (x, z), and turns it there unless its facing is locked.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void MoveByDirection(Vector2 direction)
