@@ -27,6 +27,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             Settings = new TaldatiaPluginSettings(this);
             Events = new TaldatiaPluginEvents(this);
             Saves = new TaldatiaPluginSaves(this);
+            Player = new TaldatiaPluginPlayer(this);
         }
 
         public BepInPlugin Metadata => Info.Metadata;
@@ -50,6 +51,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
         public TaldatiaPluginEvents Events { get; }
 
         public TaldatiaPluginSaves Saves { get; }
+        public TaldatiaPluginPlayer Player { get; }
 
         /// <summary>Whether a patch class marked with this feature key failed to apply.</summary>
         public bool IsFeatureBroken(string key) => _brokenFeatures.Contains(key);
