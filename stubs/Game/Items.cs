@@ -24,6 +24,9 @@ public class ItemDef : BalanceBaseObject
     public int quality;
     public QualityType qualityType;
 
+    /// <summary>The sprite the item is shown with when it is not its own id.</summary>
+    public string customIconId;
+
     /// <summary>What using the item changes, by resource.</summary>
     public List<ItemUseEffect> gameResOnUse = new List<ItemUseEffect>();
 }

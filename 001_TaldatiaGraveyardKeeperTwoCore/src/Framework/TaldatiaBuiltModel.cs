@@ -31,7 +31,7 @@ internal static class TaldatiaBuiltModel
         // Checked before anything is created, so nothing needs to be destroyed.
         if (pictures.Count == 0)
         {
-            throw new System.InvalidOperationException($"Model {name} has no faces. Add at least one {nameof(TaldatiaAt.Front)}, {nameof(TaldatiaAt.Top)} or {nameof(TaldatiaAt.Block)}.");
+            throw new System.InvalidOperationException($"Model {name} has no faces. Add at least one {nameof(TaldatiaModelFaces.Front)}, {nameof(TaldatiaModelFaces.Top)} or {nameof(TaldatiaModelFaces.Block)}.");
         }
 
         // Everything made on the way is destroyed again if building the model fails.

@@ -13,11 +13,14 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
         {
             Subscriptions.Add(TaldatiaGameEvents.GameStarted(OnGameStarted));
             Subscriptions.Add(TaldatiaGameEvents.SaveClosed(OnLeftGame));
+            TaldatiaExpressionFunctions.Register();
+            Subscriptions.Add(new TaldatiaUndo(TaldatiaMoveBuildingsLink.Detach));
         }
 
         internal override void Tick()
         {
             TaldatiaGameEvents.Tick();
+            TaldatiaMoveBuildingsLink.Check();
             base.Tick();
         }
 
@@ -37,6 +40,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
         /// <summary>Each time the loaded save is left.</summary>
         private static void OnLeftGame()
         {
+            TaldatiaModels.OnLeftGame();
         }
     }
 }

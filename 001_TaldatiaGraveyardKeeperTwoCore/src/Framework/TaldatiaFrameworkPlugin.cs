@@ -26,6 +26,12 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             SessionSubscriptions = new TaldatiaSubscriptions(PluginLogger);
             Settings = new TaldatiaPluginSettings(this);
             Events = new TaldatiaPluginEvents(this);
+            Balance = new TaldatiaPluginBalance(this);
+            Models = new TaldatiaPluginModels(this);
+            Sprites = new TaldatiaPluginSprites(this);
+            Text = new TaldatiaPluginText(this);
+            Audio = new TaldatiaPluginAudio(this);
+            ModEvents = new TaldatiaPluginModEvents(this);
         }
 
         public BepInPlugin Metadata => Info.Metadata;
@@ -47,6 +53,18 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
         public TaldatiaPluginSettings Settings { get; }
 
         public TaldatiaPluginEvents Events { get; }
+
+        public TaldatiaPluginBalance Balance { get; }
+
+        public TaldatiaPluginModels Models { get; }
+
+        public TaldatiaPluginSprites Sprites { get; }
+
+        public TaldatiaPluginText Text { get; }
+
+        public TaldatiaPluginAudio Audio { get; }
+
+        public TaldatiaPluginModEvents ModEvents { get; }
 
         /// <summary>Whether a patch class marked with this feature key failed to apply.</summary>
         public bool IsFeatureBroken(string key) => _brokenFeatures.Contains(key);
@@ -79,6 +97,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             Patch();
             Subscriptions.Add(TaldatiaGameEvents.SaveClosed(SessionSubscriptions.Dispose));
             IsRunning = true;
+            Text.AddLanguageFilesIfPresent();
             OnAwake();
         }
 

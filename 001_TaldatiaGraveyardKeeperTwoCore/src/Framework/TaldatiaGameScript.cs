@@ -43,7 +43,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
 
         // Replaces the script's decrease and increase keys with GameKey.None alone, as a list
         // or as an array depending on the script's field type.
-        internal static void SilenceKeys(object script, bool listsOfKeys)
+        internal static void SilenceKeys(object script, bool listsOfKeys = false)
         {
             if (listsOfKeys)
             {

@@ -16,6 +16,23 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             return new TaldatiaUndo(() => _triggered.Remove(handler));
         }
 
+        private static readonly List<Action<GameBalance>> _balanceLoaded = new List<Action<GameBalance>>();
+
+        /// <summary>Each time the game has loaded its balance, after the plug-ins' entries are in it.</summary>
+        internal static IDisposable BalanceLoaded(Action<GameBalance> handler)
+        {
+            _balanceLoaded.Add(handler);
+            return new TaldatiaUndo(() => _balanceLoaded.Remove(handler));
+        }
+
+        internal static void RaiseBalanceLoaded(GameBalance balance)
+        {
+            foreach (var handler in _balanceLoaded.ToArray())
+            {
+                TaldatiaSafe.Run(() => handler(balance), "TaldatiaPatchedEvents|Balance loaded");
+            }
+        }
+
         internal static void RaiseTriggered(GlobalEventsSystem.Event.Type type, string id)
         {
             foreach (var handler in _triggered.ToArray())

@@ -134,7 +134,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
                 {
                     // The Model facing is named "Model" in the hint because that is the call that
                     // draws it.
-                    return $"A model shown for {facing} has no place, since the station has no {facing} facing. Call {(facing == TaldatiaFacing.Model ? "Model" : facing.ToString())} first.";
+                    return $"A model shown for {facing} has no place, since the station has no {facing} facing. Call {(facing == TaldatiaFacing.Down ? "Model" : facing.ToString())} first.";
                 }
             }
 
@@ -218,7 +218,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
                 var side = sides.FirstOrDefault(candidate => candidate.Facing == slot.Facing);
                 if (side == null)
                 {
-                    return $"Slot {slot.Id} has no place, since the station has no {slot.Facing} facing. Call {(slot.Facing == TaldatiaFacing.Model ? "Model" : slot.Facing.ToString())} first.";
+                    return $"Slot {slot.Id} has no place, since the station has no {slot.Facing} facing. Call {(slot.Facing == TaldatiaFacing.Down ? "Model" : slot.Facing.ToString())} first.";
                 }
 
                 // This is checked before size and position, so a slot on a flipped facing always

@@ -23,6 +23,8 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
                 }
             });
 
+        internal static IDisposable All(params IDisposable[] undos) => All((IReadOnlyList<IDisposable>)undos);
+
         public void Dispose()
         {
             // The field is cleared before invoking, so an undo that throws or disposes again
