@@ -1,5 +1,8 @@
+using BepInEx;
+using BepInEx.Bootstrap;
 using LazyBearTechnology;
 using Taldatia.GraveyardKeeperTwo.Core.Framework;
+using UnityEngine;
 using Xunit;
 
 namespace Taldatia.Tests;
@@ -53,5 +56,114 @@ public class ContentTests
         Assert.Null(GameBalance.Me.GetDataOrNull<PerkDef>("calm"));
         Assert.Equal(4, GameBalance.Me.GetDataOrNull<WGODef>("tool_rack").inventorySize);
         Assert.False(LLBase.HasL("spirit"));
+    }
+}
+
+public class ContentPresentationTests
+{
+    private static byte[] Png(int size) => new Texture2D(size, size, TextureFormat.RGBA32, false).EncodeToPNG();
+
+    private static Dictionary<string, Sprite> GameSprites => LazySingletonSO<EasySpritesCollection>.Instance.sprites;
+
+    [Fact]
+    public void SpritesAreFoundByTheGamesIconLookupUntilThePluginUnloads()
+    {
+        var game = new TestGame(typeof(ContentPlugin).Assembly);
+        ContentPlugin.Instance.Sprites.Add("taldatia_ghost", Png(4), TaldatiaSpriteKind.Item);
+        IDisposable second = ContentPlugin.Instance.Sprites.Add("taldatia_ghost", Png(2));
+        ContentPlugin.Instance.Sprites.AddEmbedded("taldatia_blank.png");
+
+        Assert.Equal(2, LazySingletonSO<EasySpritesCollection>.Instance.GetSprite("taldatia_ghost").texture.width);
+        second.Dispose();
+        Assert.Equal(4, LazySingletonSO<EasySpritesCollection>.Instance.GetSprite("taldatia_ghost").texture.width);
+        Assert.True(LazySingletonSO<EasySpritesCollection>.Instance.HasSprite("taldatia_blank"));
+        Assert.Throws<ArgumentException>(() => ContentPlugin.Instance.Sprites.Add("broken", [1, 2, 3]));
+
+        game.Dispose();
+        Assert.False(GameSprites.ContainsKey("taldatia_ghost") || GameSprites.ContainsKey("taldatia_blank"));
+    }
+
+    [Fact]
+    public void TextsAndLanguageFilesReachTheGamesTableAlsoAfterItIsRebuilt()
+    {
+        using var game = new TestGame();
+        new LLBase("en", new Dictionary<string, string> { ["game_name"] = "Keeper" }).InitHashDictionary();
+        string folder = Path.Combine(Paths.PluginPath, "Content");
+        Directory.CreateDirectory(Path.Combine(folder, "lang"));
+        File.Copy(typeof(ContentPlugin).Assembly.Location, Path.Combine(folder, "Taldatia.Tests.ContentPlugins.dll"));
+        File.WriteAllText(Path.Combine(folder, "lang", "en.json"), "{\"greeting\": \"(*coin*) Hello #(who), press @(Interact)\"}");
+        File.WriteAllText(Path.Combine(folder, "lang", "de.json"), "{\"greeting\": \"Hallo #(who)\"}");
+        string seenInAwake = null;
+        ContentPlugin.Awakes = plugin => seenInAwake = plugin.Text.Get("greeting");
+        try
+        {
+            Chainloader.Start(folder);
+        }
+        finally
+        {
+            ContentPlugin.Awakes = null;
+        }
+        ContentPlugin.Instance.Text.Add("who", "#(game_name)");
+
+        Assert.StartsWith("<sprite name=\"coin\"> Hello", seenInAwake);
+        Assert.Equal("<sprite name=\"coin\"> Hello Keeper, press @(Interact)", LLBase.L("greeting"));
+        new LLBase("de", new Dictionary<string, string> { ["game_name"] = "Hüter" }).InitHashDictionary();
+        Assert.Equal("Hallo Hüter", LLBase.L("greeting"));
+        new LLBase("fr", new Dictionary<string, string>()).InitHashDictionary();
+        Assert.StartsWith("<sprite name=\"coin\"> Hello", LLBase.L("greeting"));
+    }
+
+    [Fact]
+    public void MusicPlaysOverTheGamesUntilDisposedOrTheSessionEnds()
+    {
+        using var game = new TestGame(typeof(ContentPlugin).Assembly);
+        game.StartNewGame();
+        var gameplay = new GameObject("gameplay").AddComponent<PlaylistController>();
+        gameplay.Initialize(new Playlist { id = "gameplay", tracks = { new Track { id = "theme", clip = new GameObject("clip") } } });
+        new GameObject("audio").AddComponent<LazyAudio>();
+        LazyAudio.GetPlaylistControllers().Add(gameplay);
+        LazyAudio.PlayPlaylist("gameplay");
+        TaldatiaPluginAudio audio = ContentPlugin.Instance.Audio;
+
+        IDisposable music = audio.PlayMusic("theme");
+        PlaylistController played = LazyAudio.GetPlaylistControllers().Single(c => c.Id == "taldatia_music_theme");
+        Assert.True(played.IsActive && gameplay.IsPaused);
+        music.Dispose();
+        Assert.False(played.IsActive || gameplay.IsPaused);
+        audio.PlayMusic("no_such_track");
+        Assert.DoesNotContain(LazyAudio.GetPlaylistControllers(), c => c.Id == "taldatia_music_no_such_track");
+
+        audio.PlayMusic("theme");
+        audio.PlaySound("bell");
+        UnityEngine.Object.Destroy(MainGame.Instance.gameObject);
+        game.Step(2);
+        Assert.False(played.IsActive || gameplay.IsPaused);
+        Assert.Equal("bell", LazyAudio.PlayedSounds.Last());
+    }
+
+    [Fact]
+    public void ModEventsReachOtherPluginsAndTheBuildingMoverIsRepublished()
+    {
+        using var game = new TestGame(typeof(ContentPlugin).Assembly);
+        var heard = new List<string>();
+        ListenerPlugin.Instance.ModEvents.Listen<Payload>("ripe", payload => heard.Add("typed " + payload.Crop));
+        ListenerPlugin.Instance.ModEvents.Listen("ripe", (string json) => heard.Add("json " + json.Contains("pumpkin")));
+        ListenerPlugin.Instance.ModEvents.Listen("moved", () => heard.Add("moved"));
+        ContentPlugin.Instance.ModEvents.Publish("ripe", new { Crop = "pumpkin" });
+
+        var mover = new List<Action<string, string>>();
+        AppDomain.CurrentDomain.SetData("gk2.movebuilding.v1", new Dictionary<string, object> { ["onMoved"] = mover });
+        game.Step();
+        mover.ForEach(hook => hook("grave_1", "grave_2"));
+        AppDomain.CurrentDomain.SetData("gk2.movebuilding.v1", null);
+        game.Step();
+
+        Assert.Equal(["typed pumpkin", "json True", "moved"], heard);
+        Assert.Empty(mover);
+    }
+
+    public sealed class Payload
+    {
+        public string Crop;
     }
 }

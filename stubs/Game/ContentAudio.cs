@@ -102,10 +102,10 @@ namespace LazyBearTechnology
             }
         }
 
-        /// <summary>Plays a sound once; there is no sound device here, so nothing is heard.</summary>
-        public static void PlayAndForget(string soundId)
-        {
-        }
+        /// <summary>The sounds played, in order; there is no sound device here, so nothing is heard.</summary>
+        public static List<string> PlayedSounds { get; } = new List<string>();
+
+        public static void PlayAndForget(string soundId) => PlayedSounds.Add(soundId);
     }
 }
 
