@@ -167,3 +167,26 @@ public class ContentPresentationTests
         public string Crop;
     }
 }
+
+public class ContentModelTests
+{
+    private static byte[] Png(int width, int height) => new Texture2D(width, height, TextureFormat.RGBA32, false).EncodeToPNG();
+
+    [Fact]
+    public void AModelBuiltFromPicturesIsServedWhenTheGameLoadsItsPart()
+    {
+        var game = new TestGame(typeof(ContentPlugin).Assembly);
+        game.StartNewGame();
+        TaldatiaPluginModels models = ContentPlugin.Instance.Models;
+        TaldatiaModel box = models.Build("crate", faces => faces.Front(Png(50, 30), 0, 0, 0).Top("taldatia_blank", 0, 30, 0));
+        models.AddPart("taldatia_crate", box);
+        Assert.Throws<InvalidOperationException>(() => models.Build("empty", _ => { }));
+
+        var pool = new GameObject("pool").AddComponent<WgoPartPool>();
+        GameObject part = pool.LoadPrefabAsync(WgoPartPool.GetAddressableKey("taldatia_crate")).Result;
+        Assert.Equal(2, part.GetComponentsInChildren<MeshRenderer>(true).Length);
+
+        game.Dispose();
+        Assert.Null(pool.LoadPrefabAsync(WgoPartPool.GetAddressableKey("taldatia_crate")).Result);
+    }
+}
