@@ -14,6 +14,8 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             Subscriptions.Add(TaldatiaGameEvents.GameStarted(OnGameStarted));
             Subscriptions.Add(TaldatiaGameEvents.SaveClosed(OnLeftGame));
             Subscriptions.Add(TaldatiaPatchedEvents.WorldObjectRemoved(TaldatiaNavmeshBake.Remove));
+            TaldatiaExpressionFunctions.Register();
+            Subscriptions.Add(new TaldatiaUndo(TaldatiaMoveBuildingsLink.Detach));
         }
 
         internal override void Tick()
@@ -23,6 +25,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             TaldatiaPlayerAnimation.Tick();
             TaldatiaGameMoves.Tick();
             TaldatiaOverhead.Check();
+            TaldatiaMoveBuildingsLink.Check();
             base.Tick();
         }
 
@@ -48,6 +51,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             TaldatiaPlayerGrid.Forget();
             TaldatiaPlayerAnimation.ReleaseAll();
             TaldatiaMovement.ReleaseAll();
+            TaldatiaModels.OnLeftGame();
         }
     }
 }

@@ -28,6 +28,12 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             Events = new TaldatiaPluginEvents(this);
             Saves = new TaldatiaPluginSaves(this);
             Player = new TaldatiaPluginPlayer(this);
+            Balance = new TaldatiaPluginBalance(this);
+            Models = new TaldatiaPluginModels(this);
+            Sprites = new TaldatiaPluginSprites(this);
+            Text = new TaldatiaPluginText(this);
+            Audio = new TaldatiaPluginAudio(this);
+            ModEvents = new TaldatiaPluginModEvents(this);
         }
 
         public BepInPlugin Metadata => Info.Metadata;
@@ -52,6 +58,17 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
 
         public TaldatiaPluginSaves Saves { get; }
         public TaldatiaPluginPlayer Player { get; }
+        public TaldatiaPluginBalance Balance { get; }
+
+        public TaldatiaPluginModels Models { get; }
+
+        public TaldatiaPluginSprites Sprites { get; }
+
+        public TaldatiaPluginText Text { get; }
+
+        public TaldatiaPluginAudio Audio { get; }
+
+        public TaldatiaPluginModEvents ModEvents { get; }
 
         /// <summary>Whether a patch class marked with this feature key failed to apply.</summary>
         public bool IsFeatureBroken(string key) => _brokenFeatures.Contains(key);
@@ -84,6 +101,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             Patch();
             Subscriptions.Add(TaldatiaGameEvents.SaveClosed(SessionSubscriptions.Dispose));
             IsRunning = true;
+            Text.AddLanguageFilesIfPresent();
             OnAwake();
         }
 

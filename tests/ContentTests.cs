@@ -1,0 +1,192 @@
+using BepInEx;
+using BepInEx.Bootstrap;
+using LazyBearTechnology;
+using Taldatia.GraveyardKeeperTwo.Core.Framework;
+using UnityEngine;
+using Xunit;
+
+namespace Taldatia.Tests;
+
+public class ContentTests
+{
+    private static GameBalance LoadBalance(params BalanceBaseObject[] defs)
+    {
+        GameBalance.Me = new GameBalance();
+        foreach (BalanceBaseObject def in defs)
+        {
+            if (def is ItemDef item) GameBalance.Me.itemDefinitions.Add(item);
+            if (def is WGODef wgo) GameBalance.Me.wgoDefs.Add(wgo);
+        }
+        GameBalance.LoadGameBalance();
+        return GameBalance.Me;
+    }
+
+    private static void LoadLanguage(string language = "en", Dictionary<string, string> texts = null) =>
+        new LLBase(language, texts ?? new Dictionary<string, string>()).InitHashDictionary();
+
+    [Fact]
+    public void BalanceEntriesAreInEveryLoadedBalanceAndGoWithThePlugin()
+    {
+        var game = new TestGame(typeof(ContentPlugin).Assembly);
+        ContentPlugin plugin = ContentPlugin.Instance;
+        plugin.Balance.AddItem("embalm_white:1", "spirit", "Spirit", "A solution.", "spirit_icon", item => item.whiteSkulls = 0);
+        plugin.Balance.AddCopy<WGODef>("tool_rack", "rack_copy", def => def.inventorySize = 8);
+        plugin.Balance.Add(new PerkDef { id = "calm" });
+        plugin.Balance.Edit<WGODef>("tool_rack", def => def.inventorySize += 2, def => def.inventorySize -= 2);
+        LoadLanguage();
+
+        for (int load = 0; load < 2; load++)
+        {
+            GameBalance balance = LoadBalance(new ItemDef { id = "embalm_white:1", whiteSkulls = 3, redSkulls = 1 },
+                new WGODef { id = "tool_rack", inventorySize = 4 });
+            ItemDef spirit = balance.GetDataOrNull<ItemDef>("spirit");
+            Assert.Equal((0, 1, "spirit_icon"), (spirit.whiteSkulls, spirit.redSkulls, spirit.customIconId));
+            Assert.Equal(3, balance.GetDataOrNull<ItemDef>("embalm_white:1").whiteSkulls);
+            Assert.Equal(8, balance.GetDataOrNull<WGODef>("rack_copy").inventorySize);
+            Assert.Equal(6, balance.GetDataOrNull<WGODef>("tool_rack").inventorySize);
+            Assert.NotNull(balance.GetDataOrNull<PerkDef>("calm"));
+        }
+        GameBalance.LoadGameBalance();
+        Assert.Equal(6, GameBalance.Me.GetDataOrNull<WGODef>("tool_rack").inventorySize);
+        Assert.Equal(("Spirit", "A solution."), (LLBase.L("spirit"), LLBase.L("spirit_d")));
+
+        game.Dispose();
+        Assert.Null(GameBalance.Me.GetDataOrNull<ItemDef>("spirit"));
+        Assert.Null(GameBalance.Me.GetDataOrNull<WGODef>("rack_copy"));
+        Assert.Null(GameBalance.Me.GetDataOrNull<PerkDef>("calm"));
+        Assert.Equal(4, GameBalance.Me.GetDataOrNull<WGODef>("tool_rack").inventorySize);
+        Assert.False(LLBase.HasL("spirit"));
+    }
+}
+
+public class ContentPresentationTests
+{
+    private static byte[] Png(int size) => new Texture2D(size, size, TextureFormat.RGBA32, false).EncodeToPNG();
+
+    private static Dictionary<string, Sprite> GameSprites => LazySingletonSO<EasySpritesCollection>.Instance.sprites;
+
+    [Fact]
+    public void SpritesAreFoundByTheGamesIconLookupUntilThePluginUnloads()
+    {
+        var game = new TestGame(typeof(ContentPlugin).Assembly);
+        ContentPlugin.Instance.Sprites.Add("taldatia_ghost", Png(4), TaldatiaSpriteKind.Item);
+        IDisposable second = ContentPlugin.Instance.Sprites.Add("taldatia_ghost", Png(2));
+        ContentPlugin.Instance.Sprites.AddEmbedded("taldatia_blank.png");
+
+        Assert.Equal(2, LazySingletonSO<EasySpritesCollection>.Instance.GetSprite("taldatia_ghost").texture.width);
+        second.Dispose();
+        Assert.Equal(4, LazySingletonSO<EasySpritesCollection>.Instance.GetSprite("taldatia_ghost").texture.width);
+        Assert.True(LazySingletonSO<EasySpritesCollection>.Instance.HasSprite("taldatia_blank"));
+        Assert.Throws<ArgumentException>(() => ContentPlugin.Instance.Sprites.Add("broken", [1, 2, 3]));
+
+        game.Dispose();
+        Assert.False(GameSprites.ContainsKey("taldatia_ghost") || GameSprites.ContainsKey("taldatia_blank"));
+    }
+
+    [Fact]
+    public void TextsAndLanguageFilesReachTheGamesTableAlsoAfterItIsRebuilt()
+    {
+        using var game = new TestGame();
+        new LLBase("en", new Dictionary<string, string> { ["game_name"] = "Keeper" }).InitHashDictionary();
+        string folder = Path.Combine(Paths.PluginPath, "Content");
+        Directory.CreateDirectory(Path.Combine(folder, "lang"));
+        File.Copy(typeof(ContentPlugin).Assembly.Location, Path.Combine(folder, "Taldatia.Tests.ContentPlugins.dll"));
+        File.WriteAllText(Path.Combine(folder, "lang", "en.json"), "{\"greeting\": \"(*coin*) Hello #(who), press @(Interact)\"}");
+        File.WriteAllText(Path.Combine(folder, "lang", "de.json"), "{\"greeting\": \"Hallo #(who)\"}");
+        string seenInAwake = null;
+        ContentPlugin.Awakes = plugin => seenInAwake = plugin.Text.Get("greeting");
+        try
+        {
+            Chainloader.Start(folder);
+        }
+        finally
+        {
+            ContentPlugin.Awakes = null;
+        }
+        ContentPlugin.Instance.Text.Add("who", "#(game_name)");
+
+        Assert.StartsWith("<sprite name=\"coin\"> Hello", seenInAwake);
+        Assert.Equal("<sprite name=\"coin\"> Hello Keeper, press @(Interact)", LLBase.L("greeting"));
+        new LLBase("de", new Dictionary<string, string> { ["game_name"] = "Hüter" }).InitHashDictionary();
+        Assert.Equal("Hallo Hüter", LLBase.L("greeting"));
+        new LLBase("fr", new Dictionary<string, string>()).InitHashDictionary();
+        Assert.StartsWith("<sprite name=\"coin\"> Hello", LLBase.L("greeting"));
+    }
+
+    [Fact]
+    public void MusicPlaysOverTheGamesUntilDisposedOrTheSessionEnds()
+    {
+        using var game = new TestGame(typeof(ContentPlugin).Assembly);
+        game.StartNewGame();
+        var gameplay = new GameObject("gameplay").AddComponent<PlaylistController>();
+        gameplay.Initialize(new Playlist { id = "gameplay", tracks = { new Track { id = "theme", clip = new GameObject("clip") } } });
+        new GameObject("audio").AddComponent<LazyAudio>();
+        LazyAudio.GetPlaylistControllers().Add(gameplay);
+        LazyAudio.PlayPlaylist("gameplay");
+        TaldatiaPluginAudio audio = ContentPlugin.Instance.Audio;
+
+        IDisposable music = audio.PlayMusic("theme");
+        PlaylistController played = LazyAudio.GetPlaylistControllers().Single(c => c.Id == "taldatia_music_theme");
+        Assert.True(played.IsActive && gameplay.IsPaused);
+        music.Dispose();
+        Assert.False(played.IsActive || gameplay.IsPaused);
+        audio.PlayMusic("no_such_track");
+        Assert.DoesNotContain(LazyAudio.GetPlaylistControllers(), c => c.Id == "taldatia_music_no_such_track");
+
+        audio.PlayMusic("theme");
+        audio.PlaySound("bell");
+        UnityEngine.Object.Destroy(MainGame.Instance.gameObject);
+        game.Step(2);
+        Assert.False(played.IsActive || gameplay.IsPaused);
+        Assert.Equal("bell", LazyAudio.PlayedSounds.Last());
+    }
+
+    [Fact]
+    public void ModEventsReachOtherPluginsAndTheBuildingMoverIsRepublished()
+    {
+        using var game = new TestGame(typeof(ContentPlugin).Assembly);
+        var heard = new List<string>();
+        ListenerPlugin.Instance.ModEvents.Listen<Payload>("ripe", payload => heard.Add("typed " + payload.Crop));
+        ListenerPlugin.Instance.ModEvents.Listen("ripe", (string json) => heard.Add("json " + json.Contains("pumpkin")));
+        ListenerPlugin.Instance.ModEvents.Listen("moved", () => heard.Add("moved"));
+        ContentPlugin.Instance.ModEvents.Publish("ripe", new { Crop = "pumpkin" });
+
+        var mover = new List<Action<string, string>>();
+        AppDomain.CurrentDomain.SetData("gk2.movebuilding.v1", new Dictionary<string, object> { ["onMoved"] = mover });
+        game.Step();
+        mover.ForEach(hook => hook("grave_1", "grave_2"));
+        AppDomain.CurrentDomain.SetData("gk2.movebuilding.v1", null);
+        game.Step();
+
+        Assert.Equal(["typed pumpkin", "json True", "moved"], heard);
+        Assert.Empty(mover);
+    }
+
+    public sealed class Payload
+    {
+        public string Crop;
+    }
+}
+
+public class ContentModelTests
+{
+    private static byte[] Png(int width, int height) => new Texture2D(width, height, TextureFormat.RGBA32, false).EncodeToPNG();
+
+    [Fact]
+    public void AModelBuiltFromPicturesIsServedWhenTheGameLoadsItsPart()
+    {
+        var game = new TestGame(typeof(ContentPlugin).Assembly);
+        game.StartNewGame();
+        TaldatiaPluginModels models = ContentPlugin.Instance.Models;
+        TaldatiaModel box = models.Build("crate", faces => faces.Front(Png(50, 30), 0, 0, 0).Top("taldatia_blank", 0, 30, 0));
+        models.AddPart("taldatia_crate", box);
+        Assert.Throws<InvalidOperationException>(() => models.Build("empty", _ => { }));
+
+        var pool = new GameObject("pool").AddComponent<WgoPartPool>();
+        GameObject part = pool.LoadPrefabAsync(WgoPartPool.GetAddressableKey("taldatia_crate")).Result;
+        Assert.Equal(2, part.GetComponentsInChildren<MeshRenderer>(true).Length);
+
+        game.Dispose();
+        Assert.Null(pool.LoadPrefabAsync(WgoPartPool.GetAddressableKey("taldatia_crate")).Result);
+    }
+}
