@@ -3,6 +3,7 @@ using BepInEx.Bootstrap;
 using LazyBearTechnology;
 using Taldatia.GraveyardKeeperTwo.Core.Framework;
 using UnityEngine;
+using HarmonyLib;
 using Xunit;
 
 namespace Taldatia.Tests;
@@ -188,5 +189,77 @@ public class ContentModelTests
 
         game.Dispose();
         Assert.Null(pool.LoadPrefabAsync(WgoPartPool.GetAddressableKey("taldatia_crate")).Result);
+    }
+}
+
+public class ContentTechAndStationTests
+{
+    private static byte[] Png(int width, int height) => new Texture2D(width, height, TextureFormat.RGBA32, false).EncodeToPNG();
+
+    private static TechDef Tech(string id, float x, float y)
+    {
+        var tech = new TechDef { id = id };
+        Traverse.Create(tech).Field("posX").SetValue(x);
+        Traverse.Create(tech).Field("posY").SetValue(y);
+        return tech;
+    }
+
+    [Fact]
+    public void ATechSitsAfterItsParentsWithItsCostUnlessItsSpotIsTaken()
+    {
+        using var game = new TestGame(typeof(ContentPlugin).Assembly);
+        GameBalance.Me = new GameBalance { techDefs = { Tech("carpentry", 1, 1), Tech("masonry", 2, 3) } };
+        GameBalance.LoadGameBalance();
+        TaldatiaPluginTechs techs = ContentPlugin.Instance.Techs;
+        techs.Add("taldatia_infusion", "Infusion", t => t.Tab(TechTreeTab.Downwards).At(1, 2).After("carpentry").Cost(red: 3));
+        techs.Add("taldatia_clash", "Clash", t => t.Tab(TechTreeTab.Downwards).At(2, 3).After("carpentry"));
+        GameBalance.LoadGameBalance();
+
+        TechDef added = GameBalance.Me.GetDataOrNull<TechDef>("taldatia_infusion");
+        Assert.Equal(["carpentry"], added.parents);
+        Assert.Equal((1f, 2f, 3), (Traverse.Create(added).Field<float>("posX").Value, Traverse.Create(added).Field<float>("posY").Value,
+            Traverse.Create(added).Field<int>("redSpheresPrice").Value));
+        Assert.Contains(added, GameBalance.Me.GetDataOrNull<TechDef>("carpentry").childDefinitionList);
+        Assert.Null(GameBalance.Me.GetDataOrNull<TechDef>("taldatia_clash"));
+        Assert.Equal("Infusion", ContentPlugin.Instance.Text.Get("taldatia_infusion"));
+    }
+
+    [Fact]
+    public void AStationComesWithItsSiteOrdersTextsAndPartAndIsKnownWithItsTech()
+    {
+        using var game = new TestGame(typeof(ContentPlugin).Assembly);
+        new LLBase("en", new Dictionary<string, string>()).InitHashDictionary();
+        GameBalance.Me = new GameBalance
+        {
+            techDefs = { Tech("carpentry", 1, 1) },
+            wgoDefs = { new WGODef { id = "woodworking_workbench_1", inventorySize = 2 }, new WGODef { id = "woodworking_workbench_1_place" },
+                new WGODef { id = "tool_rack" } },
+            buildingDefs = { new BuildingDef { id = "woodworking_workbench_1_place_p" }, new BuildingDef { id = "woodworking_workbench_1_r" },
+                new BuildingDef { id = "woodworking_workbench_1_place_r" }, new BuildingDef { id = "tool_rack_p" }, new BuildingDef { id = "tool_rack_r" } },
+        };
+        GameBalance.LoadGameBalance();
+        game.StartNewGame();
+        MainGame.Instance.GameSave.knowledgeSystem.unlockedTechs.Add("carpentry");
+        ContentPlugin plugin = ContentPlugin.Instance;
+        TaldatiaModel model = plugin.Models.Build("still", f => f.Block(Png(50, 30), 0, 0, 0, 20));
+        TaldatiaStation station = plugin.Stations.Add("taldatia_still", "Still", "Makes spirits.", s => s.Model(model)
+            .Storage(6).Cost(("wood", 10)).Limit(2).UnlockedBy("carpentry"));
+        plugin.Stations.AddExtension("taldatia_coil", "Coil", "", e => e.Model(model, new Vector3(1, 1, 1)).Cost(("iron", 4)));
+        GameBalance.LoadGameBalance();
+
+        Assert.Equal(6, GameBalance.Me.GetDataOrNull<WGODef>("taldatia_still").inventorySize);
+        Assert.Equal("taldatia_still", GameBalance.Me.GetDataOrNull<WGODef>(station.SiteId).replaceToWgoOnDie.Evaluate());
+        BuildingDef build = GameBalance.Me.GetDataOrNull<BuildingDef>(station.BuildingId);
+        Assert.Equal((station.SiteId, "wood", 10, true), (build.wgoId, build.needItems[0].id, build.needItems[0].count, build.isNeedsUnlock));
+        Assert.NotNull(build.currentLimitExpression);
+        ChanceOutputItem refund = GameBalance.Me.GetDataOrNull<BuildingDef>("taldatia_still_r").outputItems.chanceOutputItems.Single();
+        Assert.Equal(("wood", 5), (refund.id, Convert.ToInt32(refund.count.Evaluate())));
+        Assert.Equal(("taldatia_coil", "iron"), (GameBalance.Me.GetDataOrNull<BuildingDef>("taldatia_coil_p").wgoId,
+            GameBalance.Me.GetDataOrNull<BuildingDef>("taldatia_coil_p").needItems[0].id));
+        Assert.Equal(("Still", "Makes spirits."), (LLBase.L("taldatia_still"), LLBase.L(station.BuildingId + "_d")));
+        var pool = new GameObject("pool").AddComponent<WgoPartPool>();
+        Assert.NotNull(pool.LoadPrefabAsync(WgoPartPool.GetAddressableKey("taldatia_still")).Result);
+
+        Assert.Equal([station.BuildingId], MainGame.Instance.GameSave.knowledgeSystem.unlockedBuildings);
     }
 }

@@ -406,6 +406,7 @@ public class TechDef : BalanceBaseObject
 /// <summary>What the player has unlocked: crafts and buildings, by id.</summary>
 public class KnowledgeSystem
 {
+    public List<string> unlockedTechs = new List<string>();
     public List<string> unlockedCrafts = new List<string>();
     public List<string> unlockedBuildings = new List<string>();
 

@@ -27,6 +27,8 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             Settings = new TaldatiaPluginSettings(this);
             Events = new TaldatiaPluginEvents(this);
             Balance = new TaldatiaPluginBalance(this);
+            Techs = new TaldatiaPluginTechs(this);
+            Stations = new TaldatiaPluginStations(this);
             Models = new TaldatiaPluginModels(this);
             Sprites = new TaldatiaPluginSprites(this);
             Text = new TaldatiaPluginText(this);
@@ -55,6 +57,10 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
         public TaldatiaPluginEvents Events { get; }
 
         public TaldatiaPluginBalance Balance { get; }
+
+        public TaldatiaPluginTechs Techs { get; }
+
+        public TaldatiaPluginStations Stations { get; }
 
         public TaldatiaPluginModels Models { get; }
 

@@ -9,5 +9,9 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
 
         /// <summary>The id of the game scene the player is in.</summary>
         public static string SceneId => MainGame.PlayerData?.currentGameSceneId;
+
+        /// <summary>Whether the player has unlocked the tech.</summary>
+        public static bool HasTech(string techId) =>
+            TaldatiaGame.IsInGame && MainGame.Instance.GameSave.knowledgeSystem.unlockedTechs.Contains(techId);
     }
 }
