@@ -29,6 +29,8 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             Saves = new TaldatiaPluginSaves(this);
             Player = new TaldatiaPluginPlayer(this);
             Balance = new TaldatiaPluginBalance(this);
+            Techs = new TaldatiaPluginTechs(this);
+            Stations = new TaldatiaPluginStations(this);
             Models = new TaldatiaPluginModels(this);
             Sprites = new TaldatiaPluginSprites(this);
             Text = new TaldatiaPluginText(this);
@@ -59,6 +61,10 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
         public TaldatiaPluginSaves Saves { get; }
         public TaldatiaPluginPlayer Player { get; }
         public TaldatiaPluginBalance Balance { get; }
+
+        public TaldatiaPluginTechs Techs { get; }
+
+        public TaldatiaPluginStations Stations { get; }
 
         public TaldatiaPluginModels Models { get; }
 
