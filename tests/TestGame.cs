@@ -23,10 +23,21 @@ internal sealed class TestGame : IDisposable
         var plugins = Directory.GetFiles(AppContext.BaseDirectory, "Taldatia.GraveyardKeeperTwo.*.dll")
             .Concat(extraPlugins.Select(a => a.Location));
         foreach (string dll in plugins)
-            File.Copy(dll, Path.Combine(Paths.PluginPath, Path.GetFileName(dll)));
+            Install(dll);
         GameBalance.Me = new GameBalance();
         Chainloader.Start(Paths.PluginPath);
         Step();
+    }
+
+    /// <summary>Puts a plug-in in its own folder under plugins, with its language files, as its release does.</summary>
+    private static void Install(string dll)
+    {
+        string name = Path.GetFileNameWithoutExtension(dll), folder = Path.Combine(Paths.PluginPath, name);
+        string lang = Path.Combine(AppContext.BaseDirectory, "lang", name);
+        Directory.CreateDirectory(Path.Combine(folder, "lang"));
+        File.Copy(dll, Path.Combine(folder, name + ".dll"));
+        foreach (string file in Directory.Exists(lang) ? Directory.GetFiles(lang) : [])
+            File.Copy(file, Path.Combine(folder, "lang", Path.GetFileName(file)));
     }
 
     /// <summary>Loads the game scene and starts a new game in it, as the title screen's New Game does.</summary>

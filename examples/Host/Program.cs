@@ -9,8 +9,16 @@ Paths.GameRootPath = Path.Combine(Path.GetTempPath(), "taldatia-host");
 if (Directory.Exists(Paths.GameRootPath)) Directory.Delete(Paths.GameRootPath, true);
 Directory.CreateDirectory(Paths.PluginPath);
 Application.persistentDataPath = Paths.GameRootPath;
+// Each plug-in goes in its own folder, with its language files beside it, as its release does.
 foreach (string dll in Directory.GetFiles(AppContext.BaseDirectory, "Taldatia.GraveyardKeeperTwo.*.dll"))
-    File.Copy(dll, Path.Combine(Paths.PluginPath, Path.GetFileName(dll)));
+{
+    string name = Path.GetFileNameWithoutExtension(dll), folder = Path.Combine(Paths.PluginPath, name);
+    string lang = Path.Combine(AppContext.BaseDirectory, "lang", name);
+    Directory.CreateDirectory(Path.Combine(folder, "lang"));
+    File.Copy(dll, Path.Combine(folder, name + ".dll"));
+    foreach (string file in Directory.Exists(lang) ? Directory.GetFiles(lang) : [])
+        File.Copy(file, Path.Combine(folder, "lang", Path.GetFileName(file)));
+}
 
 Console.WriteLine("== Loading plug-ins from " + Paths.PluginPath);
 Chainloader.Start(Paths.PluginPath);
