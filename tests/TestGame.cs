@@ -18,14 +18,26 @@ internal sealed class TestGame : IDisposable
     public TestGame(params Assembly[] extraPlugins)
     {
         Paths.GameRootPath = _root;
+        Application.persistentDataPath = _root;
         Directory.CreateDirectory(Paths.PluginPath);
         var plugins = Directory.GetFiles(AppContext.BaseDirectory, "Taldatia.GraveyardKeeperTwo.*.dll")
             .Concat(extraPlugins.Select(a => a.Location));
         foreach (string dll in plugins)
-            File.Copy(dll, Path.Combine(Paths.PluginPath, Path.GetFileName(dll)));
+            Install(dll);
         GameBalance.Me = new GameBalance();
         Chainloader.Start(Paths.PluginPath);
         Step();
+    }
+
+    /// <summary>Puts a plug-in in its own folder under plugins, with its language files, as its release does.</summary>
+    private static void Install(string dll)
+    {
+        string name = Path.GetFileNameWithoutExtension(dll), folder = Path.Combine(Paths.PluginPath, name);
+        string lang = Path.Combine(AppContext.BaseDirectory, "lang", name);
+        Directory.CreateDirectory(Path.Combine(folder, "lang"));
+        File.Copy(dll, Path.Combine(folder, name + ".dll"));
+        foreach (string file in Directory.Exists(lang) ? Directory.GetFiles(lang) : [])
+            File.Copy(file, Path.Combine(folder, "lang", Path.GetFileName(file)));
     }
 
     /// <summary>Loads the game scene and starts a new game in it, as the title screen's New Game does.</summary>
@@ -34,6 +46,30 @@ internal sealed class TestGame : IDisposable
         new GameObject("MainGame").AddComponent<MainGame>();
         Step();
         MainGame.Instance.CreateGameSaveAndStart();
+        Step();
+    }
+
+    /// <summary>Saves the game into the slot, as the game's save menu does.</summary>
+    public SaveSlotData Save(string slotName)
+    {
+        var slot = new SaveSlotData { slotName = slotName };
+        MainGame.Instance.SaveGame(slot);
+        return slot;
+    }
+
+    /// <summary>Goes back to the title screen: the game scene and its MainGame are destroyed.</summary>
+    public void Leave()
+    {
+        UnityEngine.Object.Destroy(MainGame.Instance.gameObject);
+        Step(2);
+    }
+
+    /// <summary>Loads the game scene and continues the slot's save, as the title screen's Continue does.</summary>
+    public void Continue(SaveSlotData slot)
+    {
+        new GameObject("MainGame").AddComponent<MainGame>();
+        Step();
+        MainGame.Instance.ContinueGame(slot, MainGame.LoadGameSave(slot));
         Step();
     }
 

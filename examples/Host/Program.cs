@@ -1,6 +1,6 @@
 // The host's part and no more: puts the built plug-ins in a plugins folder, loads them with the
 // stand-in Chainloader, steps frames on the title screen, starts a new game, steps frames, sleeps,
-// leaves, and prints what the plug-ins logged along the way (their logs go to the console).
+// saves, leaves, and prints what the plug-ins logged along the way (their logs go to the console).
 using BepInEx;
 using BepInEx.Bootstrap;
 using UnityEngine;
@@ -8,8 +8,17 @@ using UnityEngine;
 Paths.GameRootPath = Path.Combine(Path.GetTempPath(), "taldatia-host");
 if (Directory.Exists(Paths.GameRootPath)) Directory.Delete(Paths.GameRootPath, true);
 Directory.CreateDirectory(Paths.PluginPath);
+Application.persistentDataPath = Paths.GameRootPath;
+// Each plug-in goes in its own folder, with its language files beside it, as its release does.
 foreach (string dll in Directory.GetFiles(AppContext.BaseDirectory, "Taldatia.GraveyardKeeperTwo.*.dll"))
-    File.Copy(dll, Path.Combine(Paths.PluginPath, Path.GetFileName(dll)));
+{
+    string name = Path.GetFileNameWithoutExtension(dll), folder = Path.Combine(Paths.PluginPath, name);
+    string lang = Path.Combine(AppContext.BaseDirectory, "lang", name);
+    Directory.CreateDirectory(Path.Combine(folder, "lang"));
+    File.Copy(dll, Path.Combine(folder, name + ".dll"));
+    foreach (string file in Directory.Exists(lang) ? Directory.GetFiles(lang) : [])
+        File.Copy(file, Path.Combine(folder, "lang", Path.GetFileName(file)));
+}
 
 Console.WriteLine("== Loading plug-ins from " + Paths.PluginPath);
 Chainloader.Start(Paths.PluginPath);
@@ -28,6 +37,9 @@ for (int i = 0; i < 60; i++) PlayerLoop.Step();
 Console.WriteLine("== Sleeping");
 GlobalEventsSystem.FireTrigger(GlobalEventsSystem.Event.Type.QEventSleep, "");
 PlayerLoop.Step();
+
+Console.WriteLine("== Saving");
+MainGame.Instance.SaveGame(new SaveSlotData { slotName = "host" });
 
 Console.WriteLine("== Back to the title screen, then quitting");
 UnityEngine.Object.Destroy(MainGame.Instance.gameObject);

@@ -469,6 +469,7 @@ public class KnowledgeSystem
 {
     public List<string> unlockedCrafts = new List<string>();
     public List<string> unlockedBuildings = new List<string>();
+    public List<string> unlockedTechs = new List<string>();
 
     public void UnlockCraft(string id)
     {

@@ -1,12 +1,15 @@
 // Stand-in for the game's MainGame, its save (GameSave, SaveSlotData, the player's PlayerData and
 // the save's systems) and GlobalEventsSystem: plain state holders. Starting a new or continued game
 // prepares the save, puts the player and the scene's managers in place and raises GameStarted;
-// each frame the stations' crafts tick and the world's objects take a step of their walks; leaving destroys MainGame.
+// saving writes the GameSave into its slot's file through the game's serializer; each frame the stations' crafts tick and the world's objects take a step of their walks; leaving destroys MainGame.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using Sirenix.Serialization;
 using UnityEngine;
 
 public class MainGame : MonoBehaviour
@@ -41,6 +44,25 @@ public class MainGame : MonoBehaviour
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void ContinueGame(SaveSlotData saveSlotData, GameSave gameSave) => Begin(gameSave);
+
+    /// <summary>The folder the save slots are written to.</summary>
+    public static string SavesFolder => Path.Combine(Application.persistentDataPath, "Saves");
+
+    public static string SavePath(SaveSlotData slot) => Path.Combine(SavesFolder, slot.slotName + ".sav");
+
+    /// <summary>Writes the game's save into the slot's file, stamped with the time it was written.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void SaveGame(SaveSlotData slot)
+    {
+        slot.saveDateTime = DateTime.Now.ToString(CultureInfo.CurrentCulture);
+        slot.serializedCulture = CultureInfo.CurrentCulture.Name;
+        Directory.CreateDirectory(SavesFolder);
+        File.WriteAllBytes(SavePath(slot), SerializationUtility.SerializeValue(GameSave, DataFormat.Binary));
+    }
+
+    /// <summary>Reads the slot's save back from its file, as the load menu does before continuing it.</summary>
+    public static GameSave LoadGameSave(SaveSlotData slot) =>
+        SerializationUtility.DeserializeValue<GameSave>(File.ReadAllBytes(SavePath(slot)), DataFormat.Binary);
 
     private void Begin(GameSave save)
     {
@@ -138,7 +160,7 @@ public class PlayerData
 
     public string currentGameSceneId = "graveyard";
     public Vector3? position;
-    public Inventory inventory = new Inventory(new Item("player_inventory", 1), 0, false, null);
+    public Inventory inventory = new Inventory(new Item("player_inventory", 1), 20, false, null);
 
     /// <summary>The items pinned to the hotbar, by id; an empty slot is an empty string.</summary>
     public string[] pinnedItems = new string[10];
@@ -181,6 +203,8 @@ public class PlayerData
     public void SetInteractingItem(Item item) => _interactingItem = item;
 
     /// <summary>Adds to one of the player's resources (money, tech points, ...).</summary>
+    public float GetRes(string id) => _res.TryGetValue(id, out float held) ? held : 0f;
+
     public void AddRes(string id, float value) => _res[id] = (_res.TryGetValue(id, out float held) ? held : 0f) + value;
 
     /// <summary>Adds every resource of <paramref name="res"/>.</summary>

@@ -119,6 +119,12 @@ public class WgoData : ObjectLinkedToDefinition<WGODef>
 
     public CraftComponent CraftComponent { get; set; } = new CraftComponent();
 
+    /// <summary>The craft the station is making now, or null.</summary>
+    public CraftElementBase CurrentCraft => _runningCraft;
+
+    /// <summary>The extensions attached to this station.</summary>
+    public List<SGuid> AttachedWorkbenchExtensions => attachedWorkbenchExtensions;
+
     public List<WgoPartData> AdditionalWgoPartsData { get; set; } = new List<WgoPartData>();
 
     /// <summary>The object's own map points.</summary>
@@ -449,8 +455,8 @@ public class ZombieDropInteractionHandler : WGOInteractionHandlerBase
     }
 }
 
-/// <summary>The view of a world object; it stands where its data is.</summary>
-public class Wgo : MonoBehaviour
+/// <summary>The view of a world object; it stands where its data is, with its widgets in its bubble.</summary>
+public class Wgo : MonoBehaviour, IBubbleDrawable
 {
     private bool wgoPartsLoaded;
     private Color _tint = Color.white;
@@ -505,6 +511,12 @@ public class Wgo : MonoBehaviour
     /// <summary>The widgets shown over the object; a plain object shows none.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public List<LazyBearTechnology.LazyWidgetDataBase> GetWidgetData() => new List<LazyBearTechnology.LazyWidgetDataBase>();
+
+    public SGuid BubbleDrawableUniqueId => Data?.UniqueId;
+
+    public List<LazyBearTechnology.LazyWidgetDataBase> BubbleDrawableWidgets => GetWidgetData();
+
+    public Vector3 BubbleDrawablePosition => transform.position;
 
     private void DeInitVisualBindings()
     {
@@ -900,6 +912,9 @@ public class CameraSystem : MonoBehaviour
 {
     public static CameraSystem Instance { get; private set; }
 
+    /// <summary>The camera the world is seen through.</summary>
+    public GameCamera MainCamera { get; set; }
+
     private void Awake() => Instance = this;
 
     private void OnDestroy()
@@ -909,4 +924,15 @@ public class CameraSystem : MonoBehaviour
             Instance = null;
         }
     }
+}
+
+/// <summary>One of the game's cameras, on the object of its engine camera.</summary>
+public class GameCamera : MonoBehaviour
+{
+    public Camera Camera => GetComponent<Camera>();
+}
+
+/// <summary>Loads an animator's controller from the game's assets.</summary>
+public class AssetReferenceAnimator : MonoBehaviour
+{
 }

@@ -26,6 +26,17 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             SessionSubscriptions = new TaldatiaSubscriptions(PluginLogger);
             Settings = new TaldatiaPluginSettings(this);
             Events = new TaldatiaPluginEvents(this);
+            Saves = new TaldatiaPluginSaves(this);
+            Player = new TaldatiaPluginPlayer(this);
+            Balance = new TaldatiaPluginBalance(this);
+            Techs = new TaldatiaPluginTechs(this);
+            Stations = new TaldatiaPluginStations(this);
+            Models = new TaldatiaPluginModels(this);
+            Sprites = new TaldatiaPluginSprites(this);
+            Text = new TaldatiaPluginText(this);
+            Audio = new TaldatiaPluginAudio(this);
+            ModEvents = new TaldatiaPluginModEvents(this);
+            Crafts = new TaldatiaPluginCrafts(this);
         }
 
         public BepInPlugin Metadata => Info.Metadata;
@@ -47,6 +58,26 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
         public TaldatiaPluginSettings Settings { get; }
 
         public TaldatiaPluginEvents Events { get; }
+
+        public TaldatiaPluginSaves Saves { get; }
+        public TaldatiaPluginPlayer Player { get; }
+        public TaldatiaPluginBalance Balance { get; }
+
+        public TaldatiaPluginTechs Techs { get; }
+
+        public TaldatiaPluginStations Stations { get; }
+
+        public TaldatiaPluginModels Models { get; }
+
+        public TaldatiaPluginSprites Sprites { get; }
+
+        public TaldatiaPluginText Text { get; }
+
+        public TaldatiaPluginAudio Audio { get; }
+
+        public TaldatiaPluginModEvents ModEvents { get; }
+
+        public TaldatiaPluginCrafts Crafts { get; }
 
         /// <summary>Whether a patch class marked with this feature key failed to apply.</summary>
         public bool IsFeatureBroken(string key) => _brokenFeatures.Contains(key);
@@ -79,6 +110,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             Patch();
             Subscriptions.Add(TaldatiaGameEvents.SaveClosed(SessionSubscriptions.Dispose));
             IsRunning = true;
+            Text.AddLanguageFilesIfPresent();
             OnAwake();
         }
 
