@@ -1,6 +1,6 @@
 // Stand-in for the game's localisation (LLBase: the current language's table of texts by key, with
 // its #(key) and @(GameKey) markup) and its expressions (LazyExpression, and the Expressive engine
-// under it, which hands the evaluation on to NCalc).
+// under it, which hands the evaluation on to NCalc, with the game's SetWGOPar).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -194,6 +194,14 @@ public class LazyExpression : LazyExpressionBase
 {
     /// <summary>The functions every expression of the game can call.</summary>
     internal static Expressive.Context SharedContext { get; } = new Expressive.Context();
+
+    /// <summary>The game's own function SetWGOPar(name, value): sets a parameter of the world object "wgo".</summary>
+    static LazyExpression() => SharedContext.RegisterFunction("SetWGOPar", (parameters, values) =>
+    {
+        ((WgoData)values["wgo"]).SetGameRes(parameters[0].EvaluateAsString(values),
+            float.Parse(parameters[1].EvaluateAsString(values), CultureInfo.InvariantCulture));
+        return null;
+    }, false);
 
     public object Evaluate() => EvaluateOn(null);
 

@@ -122,7 +122,7 @@ public class WorldData
     /// <summary>Builds the lookup afresh from the scenes.</summary>
     internal void RebuildCache()
     {
-        Cache.wgoDataByUidCache.Clear();
+        Cache.wgoDataByUidCache = new Dictionary<SGuid, WgoData>();
         foreach (GameSceneData scene in gameSceneDataList)
         {
             foreach (WgoData wgo in scene.wgoDataList.Where(wgo => wgo != null))
@@ -137,6 +137,8 @@ public class WorldData
 /// <summary>Lookups of the world kept for speed.</summary>
 public class WorldDataCache
 {
+    // Built afresh from the scenes when a save is readied, so the save leaves it out.
+    [System.NonSerialized]
     public Dictionary<SGuid, WgoData> wgoDataByUidCache = new Dictionary<SGuid, WgoData>();
 }
 
