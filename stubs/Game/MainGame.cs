@@ -1,7 +1,7 @@
 // Stand-in for the game's MainGame, its save (GameSave, SaveSlotData, the player's PlayerData and
 // the save's systems) and GlobalEventsSystem: plain state holders. Starting a new or continued game
 // prepares the save, puts the player and the scene's managers in place and raises GameStarted;
-// saving writes the GameSave into its slot's file through the game's serializer; each frame the world's objects take a step of their walks; leaving destroys MainGame.
+// saving writes the GameSave into its slot's file through the game's serializer; each frame the stations' crafts tick and the world's objects take a step of their walks; leaving destroys MainGame.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -75,7 +75,7 @@ public class MainGame : MonoBehaviour
         GameStarted?.Invoke();
     }
 
-    /// <summary>The villagers' days go on, zombies see to their work and every world object on a walk takes its step.</summary>
+    /// <summary>The villagers' days go on, zombies see to their work, crafts tick and every world object on a walk takes its step.</summary>
     private void Update()
     {
         if (GameSave == null)
@@ -87,6 +87,7 @@ public class MainGame : MonoBehaviour
         foreach (WgoData data in GameSave.worldData.Cache.wgoDataByUidCache.Values.ToList())
         {
             (data as ZombieWgoData)?.UpdateBehaviour();
+            data.CraftComponent?.Tick(data);
             data.MovementComponent.Tick(Time.deltaTime);
         }
     }
@@ -163,7 +164,7 @@ public class PlayerData
 
     public string currentGameSceneId = "graveyard";
     public Vector3? position;
-    public Inventory inventory = new Inventory(new Item("player_inventory", 1), 0, false, null);
+    public Inventory inventory = new Inventory(new Item("player_inventory", 1), 20, false, null);
 
     /// <summary>The items pinned to the hotbar, by id; an empty slot is an empty string.</summary>
     public string[] pinnedItems = new string[10];
@@ -206,6 +207,8 @@ public class PlayerData
     public void SetInteractingItem(Item item) => _interactingItem = item;
 
     /// <summary>Adds to one of the player's resources (money, tech points, ...).</summary>
+    public float GetRes(string id) => _res.TryGetValue(id, out float held) ? held : 0f;
+
     public void AddRes(string id, float value) => _res[id] = (_res.TryGetValue(id, out float held) ? held : 0f) + value;
 
     /// <summary>Adds every resource of <paramref name="res"/>.</summary>

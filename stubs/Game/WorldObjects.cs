@@ -117,7 +117,13 @@ public class WgoData : ObjectLinkedToDefinition<WGODef>
     [Newtonsoft.Json.JsonIgnore]
     public MovementComponent MovementComponent => _movement;
 
-    public CraftComponent CraftComponent { get; set; }
+    public CraftComponent CraftComponent { get; set; } = new CraftComponent();
+
+    /// <summary>The craft the station is making now, or null.</summary>
+    public CraftElementBase CurrentCraft => _runningCraft;
+
+    /// <summary>The extensions attached to this station.</summary>
+    public List<SGuid> AttachedWorkbenchExtensions => attachedWorkbenchExtensions;
 
     public List<WgoPartData> AdditionalWgoPartsData { get; set; } = new List<WgoPartData>();
 
@@ -909,6 +915,9 @@ public class CameraSystem : MonoBehaviour
 {
     public static CameraSystem Instance { get; private set; }
 
+    /// <summary>The camera the world is seen through.</summary>
+    public GameCamera MainCamera { get; set; }
+
     private void Awake() => Instance = this;
 
     private void OnDestroy()
@@ -918,4 +927,15 @@ public class CameraSystem : MonoBehaviour
             Instance = null;
         }
     }
+}
+
+/// <summary>One of the game's cameras, on the object of its engine camera.</summary>
+public class GameCamera : MonoBehaviour
+{
+    public Camera Camera => GetComponent<Camera>();
+}
+
+/// <summary>Loads an animator's controller from the game's assets.</summary>
+public class AssetReferenceAnimator : MonoBehaviour
+{
 }
