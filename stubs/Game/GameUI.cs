@@ -586,6 +586,32 @@ public class UISpeechBubble : UIBasicBubble
 
     /// <summary>The line the bubble shows.</summary>
     public PhraseData phrase;
+
+    private float shownFor;
+    private bool closed;
+
+    /// <summary>The player skips the line, when it may be skipped.</summary>
+    public void Skip()
+    {
+        if (canSkipBubble) Close(phrase.onSkipped ?? phrase.onEnded);
+    }
+
+    /// <summary>The bubble shows for its duration, or, with none, a second and a moment per letter.</summary>
+    private void Update()
+    {
+        shownFor += Time.deltaTime;
+        if (shownFor >= (phrase.duration > 0f ? phrase.duration : 1f + 0.05f * (phrase.text?.Length ?? 0))) Close(phrase.onEnded);
+    }
+
+    private void Close(Action then)
+    {
+        if (closed) return;
+        closed = true;
+        int key = phrase.speaker?.GetHashCode() ?? 0;
+        if (activeBubbles.TryGetValue(key, out UISpeechBubble shown) && shown == this) activeBubbles.Remove(key);
+        Destroy(gameObject);
+        then?.Invoke();
+    }
 }
 
 /// <summary>Shows speech bubbles over the world's characters.</summary>

@@ -72,6 +72,7 @@ public class MainGame : MonoBehaviour
         PlayerController.MovablePosition = save.playerData.position ?? Vector3.zero;
         if (AstarPath.active == null) new GameObject("Pathfinding").AddComponent<AstarPath>();
         if (WgoDataScriptsManager.Instance == null) new GameObject("WgoDataScriptsManager").AddComponent<WgoDataScriptsManager>();
+        LazyBearTechnology.LazyUI.Init();
         GameStarted?.Invoke();
     }
 

@@ -16,6 +16,8 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             Subscriptions.Add(TaldatiaPatchedEvents.WorldObjectRemoved(TaldatiaNavmeshBake.Remove));
             TaldatiaExpressionFunctions.Register();
             Subscriptions.Add(new TaldatiaUndo(TaldatiaMoveBuildingsLink.Detach));
+            Subscriptions.Add(TaldatiaQuests.Hook());
+            Subscriptions.Add(TaldatiaDialog.Hook());
         }
 
         internal override void Tick()
@@ -26,6 +28,8 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             TaldatiaGameMoves.Tick();
             TaldatiaOverhead.Check();
             TaldatiaMoveBuildingsLink.Check();
+            TaldatiaQuests.Tick();
+            TaldatiaDialog.Tick();
             base.Tick();
         }
 

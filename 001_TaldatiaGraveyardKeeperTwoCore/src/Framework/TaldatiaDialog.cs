@@ -20,6 +20,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
         private static readonly Dictionary<WgoData, List<string>> _queued = new Dictionary<WgoData, List<string>>();
         private static readonly TaldatiaSaveData<HashSet<string>> _seen = new TaldatiaSaveData<HashSet<string>>(MyPluginInfo.PLUGIN_GUID + ".Dialog", null);
         private static TaldatiaConversation _playing;
+        private static float _nextRefresh;
 
         internal static IDisposable AddTalk(string npcId, string talkId, Func<bool> isReady, Action<TaldatiaConversation> play, Func<Color> bubbleColor) =>
             AddTalk(() => npcId, talkId, isReady, play, bubbleColor);
@@ -173,8 +174,20 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             }),
         });
 
-        /// <summary>Once a frame: a talk that waits goes on once its time is up.</summary>
-        internal static void Tick() => _playing?.Tick();
+        /// <summary>
+        /// Once a frame: a talk that waits goes on once its time is up, and each second the talks
+        /// are refreshed, since what makes one ready (the player's items, an NPC come by) changes
+        /// unseen.
+        /// </summary>
+        internal static void Tick()
+        {
+            _playing?.Tick();
+            if (Time.realtimeSinceStartup >= _nextRefresh)
+            {
+                _nextRefresh = Time.realtimeSinceStartup + 1f;
+                Refresh();
+            }
+        }
 
         private static bool Play(WgoData npc, string talkId, Action<TaldatiaConversation> script, Color color)
         {

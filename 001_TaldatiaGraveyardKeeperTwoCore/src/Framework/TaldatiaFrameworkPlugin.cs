@@ -27,6 +27,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             Settings = new TaldatiaPluginSettings(this);
             Events = new TaldatiaPluginEvents(this);
             Dialog = new TaldatiaPluginDialog();
+            Quests = new TaldatiaPluginQuests(this);
             Saves = new TaldatiaPluginSaves(this);
             Player = new TaldatiaPluginPlayer(this);
             Balance = new TaldatiaPluginBalance(this);
@@ -61,6 +62,8 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
         public TaldatiaPluginEvents Events { get; }
 
         public TaldatiaPluginDialog Dialog { get; }
+
+        public TaldatiaPluginQuests Quests { get; }
 
         public TaldatiaPluginSaves Saves { get; }
         public TaldatiaPluginPlayer Player { get; }

@@ -35,6 +35,8 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             _entries[def.id] = entry;
             AddTo(TaldatiaBalance.Loaded, def);
             TaldatiaQuestRuntime.RefreshCaches();
+            // Added during a game, the save's quests are readied again so the save knows the new one.
+            MainGame.Instance?.GameSave?.questSystemData.PrepareForGame();
             return new TaldatiaUndo(() =>
             {
                 _entries.Remove(def.id);

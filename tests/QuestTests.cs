@@ -1,0 +1,237 @@
+using HarmonyLib;
+using LazyBearTechnology;
+using Taldatia.GraveyardKeeperTwo.Core.Framework;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Taldatia.Tests;
+
+public class QuestTests
+{
+    private static TaldatiaPluginQuests Quests => ContentPlugin.Instance.Quests;
+
+    /// <summary>A started game with the language loaded and the NPC Herm in it.</summary>
+    private static TestGame Start(out WgoData herm)
+    {
+        var game = new TestGame(typeof(ContentPlugin).Assembly);
+        game.StartNewGame();
+        new LLBase("en", new Dictionary<string, string>()).InitHashDictionary();
+        herm = Npc("herm");
+        return game;
+    }
+
+    private static WgoData Npc(string id)
+    {
+        MainGame.WorldData.AddWgoData(id, Vector3.zero, TaldatiaPlayer.SceneId, null, out WgoData npc, false);
+        return npc;
+    }
+
+    /// <summary>Lets the bubbles say their lines until the talk asks or ends; what was said, by whom.</summary>
+    private static List<string> Listen(TestGame game)
+    {
+        var said = new List<string>();
+        for (int frame = 0; frame < 50; frame++)
+        {
+            foreach (UISpeechBubble bubble in UISpeechBubble.activeBubbles.Values.ToList())
+            {
+                said.Add((bubble.phrase.isPlayer ? "player" : bubble.phrase.speaker.id) + ": " + bubble.phrase.text);
+                bubble.Skip();
+            }
+
+            game.Step();
+        }
+
+        return said;
+    }
+
+    private static UIMultiAnswer Answers => LazyUI.Get<UIMultiAnswer>();
+
+    private static void Pick(string text) => Answers.Pick(Answers.Answers.ToList().FindIndex(answer => answer.Text == text));
+
+    [Fact]
+    public void AQuestIdAnotherPlugInAddsIsSkippedAndReported()
+    {
+        using TestGame game = Start(out _);
+        TaldatiaQuest first = Quests.Add("q_shared", "herm", "Shared", q => q.ReadyByCode());
+        TaldatiaQuest second = ListenerPlugin.Instance.Quests.Add("q_shared", "herm", "Shared", q => q.ReadyByCode());
+
+        Assert.Equal(QuestStatus.NotStarted, first.Status);
+        Assert.Null(second.Status);
+        Assert.False(second.Start());
+        Assert.Contains(TaldatiaLoadErrors.Problems, problem => problem.Contains("'q_shared'"));
+    }
+
+    [Fact]
+    public void AcceptingTheOfferStartsTheQuestAndTakesItsCostAndOtherStartsStartItToo()
+    {
+        using TestGame game = Start(out WgoData herm);
+        MainGame.PlayerData.AddRes("money", 10);
+        TaldatiaQuest offered = Quests.Add("q_offer", "herm", "Offer", q => q
+            .Offer(talk => talk.Say("Will you help?").Accept("Yes", then => then.Say("Good."), cost: cost => cost.Money(4)).Decline("No"))
+            .ReadyByCode());
+
+        herm.FireInteractionEvent();
+        Assert.Equal(["herm: Will you help?"], Listen(game));
+        Assert.Equal(["Yes", "No"], Answers.Answers.Select(answer => answer.Text));
+        Pick("Yes");
+        Assert.Equal(["herm: Good."], Listen(game));
+        Assert.Equal(QuestStatus.InProgress, offered.Status);
+        Assert.Equal(6, MainGame.PlayerData.GetRes("money"));
+
+        TaldatiaQuest slept = Quests.Add("q_slept", "herm", "Slept", q => q.StartsOn(TaldatiaQuestEvent.Slept()).ReadyByCode());
+        TaldatiaQuest next = Quests.Add("q_next", "herm", "Next", q => q.ContinuesFrom(offered).ReadyByCode());
+        TaldatiaQuest coded = Quests.Add("q_coded", "herm", "Coded", q => q.ReadyByCode());
+        GlobalEventsSystem.FireTrigger(GlobalEventsSystem.Event.Type.QEventSleep, "");
+        Assert.True(offered.MarkReady());
+        Assert.True(coded.Start());
+        Assert.Equal([QuestStatus.InProgress, QuestStatus.Completed, QuestStatus.InProgress, QuestStatus.InProgress],
+            new[] { slept, offered, next, coded }.Select(quest => quest.Status));
+    }
+
+    [Fact]
+    public void HandingInChecksTheNeedsTakesTheCostAndPaysAndCodeOrAConditionEndsAQuestWithItsLines()
+    {
+        using TestGame game = Start(out WgoData herm);
+        TaldatiaQuest bones = Quests.Add("q_bones", "herm", "Bones", q => q
+            .Needs(needs => needs.Item("skull"))
+            .Cost(cost => cost.Item("bone", 2))
+            .Reward(reward => reward.Money(5))
+            .Talk(talk => talk.Say("Got them?").Accept("Here")));
+        bones.Start();
+        TaldatiaItems.GiveToPlayer(new Item("bone", 2));
+        herm.FireInteractionEvent();
+        Assert.Empty(Listen(game));
+
+        TaldatiaItems.GiveToPlayer(new Item("skull", 1));
+        game.Step(61);
+        herm.FireInteractionEvent();
+        Assert.Equal(["herm: Got them?"], Listen(game));
+        Pick("Here");
+        Listen(game);
+        Assert.Equal(QuestStatus.Completed, bones.Status);
+        Assert.Equal(5, MainGame.PlayerData.GetRes("money"));
+        Assert.DoesNotContain(MainGame.PlayerData.Inventory.Data.Inventory, item => item.id == "bone");
+
+        bool ready = false, done = false;
+        TaldatiaQuest waited = Quests.Add("q_wait", "herm", "Wait", q => q
+            .ReadyWhen(() => ready).DoneLines(lines => lines.Say("Well done.")).OnDone(() => done = true));
+        waited.Start();
+        game.Step();
+        Assert.Equal(QuestStatus.InProgress, waited.Status);
+        ready = true;
+        game.Step();
+        Assert.Equal(QuestStatus.Completed, waited.Status);
+        Assert.Equal(["herm: Well done."], Listen(game));
+        Assert.True(done);
+    }
+
+    [Fact]
+    public void AQuestWithStagesMovesThroughThem()
+    {
+        using TestGame game = Start(out _);
+        TaldatiaQuest quest = Quests.Add("q_stages", "herm", "Stages", q => q
+            .AddStage("find", "Find the bone", stage => stage.ReadyByCode())
+            .AddStage("bring", "Bring the bone", stage => stage.ReadyByCode()));
+
+        quest.Start();
+        Assert.Equal("find", quest.Stage);
+        Assert.False(quest.MarkReady("bring"));
+        Assert.True(quest.MarkReady("find"));
+        Assert.Equal("bring", quest.Stage);
+        Assert.True(quest.MarkReady());
+        Assert.Equal(QuestStatus.Completed, quest.Status);
+        Assert.Null(quest.Stage);
+        Assert.Equal("Bring the bone", LLBase.L("quest_open_q_stages_bring_d"));
+    }
+
+    [Fact]
+    public void ARepeatableQuestRollsARunThatFillsItsTextsIsSavedExpiresAndCanBeCancelled()
+    {
+        using TestGame game = Start(out _);
+        int cancelled = 0;
+        TaldatiaQuest errand = Quests.Add("q_errand", "Errand", q => q
+            .Repeatable().ExpiresAfter(2).Giver(run => run.Npc("who"))
+            .Setup(run => { run.Npc("who", "herm").Number("count", 3); return true; })
+            .Description("Bring {count} bones.").ReadyByCode()
+            .OnCancel(run => cancelled = run.Number("count")));
+
+        Assert.True(errand.NewRun());
+        Assert.Equal(QuestStatus.InProgress, errand.Status);
+        Assert.Equal("Bring 3 bones.", LLBase.L("quest_open_q_errand_d"));
+        Assert.True(TaldatiaQuests.HasQuestRun("herm"));
+
+        SaveSlotData slot = game.Save("errand");
+        game.Leave();
+        game.Continue(slot);
+        Assert.Equal(3, errand.CurrentRun.Number("count"));
+
+        MainGame.Instance.GameSave.environmentData.Day += 2;
+        game.Step();
+        Assert.Null(errand.CurrentRun);
+        Assert.Equal(QuestStatus.Available, errand.Status);
+        Assert.Equal(3, cancelled);
+
+        Assert.True(errand.NewRun());
+        Assert.True(errand.Cancel());
+        Assert.False(TaldatiaQuests.HasQuestRun("herm"));
+    }
+
+    [Fact]
+    public void MarkersShowOverTheNpcsWithQuestsAndTheQuestBookDrawsTheirLinesInThePlugInsColour()
+    {
+        using TestGame game = Start(out WgoData herm);
+        ContentPlugin.Instance.Dialog.BubbleColor = Color.red;
+        WgoData linda = Npc("linda");
+        TaldatiaQuest quest = Quests.Add("q_marked", "herm", "Marked", q => q
+            .Marker().Offer(talk => talk.Accept("Yes")).Talk(talk => talk.Accept("Done")).TalksWith("linda"));
+        game.Step();
+        HUD hud = LazyUI.Get<HUD>();
+        Assert.True(hud.HasWorkInteractionEvent(herm));
+
+        quest.Start();
+        game.Step();
+        Assert.False(hud.HasWorkInteractionEvent(herm));
+        Assert.True(hud.HasWorkInteractionEvent(linda));
+
+        var line = new GameObject("line").AddComponent<QuestTreeConnector>();
+        var piece = new GameObject("piece").AddComponent<QuestTreeConnectorElement>();
+        piece.image = piece.gameObject.AddComponent<Image>();
+        AccessTools.Field(typeof(QuestTreeConnector), "verticalDown").SetValue(line, piece);
+        var child = new GameObject("child").AddComponent<LazyScrollableElement>();
+        child.Data = new QuestTreeElementWidgetData { questData = new QuestData { id = "q_marked" } };
+        line.Draw(child, false);
+        Assert.Equal(Color.red, piece.image.color);
+    }
+
+    [Fact]
+    public void AScriptedTalkPlaysItsLinesAndAnswersWithTheirAsksPaysAndBranchesInThePlugInsColour()
+    {
+        using TestGame game = Start(out WgoData herm);
+        ContentPlugin.Instance.Dialog.BubbleColor = Color.blue;
+        Npc("linda");
+        MainGame.PlayerData.AddRes("money", 3);
+        Quests.Add("q_chat", "herm", "Chat", q => q
+            .Offer(talk => talk
+                .Say("Hello, {0}.", "keeper").PlayerSay("Hi.").SayAs("linda", "Me too!")
+                .Ask(ask => ask
+                    .Answer("Buy a bone", then => then.Say("Thanks."), cost: cost => cost.Money(2), reward: reward => reward.Item("bone"))
+                    .Answer("Buy a house", then => then.Say("Sold!"), needs: needs => needs.Money(100)))
+                .Accept("Bye"))
+            .ReadyByCode());
+
+        herm.FireInteractionEvent();
+        Assert.Equal(["herm: Hello, keeper.", "player: Hi.", "linda: Me too!"], Listen(game));
+        Assert.Equal([true, false], Answers.Answers.Select(answer => answer.IsAvailable));
+        var option = Answers.GetComponentsInChildren<UIMultiAnswerOption>()[1];
+        option.ChangeColor(Color.gray);
+        Assert.Equal(Color.blue, AccessTools.Field(typeof(UIMultiAnswerOption), "color").GetValue(option));
+
+        Pick("Buy a house");
+        Pick("Buy a bone");
+        Assert.Equal(["herm: Thanks."], Listen(game));
+        Assert.Equal(1, MainGame.PlayerData.GetRes("money"));
+        Assert.Contains(MainGame.PlayerData.Inventory.Data.Inventory, item => item.id == "bone");
+        Assert.Equal(["Bye"], Answers.Answers.Select(answer => answer.Text));
+    }
+}
