@@ -188,6 +188,12 @@ public class QuestTests
         game.Step();
         HUD hud = LazyUI.Get<HUD>();
         Assert.True(hud.HasWorkInteractionEvent(herm));
+        var glass = new GameObject("glass").AddComponent<UIMagnifyingGlassWidget>();
+        var white = new Texture2D(2, 2, TextureFormat.RGBA32, false);
+        white.SetPixels32(Enumerable.Repeat((Color32)Color.white, 4).ToArray());
+        AccessTools.Field(typeof(UIMagnifyingGlassWidget), "originalIconSprite").SetValue(glass, Sprite.Create(white, new Rect(0, 0, 2, 2), Vector2.zero));
+        glass.Draw(new UIMagnifyingGlassWidgetData(herm.UniqueId, false));
+        Assert.Equal(Color.red, glass.iconImage.sprite.texture.GetPixel(0, 0));
 
         quest.Start();
         game.Step();
