@@ -244,4 +244,23 @@ public class QuestTests
         Assert.Contains(MainGame.PlayerData.Inventory.Data.Inventory, item => item.id == "bone");
         Assert.Equal(["Bye"], Answers.Answers.Select(answer => answer.Text));
     }
+
+    [Fact]
+    public void AVendorsShopStaysShutWhileThePlugInsConditionHoldsTheVendorSayingTheLine()
+    {
+        using TestGame game = Start(out WgoData herm);
+        GameBalance.Me.wgoDefs.Add(new WGODef { id = "herm" });
+        bool closed = true, told = false;
+        ContentPlugin.Instance.Npcs.CloseTradeWhen("herm", () => closed, "shop_shut");
+        var shop = LazyUI.GetWindow<UIVendorWindow>();
+        var data = new UIVendorWindowData { Vendor = herm, OnWindowClosed = () => told = true };
+
+        shop.Open(data);
+        Assert.False(shop.IsShown);
+        Assert.Equal(["herm: shop_shut"], Listen(game));
+        Assert.True(told);
+        closed = false;
+        shop.Open(data);
+        Assert.True(shop.IsShown);
+    }
 }
