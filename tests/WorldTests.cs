@@ -10,6 +10,23 @@ public class WorldTests
     private static TaldatiaPluginPlayer Player => TaldatiaFrameworkPlugin<TaldatiaCorePlugin>.Instance.Player;
 
     [Fact]
+    public void WalkToWalksThePlayerOverTheGroundAndCallsBackOnArrival()
+    {
+        using var game = new TestGame();
+        game.StartNewGame();
+        // The game's ground is on its own named layer; the walk stands the body only on Ground or Step.
+        LayerMask.SetLayerName(9, "Ground");
+        var ground = new GameObject("Ground") { layer = 9 };
+        ground.AddComponent<BoxCollider>().size = new Vector3(40, 1, 40);
+        ground.transform.position = new Vector3(0, -0.5f, 0);
+        bool arrived = false;
+        Player.WalkTo(new Vector3(3, 0, 2), () => arrived = true);
+        game.Step(200);
+        Assert.True(arrived);
+        Assert.True(Vector3.Distance(new Vector3(3, 0, 2), MainGame.PlayerController.MovablePosition) < 0.3f);
+    }
+
+    [Fact]
     public void TakeControlHoldsTheControlsUntilTheLastHoldIsDisposed()
     {
         using var game = new TestGame();
