@@ -26,6 +26,8 @@ public class ItemDef : BalanceBaseObject
 
     /// <summary>What a trader pays for one; 0 when it does not sell.</summary>
     public int price;
+    /// <summary>The sprite the item is shown with when it is not its own id.</summary>
+    public string customIconId;
 
     /// <summary>What using the item changes, by resource.</summary>
     public List<ItemUseEffect> gameResOnUse = new List<ItemUseEffect>();

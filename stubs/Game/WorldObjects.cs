@@ -117,7 +117,7 @@ public class WgoData : ObjectLinkedToDefinition<WGODef>
     [Newtonsoft.Json.JsonIgnore]
     public MovementComponent MovementComponent => _movement;
 
-    public CraftComponent CraftComponent { get; set; }
+    public CraftComponent CraftComponent { get; set; } = new CraftComponent();
 
     /// <summary>The craft the station is making now, or null.</summary>
     public CraftElementBase CurrentCraft => _runningCraft;

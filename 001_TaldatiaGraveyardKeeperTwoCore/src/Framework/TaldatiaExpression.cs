@@ -106,6 +106,7 @@ internal static class TaldatiaExpressionFunctions
     {
         object context = AccessTools.Property(typeof(LazyExpression), "SharedContext").GetValue(null);
         ((Expressive.Context)context).RegisterFunction("TaldatiaCount", Count, true);
+        TaldatiaCraftEvents.Register((Expressive.Context)context);
     }
 
     private static object Count(Expressive.Expressions.IExpression[] parameters,

@@ -16,8 +16,24 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             return new TaldatiaUndo(() => _triggered.Remove(handler));
         }
 
+        private static readonly List<Action<GameBalance>> _balanceLoaded = new List<Action<GameBalance>>();
         private static readonly List<Action<WgoData>> _worldObjectRemoved = new List<Action<WgoData>>();
         private static readonly List<Action<WgoPart, ZombieWgoData>> _zombieViewReady = new List<Action<WgoPart, ZombieWgoData>>();
+
+        /// <summary>Each time the game has loaded its balance, after the plug-ins' entries are in it.</summary>
+        internal static IDisposable BalanceLoaded(Action<GameBalance> handler)
+        {
+            _balanceLoaded.Add(handler);
+            return new TaldatiaUndo(() => _balanceLoaded.Remove(handler));
+        }
+
+        internal static void RaiseBalanceLoaded(GameBalance balance)
+        {
+            foreach (var handler in _balanceLoaded.ToArray())
+            {
+                TaldatiaSafe.Run(() => handler(balance), "TaldatiaPatchedEvents|Balance loaded");
+            }
+        }
 
         /// <summary>Each object that leaves the world (not a move between scenes).</summary>
         internal static IDisposable WorldObjectRemoved(Action<WgoData> handler)
