@@ -26,6 +26,8 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             SessionSubscriptions = new TaldatiaSubscriptions(PluginLogger);
             Settings = new TaldatiaPluginSettings(this);
             Events = new TaldatiaPluginEvents(this);
+            Dialog = new TaldatiaPluginDialog();
+            Quests = new TaldatiaPluginQuests(this);
             Saves = new TaldatiaPluginSaves(this);
             Player = new TaldatiaPluginPlayer(this);
             Balance = new TaldatiaPluginBalance(this);
@@ -58,6 +60,10 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
         public TaldatiaPluginSettings Settings { get; }
 
         public TaldatiaPluginEvents Events { get; }
+
+        public TaldatiaPluginDialog Dialog { get; }
+
+        public TaldatiaPluginQuests Quests { get; }
 
         public TaldatiaPluginSaves Saves { get; }
         public TaldatiaPluginPlayer Player { get; }
