@@ -612,6 +612,13 @@ public class UISpeechBubble : UIBasicBubble
         Destroy(gameObject);
         then?.Invoke();
     }
+
+    /// <summary>A bubble gone with its scene is no longer shown.</summary>
+    private void OnDestroy()
+    {
+        int key = phrase?.speaker?.GetHashCode() ?? 0;
+        if (activeBubbles.TryGetValue(key, out UISpeechBubble shown) && shown == this) activeBubbles.Remove(key);
+    }
 }
 
 /// <summary>Shows speech bubbles over the world's characters.</summary>

@@ -62,6 +62,8 @@ public class WorldData
         wgoData = new WgoData(id, position, sceneId) { CustomTag = customTag };
         scene.wgoDataList.Add(wgoData);
         Cache.wgoDataByUidCache[wgoData.UniqueId] = wgoData;
+        // A villager joins the life simulator group its definition names.
+        LifeSimGroupOf(wgoData)?.AddWgoToGroup(wgoData);
         if (addWgoHere)
         {
             new GameObject(id).AddComponent<Wgo>().Init(wgoData);
@@ -69,6 +71,9 @@ public class WorldData
 
         return true;
     }
+
+    private static NPCGroupPointOfInterestData LifeSimGroupOf(WgoData wgoData) =>
+        MainGame.Instance?.GameSave?.npcLifeSimulatorData.GetGroupById(GameBalance.Me?.GetDataOrNull<WGODef>(wgoData.MovableObjectId)?.npcLifeSimGroup);
 
     /// <summary>Takes the object out of its scene; its view goes with it.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -85,6 +90,7 @@ public class WorldData
         }
 
         Cache.wgoDataByUidCache.Remove(wgoData.UniqueId);
+        LifeSimGroupOf(wgoData)?.RemoveWgoFromGroup(wgoData);
         if (clearCraftComponent)
         {
             wgoData.CraftComponent = null;

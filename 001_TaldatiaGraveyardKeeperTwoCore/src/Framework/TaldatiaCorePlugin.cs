@@ -25,7 +25,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             TaldatiaGameEvents.Tick();
             TaldatiaPlayerGrid.Tick();
             TaldatiaPlayerAnimation.Tick();
-            TaldatiaGameMoves.Tick();
+            TaldatiaNpcs.Tick();
             TaldatiaOverhead.Check();
             TaldatiaMoveBuildingsLink.Check();
             TaldatiaQuests.Tick();
@@ -46,12 +46,14 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
         private static void OnGameStarted()
         {
             TaldatiaSaves.OnGameStarted();
+            TaldatiaNpcs.OnGameStarted();
         }
 
         /// <summary>Each time the loaded save is left.</summary>
         private static void OnLeftGame()
         {
             TaldatiaNavmeshBake.OnLeftGame();
+            TaldatiaNpcs.OnLeftGame();
             TaldatiaPlayerGrid.Forget();
             TaldatiaPlayerAnimation.ReleaseAll();
             TaldatiaMovement.ReleaseAll();

@@ -30,6 +30,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             Quests = new TaldatiaPluginQuests(this);
             Saves = new TaldatiaPluginSaves(this);
             Player = new TaldatiaPluginPlayer(this);
+            Npcs = new TaldatiaPluginNpcs(this);
             Balance = new TaldatiaPluginBalance(this);
             Techs = new TaldatiaPluginTechs(this);
             Stations = new TaldatiaPluginStations(this);
@@ -67,6 +68,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
 
         public TaldatiaPluginSaves Saves { get; }
         public TaldatiaPluginPlayer Player { get; }
+        public TaldatiaPluginNpcs Npcs { get; }
         public TaldatiaPluginBalance Balance { get; }
 
         public TaldatiaPluginTechs Techs { get; }

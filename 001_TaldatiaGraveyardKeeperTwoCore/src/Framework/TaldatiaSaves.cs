@@ -63,7 +63,11 @@ internal static partial class TaldatiaSaves
     internal static IDisposable BeforeWrite(GameSave save)
     {
         TaldatiaSaveEvents.RaiseBefore();
-        var putBack = new List<IDisposable> { TaldatiaOverhead.RemoveForSave(), TaldatiaBaseGamePlaces.PlaceAllForSave() };
+        var putBack = new List<IDisposable>
+        {
+            TaldatiaNpcs.RemoveSpawnedForSave(), TaldatiaNpcs.ReleaseClaimsForSave(), TaldatiaNpc.ClearAnimationsForSave(),
+            TaldatiaOverhead.RemoveForSave(), TaldatiaBaseGamePlaces.PlaceAllForSave(),
+        };
         StripContent(save, putBack);
         IDisposable all = TaldatiaUndo.All(putBack);
         return new TaldatiaUndo(() =>
