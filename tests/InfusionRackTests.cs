@@ -132,7 +132,7 @@ public class InfusionRackTests
     }
 
     [Fact]
-    public void TheMachinesCraftTakesASolutionAndACrystalAndStartsOnlyWithAnOccupiedIdleStand()
+    public void TheMachinesCraftNeedsAnOccupiedStandAndGivesTheInfusedZombiesTechPoints()
     {
         using var game = Start();
         game.StartNewGame();
@@ -146,7 +146,11 @@ public class InfusionRackTests
         LayZombie(stand);
         Assert.True(Plugin.Instance.Crafts.Start(machine, craft.id));
         Assert.Equal(craft.id, TaldatiaWorld.RunningCraft(machine));
+        Assert.Equal("taldatia_infusion_stand_infusion", TaldatiaWorld.RunningCraft(stand));
         game.Step(8);
         Assert.Null(TaldatiaWorld.RunningCraft(machine));
+        Assert.Null(TaldatiaWorld.RunningCraft(stand));
+        Assert.Equal((0f, 50f), (MainGame.PlayerData.GetRes("tech_points_red"), MainGame.PlayerData.GetRes("tech_points_blue")));
+        Assert.Equal(1, stand.GetGameRes(Flag));
     }
 }
