@@ -31,6 +31,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             Npcs = new TaldatiaPluginNpcs(this);
             Saves = new TaldatiaPluginSaves(this);
             Player = new TaldatiaPluginPlayer(this);
+            Npcs = new TaldatiaPluginNpcs(this);
             Balance = new TaldatiaPluginBalance(this);
             Techs = new TaldatiaPluginTechs(this);
             Stations = new TaldatiaPluginStations(this);
@@ -70,6 +71,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
 
         public TaldatiaPluginSaves Saves { get; }
         public TaldatiaPluginPlayer Player { get; }
+        public TaldatiaPluginNpcs Npcs { get; }
         public TaldatiaPluginBalance Balance { get; }
 
         public TaldatiaPluginTechs Techs { get; }
