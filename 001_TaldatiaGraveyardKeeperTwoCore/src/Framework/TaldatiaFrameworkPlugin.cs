@@ -28,7 +28,6 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             Events = new TaldatiaPluginEvents(this);
             Dialog = new TaldatiaPluginDialog();
             Quests = new TaldatiaPluginQuests(this);
-            Npcs = new TaldatiaPluginNpcs(this);
             Saves = new TaldatiaPluginSaves(this);
             Player = new TaldatiaPluginPlayer(this);
             Npcs = new TaldatiaPluginNpcs(this);
@@ -66,8 +65,6 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
         public TaldatiaPluginDialog Dialog { get; }
 
         public TaldatiaPluginQuests Quests { get; }
-
-        public TaldatiaPluginNpcs Npcs { get; }
 
         public TaldatiaPluginSaves Saves { get; }
         public TaldatiaPluginPlayer Player { get; }
