@@ -607,8 +607,6 @@ public class UISpeechBubble : UIBasicBubble
     {
         if (closed) return;
         closed = true;
-        int key = phrase.speaker?.GetHashCode() ?? 0;
-        if (activeBubbles.TryGetValue(key, out UISpeechBubble shown) && shown == this) activeBubbles.Remove(key);
         Destroy(gameObject);
         then?.Invoke();
     }
