@@ -20,6 +20,9 @@ namespace BepInEx.Configuration
         public KeyCode MainKey { get; }
         public System.Collections.Generic.IEnumerable<KeyCode> Modifiers => _modifiers ?? new KeyCode[0];
 
+        /// <summary>The main key went down this frame while every modifier is held.</summary>
+        public bool IsDown() => MainKey != KeyCode.None && Input.GetKeyDown(MainKey) && Modifiers.All(Input.GetKey);
+
         public string Serialize() => string.Join(" + ", new[] { MainKey }.Concat(Modifiers).Select(k => k.ToString()));
 
         public static KeyboardShortcut Deserialize(string text)

@@ -205,8 +205,9 @@ public class UIGameBindingSettingsWindow : LazyWindow<LazyWidgetDataBase>
         restoreDefaultBindings = UIParts.Button(transform, Keyboard + "ButtonContent/RedButtonWithTextStretch");
         UIParts.Part<Image>(transform, Keyboard + "ButtonContent/RedButtonWithTextStretch/Content/Back");
         UIParts.Label(transform, Keyboard + "ButtonContent/RedButtonWithTextStretch/Content/Text");
-        UIParts.Part<ScrollRect>(transform, Keyboard + "Scroll");
-        UIParts.Path(transform, Keyboard + "Scroll/Viewport/Content");
+        ScrollRect scroll = UIParts.Part<ScrollRect>(transform, Keyboard + "Scroll");
+        scroll.content = (RectTransform)UIParts.Path(transform, Keyboard + "Scroll/Viewport/Content");
+        scroll.viewport = (RectTransform)UIParts.Path(transform, Keyboard + "Scroll/Viewport");
         UIParts.Path(transform, Keyboard + "Scroll/FadeTop");
         UIParts.Path(transform, Keyboard + "Scroll/FadeBot");
     }

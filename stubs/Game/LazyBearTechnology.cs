@@ -226,7 +226,8 @@ namespace LazyBearTechnology
             UIParts.Part<UnityEngine.UI.Image>(transform, "GenericWIndowLayout/Frame/HeaderGroup/DecorCommonRight");
             UIParts.Part<UnityEngine.UI.Image>(transform, "GenericWIndowLayout/Frame/BackMask");
             closeButton = UIParts.Part<LazyButton>(transform, "GenericWIndowLayout/Frame/CloseButton");
-            UIParts.Path(transform, "GenericWIndowLayout/Content");
+            UIParts.Part<UnityEngine.UI.VerticalLayoutGroup>(transform, "GenericWIndowLayout");
+            UIParts.Part<UnityEngine.UI.VerticalLayoutGroup>(transform, "GenericWIndowLayout/Content");
             Transform tips = UIParts.Path(transform, "GenericWIndowLayout/Content/Gamepad/ButtonContent/ButtonTipsStr");
             UIParts.Get<TextMeshProUGUI>(tips.gameObject);
             lazyButtonTips = UIParts.Get<LazyButtonTipsStr>(tips.gameObject);

@@ -1,5 +1,5 @@
 // Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUISkin, GUIStyle, FontStyle). Nothing is
-// drawn here: the calls are accepted and the styles keep their settings.
+// drawn here: the calls are accepted, the styles keep their settings and a window runs its contents.
 namespace UnityEngine
 {
     public enum FontStyle
@@ -26,11 +26,23 @@ namespace UnityEngine
     public static class GUI
     {
         public static GUISkin skin { get; set; } = new GUISkin();
+
+        public delegate void WindowFunction(int id);
+
+        /// <summary>Would let the window be dragged by its title; there is no pointer here.</summary>
+        public static void DragWindow() { }
     }
 
     public static class GUILayout
     {
         /// <summary>Would draw a label in the current layout; the stand-in has no screen to draw on.</summary>
         public static void Label(string text, GUIStyle style) { }
+
+        /// <summary>Runs the window's contents, as each GUI pass does, and keeps its place.</summary>
+        public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, string text)
+        {
+            func(id);
+            return screenRect;
+        }
     }
 }

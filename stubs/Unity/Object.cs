@@ -621,6 +621,9 @@ namespace UnityEngine
                     return value;
                 case Delegate _:
                     return own;
+                case UnityEngine.Events.UnityEventBase unityEvent when own is UnityEngine.Events.UnityEventBase ownEvent:
+                    // As in Unity, a copy keeps the event's persistent calls but none of the listeners added at run time.
+                    return unityEvent.CopyPersistentInto(ownEvent);
                 case Array array when array.Rank == 1:
                     Array arrayCopy = Array.CreateInstance(array.GetType().GetElementType(), array.Length);
                     for (int i = 0; i < array.Length; i++) arrayCopy.SetValue(Remap(array.GetValue(i), map), i);

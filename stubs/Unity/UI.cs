@@ -319,6 +319,12 @@ namespace UnityEngine.Events
 
         public void SetPersistentListenerState(int index, UnityEventCallState state) => _persistent[index] = state;
 
+        internal UnityEventBase CopyPersistentInto(UnityEventBase copy)
+        {
+            copy._persistent.AddRange(_persistent);
+            return copy;
+        }
+
         public void RemoveAllListeners() => Listeners.Clear();
     }
 

@@ -34,7 +34,7 @@ public sealed class TaldatiaChoice<T> : TaldatiaControl where T : struct, Enum
             .ToArray();
         return new TaldatiaChoiceWidget(
             TaldatiaWidgets.InputRow(parent), names,
-            () => Array.IndexOf(values, _get()), Guarded(
+            () => Array.IndexOf(values, _get()), Guarded<int>(
                 index => _set(values[index])));
     }
 }

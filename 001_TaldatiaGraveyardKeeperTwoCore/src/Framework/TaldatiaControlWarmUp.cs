@@ -72,7 +72,7 @@ internal static class TaldatiaControlWarmUp
             (page, close) =>
             {
                 page.Add(new TaldatiaTextBox(() => text, value => text = value));
-                page.Add(new TaldatiaColorPicker(new TaldatiaBinding<string>("#FFFFFF"), () => color, value => color = value));
+                page.Add(new TaldatiaColorPicker(new[] { "#FFFFFF" }, () => color, value => color = value));
                 page.Add(new TaldatiaChoice<Choice>(() => choice, value => choice = value));
                 page.Add(new TaldatiaToggle(() => on, value => on = value));
                 page.Add(new TaldatiaSlider(0, 10, () => amount, value => amount = value));

@@ -9,8 +9,11 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
     [BepInPlugin(MyPluginInfo.PLUGIN_GUID, MyPluginInfo.PLUGIN_NAME, MyPluginInfo.PLUGIN_VERSION)]
     public sealed class TaldatiaCorePlugin : TaldatiaFrameworkPlugin<TaldatiaCorePlugin>
     {
+        protected override void BindConfig(BepInEx.Configuration.ConfigFile config) => TaldatiaModsWindowHost.Bind(config);
+
         protected override void OnAwake()
         {
+            TaldatiaModsWindowHost.Start(this);
             Subscriptions.Add(TaldatiaGameEvents.GameStarted(OnGameStarted));
             Subscriptions.Add(TaldatiaGameEvents.SaveClosed(OnLeftGame));
             Subscriptions.Add(TaldatiaPatchedEvents.WorldObjectRemoved(TaldatiaNavmeshBake.Remove));
@@ -31,6 +34,9 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             TaldatiaQuests.Tick();
             TaldatiaDialog.Tick();
             base.Tick();
+            TaldatiaUI.Tick();
+            TaldatiaKeyHints.Tick();
+            TaldatiaControlWarmUp.Tick();
         }
 
         internal override void FixedTick()
@@ -38,9 +44,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             TaldatiaPlayerWalk.FixedTick();
         }
 
-        internal override void DrawGui()
-        {
-        }
+        internal override void DrawGui() => TaldatiaGui.Draw();
 
         /// <summary>Each time a save is loaded and the game has started.</summary>
         private static void OnGameStarted()

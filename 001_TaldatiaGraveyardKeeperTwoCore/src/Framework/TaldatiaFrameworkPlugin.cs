@@ -40,6 +40,9 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             Audio = new TaldatiaPluginAudio(this);
             ModEvents = new TaldatiaPluginModEvents(this);
             Crafts = new TaldatiaPluginCrafts(this);
+            UI = new TaldatiaPluginUI(this);
+            MainMenu = new TaldatiaPluginMainMenu(this);
+            Clock = new TaldatiaPluginClock(this);
         }
 
         public BepInPlugin Metadata => Info.Metadata;
@@ -87,6 +90,15 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
 
         public TaldatiaPluginCrafts Crafts { get; }
 
+        public TaldatiaPluginUI UI { get; }
+
+        public TaldatiaPluginMainMenu MainMenu { get; }
+
+        public TaldatiaPluginClock Clock { get; }
+
+        /// <summary>What the Mods screen tells of the plug-in and the group it is shown in.</summary>
+        protected virtual TaldatiaModInfo ModInfo => null;
+
         /// <summary>Whether a patch class marked with this feature key failed to apply.</summary>
         public bool IsFeatureBroken(string key) => _brokenFeatures.Contains(key);
 
@@ -96,7 +108,11 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
 
         internal abstract void SetStatics(bool running);
 
-        internal virtual void Tick() => Events.Tick();
+        internal virtual void Tick()
+        {
+            Events.Tick();
+            UI.Tick();
+        }
 
         internal virtual void FixedTick() { }
 
@@ -107,6 +123,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             SetStatics(false);
             ConfigEntry<bool> enabled = Config.Bind("General", "Enabled", true,
                 "Turns the whole mod on or off. The change takes effect after a restart.");
+            if (ModInfo != null) Subscriptions.Add(TaldatiaModInfos.Add(Metadata.GUID, ModInfo));
             if (!enabled.Value)
             {
                 PluginLogger.LogInfo($"{Metadata.Name} is turned off in its settings, so it does not start.");

@@ -2,7 +2,6 @@ using System;
 using LazyBearTechnology;
 using UnityEngine;
 using UnityEngine.UI;
-using Object = UnityEngine.Object;
 
 namespace Taldatia.GraveyardKeeperTwo.Core.Framework;
 

@@ -61,7 +61,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
                     _search = text;
                     _searchChangedAt = Time.unscaledTime;
                 })
-                { Placeholder = "Search settings", SetsWhileTyping = true, ShowsFocusFrame = false }), 0f, grow: _searchSide);
+                { Placeholder = "Search settings", SetsWhileTyping = true, ShowsFocusFrame = false }), 0f, fill: _searchSide);
                 row.Add(new TaldatiaSpace(_searchSide));
             });
             page.Add(new TaldatiaSpace(0, _searchGap));
@@ -148,11 +148,11 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
                 if (links.Count == 0)
                     return;
 
-                card.Row(row =>
+                card.Row(TaldatiaAlign.Center, row =>
                 {
                     foreach (var (label, url) in links)
                         row.Add(new TaldatiaButton(label, () => TaldatiaAboutCard.OpenUrl(label, url)));
-                }, 6f, wrap: true, align: TaldatiaAlign.Center);
+                }, 6f, wrap: true);
             });
         }
     }

@@ -141,7 +141,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
                             value => draft.Set(entry, Convert.ChangeType(value, entry.SettingType, CultureInfo.InvariantCulture)), whole) { Decimals = decimals };
                     }
 
-                case TaldatiaModsRowKind.Text when row.FromText != null:
+                case TaldatiaModsRowKind.Text or TaldatiaModsRowKind.Opaque when row.FromText != null:
                     return new TaldatiaTextBox(
                         () => draft.GetText(entry, row.ToText),
                         text => draft.SetText(entry, text, row.FromText, TaldatiaModsWindowHost.Log));

@@ -10,5 +10,5 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
     /// Which control a settings-menu row shows; Readonly shows the value without letting it be
     /// edited.
     /// </summary>
-    internal enum TaldatiaModsRowKind { Switch, Slider, Text, Key, Readonly }
+    internal enum TaldatiaModsRowKind { Switch, Slider, Text, Key, Readonly, Opaque }
 }

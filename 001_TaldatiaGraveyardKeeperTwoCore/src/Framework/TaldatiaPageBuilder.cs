@@ -4,7 +4,6 @@ using BepInEx.Logging;
 using LazyBearTechnology;
 using UnityEngine;
 using UnityEngine.UI;
-using Object = UnityEngine.Object;
 
 namespace Taldatia.GraveyardKeeperTwo.Core.Framework;
 

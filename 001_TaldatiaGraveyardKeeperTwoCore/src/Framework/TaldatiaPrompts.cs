@@ -48,8 +48,8 @@ internal static class TaldatiaPrompts
                     {
                         close();
                         TaldatiaSafe.Run(() => onSave(current), logger, nameof(TaldatiaPrompts) + "|The prompt's save handler");
-                    }, gamepadPlacement: TaldatiaGamepadPlacement.Inline);
-                    footer.AddSecondary(LLBase.L("btn_cancel"), () => Answer(close, onCancel, logger), gamepadPlacement: TaldatiaGamepadPlacement.Inline);
+                    }, gamepad: TaldatiaGamepadPlacement.Inline);
+                    footer.AddSecondary(LLBase.L("btn_cancel"), () => Answer(close, onCancel, logger), gamepad: TaldatiaGamepadPlacement.Inline);
                 });
             },
             null)
@@ -57,7 +57,7 @@ internal static class TaldatiaPrompts
             Width = width ?? _width,
             PauseGame = pauseGame ?? TaldatiaGame.IsInGame
         };
-        return TaldatiaPageWindow.Show(page, logger, closed, pauseSceneDuringTyping: true);
+        return TaldatiaPageWindow.Show(page, logger, closed, overOthers: true);
     }
 
     /// <summary>Opens a yes or no question. Closing it without answering runs neither handler.</summary>
@@ -80,8 +80,8 @@ internal static class TaldatiaPrompts
                 });
                 builder.ButtonFooter(footer =>
                 {
-                    footer.AddPrimary(LLBase.L("btn_yes"), () => Answer(close, onYes, logger), gamepadPlacement: TaldatiaGamepadPlacement.Inline);
-                    footer.AddSecondary(LLBase.L("btn_no"), () => Answer(close, onNo, logger), gamepadPlacement: TaldatiaGamepadPlacement.Inline);
+                    footer.AddPrimary(LLBase.L("btn_yes"), () => Answer(close, onYes, logger), gamepad: TaldatiaGamepadPlacement.Inline);
+                    footer.AddSecondary(LLBase.L("btn_no"), () => Answer(close, onNo, logger), gamepad: TaldatiaGamepadPlacement.Inline);
                 });
             },
             null)
@@ -111,7 +111,7 @@ internal static class TaldatiaPrompts
                     Align = TaldatiaAlign.Center
                 });
                 builder.ButtonFooter(footer =>
-                    footer.AddPrimary(LLBase.L("btn_ok"), () => Answer(close, onOk, logger), gamepadPlacement: TaldatiaGamepadPlacement.Inline));
+                    footer.AddPrimary(LLBase.L("btn_ok"), () => Answer(close, onOk, logger), gamepad: TaldatiaGamepadPlacement.Inline));
             },
             Handler(onOk, logger))
         {

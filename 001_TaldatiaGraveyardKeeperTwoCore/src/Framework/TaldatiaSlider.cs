@@ -4,7 +4,6 @@ using LazyBearTechnology;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Object = UnityEngine.Object;
 
 namespace Taldatia.GraveyardKeeperTwo.Core.Framework;
 

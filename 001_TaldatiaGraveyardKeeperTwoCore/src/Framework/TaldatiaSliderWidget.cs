@@ -120,7 +120,7 @@ internal sealed class TaldatiaSliderWidget : TaldatiaWidget
             // whole-number settings are rounded.
             _set(_wholeNumbers ? Mathf.Round(typed) : (float)Math.Round(typed, _maxDecimals));
             Refresh();
-        }, logger: _logger, numeric: _wholeNumbers);
+        }, null, _logger, wholeNumbers: _wholeNumbers);
     }
 
     private float Snap(float value) => (float)Math.Round(value, _decimals);

@@ -31,21 +31,21 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
 
         protected internal override RectTransform Build(Transform parent)
         {
-            TextMeshProUGUI text = TaldatiaUi.Text(parent, Style(kind), this.text, Wrap,
+            TextMeshProUGUI label = TaldatiaUi.Text(parent, Style(kind), text, Wrap,
                 Size is { } size ? (float)(int)size : (float?)null);
             // Start and any value not listed both come out as left aligned.
-            text.alignment = Align switch
+            label.alignment = Align switch
             {
                 TaldatiaAlign.Center => TextAlignmentOptions.Center,
                 TaldatiaAlign.End => TextAlignmentOptions.Right,
                 _ => TextAlignmentOptions.Left,
             };
-            RectTransform rect = text.rectTransform;
+            RectTransform rect = label.rectTransform;
             // Width and Fill may both be set. The fixed width is applied before the share.
             if (Width is { } width) TaldatiaUi.Fixed(rect, width);
             TaldatiaBox.Share(rect, Fill, InColumn);
             // A left aligned text lines up on its own left edge.
-            if (Align == TaldatiaAlign.Start) TaldatiaTextFit.AlignLeftEdges(text, 0);
+            if (Align == TaldatiaAlign.Start) TaldatiaTextFit.AlignLeftEdges([label], 0);
             return rect;
         }
 

@@ -101,7 +101,7 @@ internal sealed class TaldatiaTextBoxWidget : TaldatiaWidget
     {
         if (!Interactable || _windowOpen) return;
         _windowOpen = true;
-        if (TaldatiaPrompts.Prompt(TitleText, _get(), "", Commit, logger: _logger, onClosed: () => _windowOpen = false) == TaldatiaUndo.None)
+        if (TaldatiaPrompts.Prompt(TitleText, _get(), "", Commit, null, _logger, () => _windowOpen = false) == TaldatiaUndo.None)
             _windowOpen = false;
     }
 }

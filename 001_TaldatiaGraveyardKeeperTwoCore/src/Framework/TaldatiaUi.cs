@@ -4,7 +4,6 @@ using LazyBearTechnology;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Object = UnityEngine.Object;
 
 namespace Taldatia.GraveyardKeeperTwo.Core.Framework;
 
@@ -62,17 +61,17 @@ internal static class TaldatiaUi
     /// <param name="name">The name.</param>
     /// <param name="gap">The gap.</param>
     /// <param name="padding">The padding.</param>
-    /// <param name="align">The align.</param>
+    /// <param name="anchor">The anchor.</param>
     /// <param name="stretch">Whether to stretch.</param>
     internal static RectTransform Row(
         Transform parent,
         string name,
         float gap = 0f,
         RectOffset padding = null,
-        TextAnchor align = TextAnchor.MiddleLeft,
+        TextAnchor anchor = TextAnchor.MiddleLeft,
         bool stretch = false)
     {
-        var row = Group<HorizontalLayoutGroup>(parent, name, gap, padding, align);
+        var row = Group<HorizontalLayoutGroup>(parent, name, gap, padding, anchor);
         // Row children are otherwise only as tall as they ask; a true stretch hands them the row's
         // full height, which a row of cards of mixed heights uses to even them out.
         row.GetComponent<HorizontalLayoutGroup>().childForceExpandHeight = stretch;
@@ -297,7 +296,7 @@ internal static class TaldatiaUi
     /// <param name="text">The text.</param>
     /// <param name="wrap">Whether to wrap.</param>
     /// <param name="size">The size.</param>
-    internal static TextMeshProUGUI Text(Transform parent, TaldatiaTextStyle style, string text, bool wrap = false, float? size = null)
+    internal static TextMeshProUGUI Text(Transform parent, TaldatiaTextStyle style, string text = "", bool wrap = false, float? size = null)
     {
         var label = Box(parent, "Text").gameObject.AddComponent<TextMeshProUGUI>();
         style.Apply(label);

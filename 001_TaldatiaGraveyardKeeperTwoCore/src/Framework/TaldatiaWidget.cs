@@ -7,7 +7,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework;
 
 internal abstract class TaldatiaWidget
 {
-    protected TaldatiaWidget(RectTransform root, TextMeshProUGUI label)
+    protected TaldatiaWidget(RectTransform root, TextMeshProUGUI label = null)
     {
         Root = root;
         Label = label;

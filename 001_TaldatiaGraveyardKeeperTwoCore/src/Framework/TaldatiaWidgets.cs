@@ -297,9 +297,9 @@ internal static class TaldatiaWidgets
 
     internal static SettingParts InputRow(Transform parent)
     {
-        RectTransform parts = TaldatiaUi.Fill(TaldatiaUi.Row(parent, "Input", 0f, firstFits: false));
+        RectTransform parts = TaldatiaUi.Fill(TaldatiaUi.Row(parent, "Input", 0f));
 
-        RectTransform control = TaldatiaUi.Fill(TaldatiaUi.Row(parts, "Control", _artGap, firstFits: false));
+        RectTransform control = TaldatiaUi.Fill(TaldatiaUi.Row(parts, "Control", _artGap));
 
         return new SettingParts(parts, null, control);
     }

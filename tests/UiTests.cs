@@ -1,0 +1,133 @@
+using BepInEx.Configuration;
+using LazyBearTechnology;
+using Taldatia.GraveyardKeeperTwo.Core.Framework;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Taldatia.Tests;
+
+public class UiTests
+{
+    private static IEnumerable<Transform> All() =>
+        UnityEngine.Object.FindObjectsByType<Transform>(FindObjectsInactive.Include, FindObjectsSortMode.None);
+
+    private static GameObject Window(string name) => All().Select(t => t.gameObject).FirstOrDefault(o => o.name == name);
+
+    /// <summary>The topmost shown page window.</summary>
+    private static GameObject Page() =>
+        All().Select(t => t.gameObject).Where(o => o.name.StartsWith("TaldatiaPageWindow") && o.activeSelf).MaxBy(o => o.name);
+
+    private static IEnumerable<string> Texts(GameObject root) =>
+        root.GetComponentsInChildren<TMP_Text>(true).Select(t => t.text);
+
+    /// <summary>Clicks the button of a shown window that carries this label.</summary>
+    private static void Click(GameObject root, string label) =>
+        root.GetComponentsInChildren<Button>(true)
+            .First(b => b.GetComponentsInChildren<TMP_Text>(true).Any(t => t.text == label)).onClick.Invoke();
+
+    private static void Press(TestGame game, GameKey key)
+    {
+        LazyInput.PressKey(key);
+        game.Step();
+        LazyInput.ReleaseKey(key);
+    }
+
+    [Fact]
+    public void TheUiFacadeOpensEachWindowAndTheSaveEndClosesThem()
+    {
+        using var game = new TestGame();
+        LazyUI.Init();
+        GameBalance.Me.itemDefinitions.Add(new ItemDef { id = "bone" });
+        game.StartNewGame();
+        TaldatiaPluginUI ui = TaldatiaCorePlugin.Instance.UI;
+        var heard = new List<string>();
+
+        ui.ShowPrompt("Label", "old", text => heard.Add("saved " + text));
+        Page().GetComponentInChildren<TMP_InputField>().text = "Crypt";
+        Click(Page(), "btn_ok");
+        ui.ShowConfirm("Sure?", "Really?", () => heard.Add("yes"));
+        Click(Page(), "btn_yes");
+        ui.ShowMenu([new TaldatiaMenuItem("Pick", () => heard.Add("picked"))]);
+        Press(game, GameKey.Down);
+        Press(game, GameKey.Select);
+        Assert.Equal(["saved Crypt", "yes", "picked"], heard);
+
+        ui.ShowMessage("Note", "Something happened");
+        Assert.Contains("Something happened", Texts(Page()));
+        ui.ShowPage("Own page", (page, close) => page.Add(new TaldatiaText("Hello")));
+        Assert.Contains("Hello", Texts(Page()));
+        ui.ShowItemCount("bone", 1, 5, count => { });
+        ui.OpenStorage(new Dictionary<string, int> { ["bone"] = 3 }, "chest", 4);
+        ui.ShowItemPicker(id => true, id => { });
+        Assert.True(LazyUI.GetWindow<UIItemCountWindow>().IsShown);
+        Assert.True(LazyUI.GetWindow<UIChestWindow>().IsShown);
+        Assert.True(LazyUI.GetWindow<UIMultiInventoryWindow>().IsShown);
+
+        UnityEngine.Object.Destroy(MainGame.Instance.gameObject);
+        game.Step(2);
+        Assert.Null(Page());
+        Assert.False(LazyUI.GetWindow<UIItemCountWindow>().IsShown);
+        Assert.False(LazyUI.GetWindow<UIChestWindow>().IsShown);
+        Assert.False(LazyUI.GetWindow<UIMultiInventoryWindow>().IsShown);
+    }
+
+    [Fact]
+    public void TheInfoPanelShowsTheCoreLineAndAPopupUntilItIsDisposed()
+    {
+        using var game = new TestGame();
+        LazyUI.Init();
+        var panel = LazyUI.Get<UIMainMenuInfoPanel>();
+        IDisposable popup = TaldatiaCorePlugin.Instance.MainMenu.AddPopup("News", "A new version is out");
+        panel.SetMenuOnlyLabelsVisible(true);
+
+        Assert.Equal("Taldatia Core 2.2.0", panel.transform.Find("MenuOnlyLabels/TaldatiaCoreLine").GetComponent<TMP_Text>().text);
+        Assert.Equal(["News", "A new version is out"], Texts(panel.transform.Find("TaldatiaPopups").gameObject));
+        popup.Dispose();
+        Assert.Null(panel.transform.Find("TaldatiaPopups"));
+    }
+
+    [Fact]
+    public void TheWorldUiFadeAndDebugWindowWorkAndEndWithThePlugin()
+    {
+        var game = new TestGame();
+        LazyUI.Init();
+        game.StartNewGame();
+        TaldatiaCorePlugin core = TaldatiaCorePlugin.Instance;
+        var key = core.Config.Bind("Test", "DebugWindow", new KeyboardShortcut(KeyCode.F8, KeyCode.LeftControl), "");
+        int drawn = 0;
+        TaldatiaGuiWindow window = core.UI.CreateDebugWindow("Debug", () => drawn++, key);
+        game.Step();
+        Assert.Equal(0, drawn);
+        Input.SetKey(KeyCode.LeftControl, true);
+        Input.SetKey(KeyCode.F8, true);
+        game.Step(2);
+        Assert.True(window.IsOpen);
+        Assert.True(drawn > 0);
+
+        bool ranWhileBlack = false;
+        core.UI.FadeThrough(() => ranWhileBlack = true);
+        game.Step();
+        Assert.False(ranWhileBlack);
+        game.Step(60);
+        Assert.True(ranWhileBlack);
+        TaldatiaUI.Notify("errand_lapsed");
+        Assert.Contains("errand_lapsed", HarmonyLib.Traverse.Create(LazySingleton<UINotificator>.Instance).Field<List<string>>("shown").Value);
+
+        TaldatiaInteractionHint hint = core.UI.CreateHint();
+        hint.Show(Vector3.zero, "Read", GameKey.Interaction);
+        TaldatiaBubble bubble = core.UI.CreateBubble();
+        bubble.Show(Vector3.one, "skull");
+        core.UI.ShowKeyHints(new TaldatiaKeyHint(GameKey.Back, new TaldatiaBinding<string>("Leave")));
+        game.Step();
+        var bubbles = UIObjectBubbleManager.Instance;
+        Assert.True(bubbles.TryGetDisplayedBubble(((IBubbleDrawable)hint).BubbleDrawableUniqueId, out _));
+        Assert.True(bubbles.TryGetDisplayedBubble(((IBubbleDrawable)bubble).BubbleDrawableUniqueId, out _));
+        Assert.Contains("Leave", Texts(Window("TaldatiaKeyHints")));
+
+        game.Dispose();
+        Assert.False(bubbles.TryGetDisplayedBubble(((IBubbleDrawable)hint).BubbleDrawableUniqueId, out _));
+        Assert.False(bubbles.TryGetDisplayedBubble(((IBubbleDrawable)bubble).BubbleDrawableUniqueId, out _));
+    }
+}
