@@ -130,4 +130,36 @@ public class UiTests
         Assert.False(bubbles.TryGetDisplayedBubble(((IBubbleDrawable)hint).BubbleDrawableUniqueId, out _));
         Assert.False(bubbles.TryGetDisplayedBubble(((IBubbleDrawable)bubble).BubbleDrawableUniqueId, out _));
     }
+
+    [Fact]
+    public void TheMenusModSettingsButtonOpensTheModsScreenAndFollowsItsSetting()
+    {
+        using var game = new TestGame();
+        LazyUI.Init();
+        var menu = LazyUI.GetWindow<UIMainMenuWindow>();
+        menu.Open(null);
+        Transform buttons = menu.transform.Find("Buttons");
+        Assert.Equal(buttons.Find("Settings").GetSiblingIndex() + 1, buttons.Find("TaldatiaModSettingsButton").GetSiblingIndex());
+
+        buttons.Find("TaldatiaModSettingsButton").GetComponent<Button>().onClick.Invoke();
+        Assert.False(menu.IsShown);
+        Assert.Contains("Taldatia Core", Texts(Page()));
+        Press(game, GameKey.Back);
+        Assert.Null(Page());
+        Assert.True(menu.IsShown);
+
+        var show = TaldatiaCorePlugin.Instance.Config.Bind("Mods Window", "ShowModSettings", true, "");
+        show.Value = false;
+        Assert.Null(buttons.Find("TaldatiaModSettingsButton"));
+        show.Value = true;
+        Assert.NotNull(buttons.Find("TaldatiaModSettingsButton"));
+
+        game.StartNewGame();
+        var pause = LazyUI.GetWindow<UIGamePauseWindow>();
+        pause.Open(null);
+        pause.transform.Find("Buttons/TaldatiaModSettingsButton").GetComponent<Button>().onClick.Invoke();
+        Page().transform.Find("GenericWIndowLayout/Frame/CloseButton").GetComponent<Button>().onClick.Invoke();
+        Assert.Null(Page());
+        Assert.True(pause.IsShown);
+    }
 }

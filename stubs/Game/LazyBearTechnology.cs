@@ -209,6 +209,7 @@ namespace LazyBearTechnology
         private void Awake()
         {
             BuildParts();
+            closeButton.onClick.AddListener(Close);
             GamepadNavigationController = UIParts.Get<GamepadNavigationController>(gameObject);
         }
 
