@@ -27,6 +27,14 @@ public class UiTests
         root.GetComponentsInChildren<Button>(true)
             .First(b => b.GetComponentsInChildren<TMP_Text>(true).Any(t => t.text == label)).onClick.Invoke();
 
+    /// <summary>Clicks the shown entry or button that shows this text.</summary>
+    private static void Pick(GameObject root, string text)
+    {
+        Transform at = root.GetComponentsInChildren<TMP_Text>().First(t => t.text == text).transform;
+        while (at.GetComponent<Button>() == null) at = at.parent;
+        at.GetComponent<Button>().onClick.Invoke();
+    }
+
     private static void Press(TestGame game, GameKey key)
     {
         LazyInput.PressKey(key);
@@ -161,5 +169,42 @@ public class UiTests
         Page().transform.Find("GenericWIndowLayout/Frame/CloseButton").GetComponent<Button>().onClick.Invoke();
         Assert.Null(Page());
         Assert.True(pause.IsShown);
+    }
+
+    /// <summary>The names in the Mods screen's list, top to bottom.</summary>
+    private static List<string> Entries(GameObject screen) =>
+        screen.GetComponentsInChildren<TMP_Text>()
+            .Where(t => t.transform.parent.name == "Entry" && t.transform.parent.parent.name == t.text).Select(t => t.text).ToList();
+
+    private static GameObject OpenModsScreen(TestGame game)
+    {
+        LazyUI.Init();
+        var menu = LazyUI.GetWindow<UIMainMenuWindow>();
+        menu.Open(null);
+        menu.transform.Find("Buttons/TaldatiaModSettingsButton").GetComponent<Button>().onClick.Invoke();
+        game.Step(2);
+        return Page();
+    }
+
+    [Fact]
+    public void TheModsScreenListsThePluginsWithCoreFirstAndTheGroupFolded()
+    {
+        using var game = new TestGame(typeof(PackOnePlugin).Assembly);
+        GameObject screen = OpenModsScreen(game);
+        List<string> entries = Entries(screen);
+        Assert.Equal("Taldatia Core", entries[0]);
+        Assert.Contains("Test Pack", entries);
+        Assert.DoesNotContain("Pack One", entries);
+
+        Pick(screen, "Test Pack");
+        game.Step(2);
+        Assert.Equal(["Pack One", "Pack Two"], Entries(screen).Where(e => e.StartsWith("Pack")));
+        Pick(screen, "Pack One");
+        game.Step(2);
+        Assert.Subset(Texts(screen).ToHashSet(), new HashSet<string> { "Lights the graveyard.", "1.2.0", "by Tester", "Nexus", "Lanterns", "Back to Group" });
+        Assert.DoesNotContain("Website", Texts(screen));
+        Pick(screen, "Back to Group");
+        game.Step(2);
+        Assert.Contains("2 mods", Texts(screen.transform.Find("GenericWIndowLayout/Content/Page").gameObject).Take(8));
     }
 }

@@ -1,0 +1,27 @@
+using BepInEx.Configuration;
+using Taldatia.GraveyardKeeperTwo.Core.Framework;
+
+namespace Taldatia.Tests;
+
+[BepInEx.BepInPlugin("Taldatia.Tests.PackOne", "Pack One", "1.2.0")]
+[BepInEx.BepInDependency("Taldatia.GraveyardKeeperTwo.Core")]
+public class PackOnePlugin : TaldatiaFrameworkPlugin<PackOnePlugin>
+{
+    public static ConfigEntry<bool> Lanterns;
+
+    protected override TaldatiaModInfo ModInfo => new()
+    {
+        ModGroupName = "Test Pack", Author = "Tester", Description = "Lights the graveyard.",
+        NexusLink = "https://www.nexusmods.com/mods/1", WebsiteLink = "http://not-https.example",
+    };
+
+    protected override void BindConfig(ConfigFile config) =>
+        Lanterns = config.Bind("Lights", "Lanterns", true, "Lanterns along the paths.");
+}
+
+[BepInEx.BepInPlugin("Taldatia.Tests.PackTwo", "Pack Two", "0.3.0")]
+[BepInEx.BepInDependency("Taldatia.GraveyardKeeperTwo.Core")]
+public class PackTwoPlugin : TaldatiaFrameworkPlugin<PackTwoPlugin>
+{
+    protected override TaldatiaModInfo ModInfo => new() { ModGroupName = "Test Pack", Author = "Tester" };
+}
