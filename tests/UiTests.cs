@@ -19,6 +19,15 @@ public class UiTests
     private static GameObject Page() =>
         All().Select(t => t.gameObject).Where(o => o.name.StartsWith("TaldatiaPageWindow") && o.activeSelf).MaxBy(o => o.name);
 
+    /// <summary>The shown settings row with this name, or null.</summary>
+    private static GameObject Row(GameObject screen, string name) =>
+        screen.GetComponentsInChildren<TMP_Text>().FirstOrDefault(t => t.text == name && t.transform.parent.parent.name == "Field")?.transform.parent.parent.gameObject;
+
+    private static void ClickNamed(GameObject root, string name) =>
+        root.GetComponentsInChildren<Button>().First(b => b.name == name).onClick.Invoke();
+
+    private static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+
     private static IEnumerable<string> Texts(GameObject root) =>
         root.GetComponentsInChildren<TMP_Text>(true).Select(t => t.text);
 
@@ -206,5 +215,39 @@ public class UiTests
         Pick(screen, "Back to Group");
         game.Step(2);
         Assert.Contains("2 mods", Texts(screen.transform.Find("GenericWIndowLayout/Content/Page").gameObject).Take(8));
+    }
+
+    [Fact]
+    public void APluginsSettingIsChangedOnItsPageAndSaved()
+    {
+        using var game = new TestGame(typeof(PackOnePlugin).Assembly);
+        GameObject screen = OpenModsScreen(game);
+        Pick(screen, "Test Pack");
+        game.Step(2);
+        Pick(screen, "Pack One");
+        game.Step(2);
+        ClickNamed(Row(screen, "Lanterns"), "ToRight");
+        var motto = Row(screen, "Motto").GetComponentInChildren<TMP_InputField>();
+        motto.ActivateInputField();
+        motto.text = "Sleep tight";
+        motto.DeactivateInputField();
+        Assert.True(PackOnePlugin.Lanterns.Value);
+
+        screen.GetComponentsInChildren<TMP_InputField>().First(f => Texts(f.gameObject).Contains("Search settings")).text = "carved";
+        game.Step(30);
+        Assert.Null(Row(screen, "Lanterns"));
+        Assert.NotNull(Row(screen, "Motto"));
+
+        Pick(screen, "Save");
+        Pick(Page(), "btn_yes");
+        Assert.False(PackOnePlugin.Lanterns.Value);
+        Assert.Equal("Sleep tight", PackOnePlugin.Motto.Value);
+        Assert.Contains("Lanterns = false", File.ReadAllText(PackOnePlugin.Instance.Config.ConfigFilePath));
+
+        ClickNamed(Row(screen, "Motto"), "RedButtonWithTextStretch");
+        Pick(screen, "Taldatia Core");
+        Assert.Contains("Unsaved changes", Texts(Page()));
+        Pick(Page(), "Discard");
+        Assert.Equal("Sleep tight", PackOnePlugin.Motto.Value);
     }
 }

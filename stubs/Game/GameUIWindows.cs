@@ -110,6 +110,13 @@ public class UISwitchButton : MonoBehaviour
         if (notify) onChanged?.Invoke(this.index);
     }
 
+    /// <summary>The arrows step the choice, as the keys do.</summary>
+    private void Awake()
+    {
+        increaseButton?.onClick.AddListener(() => Step(1));
+        decreaseButton?.onClick.AddListener(() => Step(-1));
+    }
+
     private void Update()
     {
         if (!UIFocus.Has(gamepadNavigationItem)) return;
@@ -162,6 +169,13 @@ public class UISlider : MonoBehaviour
         this.onValueChanged = onValueChanged;
         this.minValue = minValue;
         this.step = step;
+    }
+
+    /// <summary>The plus and minus buttons move the slider a notch, as the keys do.</summary>
+    private void Awake()
+    {
+        increaseButton?.onClick.AddListener(() => Nudge(1));
+        decreaseButton?.onClick.AddListener(() => Nudge(-1));
     }
 
     private void Update()

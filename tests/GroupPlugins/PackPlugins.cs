@@ -8,6 +8,7 @@ namespace Taldatia.Tests;
 public class PackOnePlugin : TaldatiaFrameworkPlugin<PackOnePlugin>
 {
     public static ConfigEntry<bool> Lanterns;
+    public static ConfigEntry<string> Motto;
 
     protected override TaldatiaModInfo ModInfo => new()
     {
@@ -15,8 +16,11 @@ public class PackOnePlugin : TaldatiaFrameworkPlugin<PackOnePlugin>
         NexusLink = "https://www.nexusmods.com/mods/1", WebsiteLink = "http://not-https.example",
     };
 
-    protected override void BindConfig(ConfigFile config) =>
+    protected override void BindConfig(ConfigFile config)
+    {
         Lanterns = config.Bind("Lights", "Lanterns", true, "Lanterns along the paths.");
+        Motto = config.Bind("Lights", "Motto", "Rest well", "Carved over the gate.");
+    }
 }
 
 [BepInEx.BepInPlugin("Taldatia.Tests.PackTwo", "Pack Two", "0.3.0")]
