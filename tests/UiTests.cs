@@ -250,4 +250,37 @@ public class UiTests
         Pick(Page(), "Discard");
         Assert.Equal("Sleep tight", PackOnePlugin.Motto.Value);
     }
+
+    [Fact]
+    public void AKeyIsReboundWithItsModifiersAndEscCancelsAndBackspaceClears()
+    {
+        using var game = new TestGame(typeof(PackOnePlugin).Assembly);
+        GameObject screen = OpenModsScreen(game);
+        Pick(screen, "Test Pack");
+        game.Step(2);
+        Pick(screen, "Pack One");
+        game.Step(2);
+        GameObject row = Row(screen, "LightKey");
+        ClickNamed(row, "Art");
+        Input.SetKey(KeyCode.LeftShift, true);
+        Input.SetKey(KeyCode.L, true);
+        game.Step(2);
+        Input.SetKey(KeyCode.LeftShift, false);
+        Input.SetKey(KeyCode.L, false);
+        game.Step();
+        Assert.Contains("LeftShift + L", Texts(row));
+        ClickNamed(row, "Art");
+        Input.SetKey(KeyCode.Escape, true);
+        game.Step(2);
+        Input.SetKey(KeyCode.Escape, false);
+        Assert.Contains("LeftShift + L", Texts(row));
+        Pick(screen, "Save");
+        Pick(Page(), "btn_yes");
+        Assert.Equal(new KeyboardShortcut(KeyCode.L, KeyCode.LeftShift).Serialize(), PackOnePlugin.LightKey.Value.Serialize());
+        ClickNamed(row, "Art");
+        Input.SetKey(KeyCode.Backspace, true);
+        game.Step(2);
+        Input.SetKey(KeyCode.Backspace, false);
+        Assert.Contains("None", Texts(row));
+    }
 }

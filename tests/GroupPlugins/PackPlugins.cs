@@ -9,6 +9,7 @@ public class PackOnePlugin : TaldatiaFrameworkPlugin<PackOnePlugin>
 {
     public static ConfigEntry<bool> Lanterns;
     public static ConfigEntry<string> Motto;
+    public static ConfigEntry<KeyboardShortcut> LightKey;
 
     protected override TaldatiaModInfo ModInfo => new()
     {
@@ -19,6 +20,7 @@ public class PackOnePlugin : TaldatiaFrameworkPlugin<PackOnePlugin>
     protected override void BindConfig(ConfigFile config)
     {
         Lanterns = config.Bind("Lights", "Lanterns", true, "Lanterns along the paths.");
+        LightKey = config.Bind("Lights", "LightKey", new KeyboardShortcut(UnityEngine.KeyCode.F6), "Lights them all.");
         Motto = config.Bind("Lights", "Motto", "Rest well", "Carved over the gate.");
     }
 }
