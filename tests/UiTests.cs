@@ -283,4 +283,39 @@ public class UiTests
         Input.SetKey(KeyCode.Backspace, false);
         Assert.Contains("None", Texts(row));
     }
+
+    [Fact]
+    public void TheModsScreenWorksWithAGamepad()
+    {
+        using var game = new TestGame(typeof(PackOnePlugin).Assembly);
+        LazyInput.IsGamepadActive = true;
+        try
+        {
+            PackOnePlugin.Instance.UI.AddSettingsPage("Extra", page => page.Add(new TaldatiaText("The extra tab")));
+            GameObject screen = OpenModsScreen(game);
+            Pick(screen, "Test Pack");
+            game.Step(2);
+            Pick(screen, "Pack One");
+            game.Step(2);
+
+            Press(game, GameKey.NextTab);
+            game.Step();
+            Assert.Contains("The extra tab", Texts(screen));
+            Press(game, GameKey.PrevTab);
+            game.Step();
+            Assert.DoesNotContain("The extra tab", Texts(screen));
+
+            var lanterns = Row(screen, "Lanterns").GetComponentInChildren<GamepadNavigationItem>();
+            screen.GetComponent<GamepadNavigationController>().SetFocusedItem(lanterns);
+            Press(game, GameKey.DpadRight);
+            Press(game, GameKey.Action);
+            Assert.Contains("Save changes", Texts(Page()));
+            Press(game, GameKey.Select);
+            Assert.False(PackOnePlugin.Lanterns.Value);
+        }
+        finally
+        {
+            LazyInput.IsGamepadActive = false;
+        }
+    }
 }
