@@ -227,6 +227,9 @@ public class UiTests
         Pick(screen, "Pack One");
         game.Step(2);
         ClickNamed(Row(screen, "Lanterns"), "ToRight");
+        Assert.Contains("Off since a game update changed", string.Join(" ", Texts(Row(screen, "Fireflies"))));
+        Assert.False(Row(screen, "Fireflies").GetComponent<CanvasGroup>().interactable);
+        ClickNamed(Row(screen, "Enabled"), "ToRight");
         var motto = Row(screen, "Motto").GetComponentInChildren<TMP_InputField>();
         motto.ActivateInputField();
         motto.text = "Sleep tight";
@@ -243,6 +246,8 @@ public class UiTests
         Assert.False(PackOnePlugin.Lanterns.Value);
         Assert.Equal("Sleep tight", PackOnePlugin.Motto.Value);
         Assert.Contains("Lanterns = false", File.ReadAllText(PackOnePlugin.Instance.Config.ConfigFilePath));
+        Assert.Contains("Restart needed", Texts(Page()));
+        Pick(Page(), "btn_ok");
 
         ClickNamed(Row(screen, "Motto"), "RedButtonWithTextStretch");
         Pick(screen, "Taldatia Core");

@@ -1,4 +1,5 @@
 using BepInEx.Configuration;
+using HarmonyLib;
 using Taldatia.GraveyardKeeperTwo.Core.Framework;
 
 namespace Taldatia.Tests;
@@ -10,6 +11,7 @@ public class PackOnePlugin : TaldatiaFrameworkPlugin<PackOnePlugin>
     public static ConfigEntry<bool> Lanterns;
     public static ConfigEntry<string> Motto;
     public static ConfigEntry<KeyboardShortcut> LightKey;
+    public static ConfigEntry<bool> Fireflies;
 
     protected override TaldatiaModInfo ModInfo => new()
     {
@@ -21,6 +23,7 @@ public class PackOnePlugin : TaldatiaFrameworkPlugin<PackOnePlugin>
     {
         Lanterns = config.Bind("Lights", "Lanterns", true, "Lanterns along the paths.");
         LightKey = config.Bind("Lights", "LightKey", new KeyboardShortcut(UnityEngine.KeyCode.F6), "Lights them all.");
+        Fireflies = config.Bind("Lights", "Fireflies", true, "Patched where the game has since changed.");
         Motto = config.Bind("Lights", "Motto", "Rest well", "Carved over the gate.");
     }
 }
@@ -30,4 +33,12 @@ public class PackOnePlugin : TaldatiaFrameworkPlugin<PackOnePlugin>
 public class PackTwoPlugin : TaldatiaFrameworkPlugin<PackTwoPlugin>
 {
     protected override TaldatiaModInfo ModInfo => new() { ModGroupName = "Test Pack", Author = "Tester" };
+}
+
+/// <summary>A feature whose game method is gone, so its setting's row shows as broken.</summary>
+[HarmonyPatch(typeof(FishingDef), "GetAvailableLures")]
+[TaldatiaFeature("Fireflies")]
+internal static class FirefliesPatch
+{
+    private static void Postfix() { }
 }
