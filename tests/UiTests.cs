@@ -71,8 +71,11 @@ public class UiTests
         Press(game, GameKey.Select);
         Assert.Equal(["saved Crypt", "yes", "picked"], heard);
 
+        var clock = new GameObject("Environment").AddComponent<EnvironmentEngine>();
         ui.ShowMessage("Note", "Something happened");
         Assert.Contains("Something happened", Texts(Page()));
+        clock.IsPaused = false;
+        Assert.True(clock.IsPaused);
         ui.ShowPage("Own page", (page, close) => page.Add(new TaldatiaText("Hello")));
         Assert.Contains("Hello", Texts(Page()));
         ui.ShowItemCount("bone", 1, 5, count => { });
@@ -88,6 +91,7 @@ public class UiTests
         Assert.False(LazyUI.GetWindow<UIItemCountWindow>().IsShown);
         Assert.False(LazyUI.GetWindow<UIChestWindow>().IsShown);
         Assert.False(LazyUI.GetWindow<UIMultiInventoryWindow>().IsShown);
+        Assert.False(clock.IsPaused);
     }
 
     [Fact]
