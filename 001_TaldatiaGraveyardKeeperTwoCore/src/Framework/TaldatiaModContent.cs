@@ -1819,7 +1819,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
                     new TaldatiaModOwned(TaldatiaBalance.AddedIds<CraftDefBase>(), CraftExists, Array.Empty<string>()),
                     new TaldatiaModOwned(TaldatiaBalance.AddedIds<WGODef>(), StationExists, Array.Empty<string>()),
                     new TaldatiaModOwned(TaldatiaModels.AddedPartIds(), PartExists, Array.Empty<string>()),
-                    new TaldatiaModOwned(TaldatiaBalance.AddedIds<QuestDef>(), QuestExists, Array.Empty<string>()));
+                    new TaldatiaModOwned(new HashSet<string>(TaldatiaBalance.AddedIds<QuestDef>().Concat(TaldatiaQuests.AddedIds)), QuestExists, Array.Empty<string>()));
             }
 
             /// <summary>

@@ -100,7 +100,12 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
         internal static string OwnerName(string ownerGuid) =>
             Chainloader.PluginInfos.TryGetValue(ownerGuid, out BepInEx.PluginInfo info) ? info.Metadata.Name : ownerGuid;
 
-        internal static bool HasDefinition(string questId) => _entries.ContainsKey(questId);
+        /// <summary>Whether the quest is defined, by a plug-in or by the game's balance.</summary>
+        internal static bool HasDefinition(string questId) =>
+            _entries.ContainsKey(questId) || TaldatiaBalance.Loaded?.GetDataOrNull<QuestDef>(questId) != null;
+
+        /// <summary>The ids of the quests the plug-ins add.</summary>
+        internal static IEnumerable<string> AddedIds => _entries.Keys;
 
         internal static Func<Color> LineColorOf(string questId) => _entries.TryGetValue(questId, out Entry entry) ? entry.Color : null;
 
