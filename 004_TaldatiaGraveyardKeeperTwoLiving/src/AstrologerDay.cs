@@ -60,10 +60,10 @@ namespace Taldatia.GraveyardKeeperTwo.LivingTown {
             // towards his stand.
             return new TaldatiaNpcSteps()
                 .Walk(spot)
-                .Face(Direction.Down)
+                .Face(Direction.South)
                 .WaitGameMinutes(15f, 30f)
                 .Walk(_home)
-                .Face(Direction.Up);
+                .Face(Direction.North);
         }
 
         private static void Log(string line) {

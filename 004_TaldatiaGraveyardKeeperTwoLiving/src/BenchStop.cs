@@ -141,7 +141,7 @@ namespace Taldatia.GraveyardKeeperTwo.LivingTown
                 {
                     // The bench's depth within its plot sets the facing. Past the 1.5 path line in
                     // a 3-deep plot it faces down, otherwise up.
-                    return relative.z > _plotPath ? Direction.D : Direction.U;
+                    return relative.z > _plotPath ? Direction.South : Direction.North;
                 }
             }
 
@@ -166,7 +166,7 @@ namespace Taldatia.GraveyardKeeperTwo.LivingTown
         {
             var seats = new List<(Vector3 seat, Vector3 edge)>();
             // A bench facing down has its seats further back (-0.23) than one facing up (-0.06).
-            var depth = facing == Direction.U ? _seatDepthFacingUp : _seatDepthFacingDown;
+            var depth = facing == Direction.North ? _seatDepthFacingUp : _seatDepthFacingDown;
             foreach (var side in new[] { -_seatSide, _seatSide })
             {
                 var seat = bench.Position + new Vector3(side, 0f, depth);
@@ -186,7 +186,7 @@ namespace Taldatia.GraveyardKeeperTwo.LivingTown
         {
             // A bench facing up is stepped onto from behind, on the +z side. A bench facing down
             // is stepped onto from the -z side.
-            var away = facing == Direction.U ? Vector3.forward : Vector3.back;
+            var away = facing == Direction.North ? Vector3.forward : Vector3.back;
             // Tries 0.05, 0.10 and so on up to 0.5. The float sum can drift, so the last step may
             // be skipped.
             for (var step = _edgeStep; step <= _edgeRange; step += _edgeStep)

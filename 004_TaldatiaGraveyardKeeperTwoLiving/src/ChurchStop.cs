@@ -36,13 +36,13 @@ namespace Taldatia.GraveyardKeeperTwo.LivingTown
         /// </summary>
         public int Capacity()
         {
-            // Gives 0 on Saturday, matching Plan, which turns every visitor away that day.
-            return TaldatiaClock.Weekday == TaldatiaWeekday.Sat ? 0 : Seats().Count();
+            // Gives 0 on the sermon day, matching Plan, which turns every visitor away that day.
+            return TaldatiaClock.Weekday == TaldatiaWeekday.Wrath ? 0 : Seats().Count();
         }
 
         public TaldatiaNpcSteps Plan(TaldatiaNpc npc, GraveyardVisitors visitors, int stay)
         {
-            if (TaldatiaClock.Weekday == TaldatiaWeekday.Sat)
+            if (TaldatiaClock.Weekday == TaldatiaWeekday.Wrath)
             {
                 GraveyardVisitors.Log("it is the sermon day, so " + npc.Id + " skips the church.");
                 return null;

@@ -64,7 +64,7 @@ internal sealed class ChurchVisits
     /// </summary>
     private bool IsOpen => TaldatiaClock.TimeOfDay >= _opens
                            && TaldatiaClock.TimeOfDay < (_funeral.IsOn ? 0.375f : _closes);
-    private static bool IsSermonDay => TaldatiaClock.Weekday == TaldatiaWeekday.Saturday;
+    private static bool IsSermonDay => TaldatiaClock.Weekday == TaldatiaWeekday.Wrath;
     /// <summary>
     /// Absolute game minutes; day 3 gives (3 + 0.6667) * 1440 = 5280.
     /// </summary>

@@ -168,9 +168,9 @@ namespace Taldatia.GraveyardKeeperTwo.LivingTown
         /// </summary>
         private void PayForParcel(TaldatiaQuestRun run)
         {
-            // Only a run whose status reads Cancelled is charged; a null run or a switch-off skips
-            // the charge.
-            if (_turningOff || _errand.Status != QuestStatus.Cancelled || run == null)
+            // OnCancel runs before the quest is reset, so an accepted errand still reads InProgress;
+            // one never accepted, a null run or a switch-off skips the charge.
+            if (_turningOff || _errand.Status != QuestStatus.InProgress || run == null)
             {
                 return;
             }

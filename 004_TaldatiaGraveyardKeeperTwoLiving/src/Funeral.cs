@@ -146,7 +146,7 @@ namespace Taldatia.GraveyardKeeperTwo.LivingTown
                 GraveyardVisitors.Log("funeral, no new grave was filled in, so none today.");
                 return;
             }
-            if (TaldatiaClock.Weekday == TaldatiaWeekday.Friday)
+            if (TaldatiaClock.Weekday == TaldatiaWeekday.Wrath)
             {
                 GraveyardVisitors.Log("funeral, a new grave was filled in but it is the sermon day, so tomorrow.");
                 return;

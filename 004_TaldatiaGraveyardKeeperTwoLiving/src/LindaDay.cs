@@ -86,7 +86,7 @@ internal sealed class LindaDay
         .Block("night", _night, b => b
             .Origin(_home)
             .Intro(s => s
-                .Walk(_barFront).WalkNavmesh(_home).Face(Direction.Left))
+                .Walk(_barFront).WalkNavmesh(_home).Face(Direction.West))
             .LateIntro(s => s
                 .FireEvent("tp_to_tavern"))
             .Loop(s => s
@@ -106,7 +106,7 @@ internal sealed class LindaDay
                 .RunCode(_ => _performer = null)
                 .WalkNavmesh("port_concert_doctor_scene")
                 .Walk("tavern_port_road_left_01")
-                .WalkNavmesh(_catX, _catZ).Face(Direction.Up)
+                .WalkNavmesh(_catX, _catZ).Face(Direction.North)
                 .FireEvent("tp_to_spot"))
             .LateIntro(s => s
                 .RunCode(_ => _performer = null)
@@ -128,14 +128,14 @@ internal sealed class LindaDay
         .WalkNavmesh("linda_cough_refugees_linda_02")
         .Walk("tavern_port_road_left_02")
         .WalkNavmesh(_entrance)
-        .Face(Direction.Left);
+        .Face(Direction.West);
 
     /// <summary>Over to the concert spot, where she stays playing.</summary>
     private TaldatiaNpcSteps Sing() => new TaldatiaNpcSteps()
         .WalkNavmesh("port_concert_linda_start")
         .Walk("port_concert_linda_spot")
         .Animate("custom_loop_01_enter")
-        .Face(Direction.Left)
+        .Face(Direction.West)
         .RunCode(npc => _performer = npc);
 
     /// <summary>
@@ -146,29 +146,29 @@ internal sealed class LindaDay
                 .Walk("village_letter_owner_table")
                 .WalkNavmesh("port_concert_villager_03_spot")
                 .Animate("custom_02")
-                .Face(Direction.Left)
+                .Face(Direction.West)
                 .WaitGameMinutes(30, 60)
                 .WalkNavmesh("tavern_port_road_right_06")
                 .Walk(_barFront)
                 .WalkNavmesh(_home)
-                .Face(Direction.Left);
+                .Face(Direction.West);
 
     private static TaldatiaNpcSteps TableOne() => new TaldatiaNpcSteps()
                 .WalkNavmesh("linda_cough_refugees_linda_02")
                 .WalkNavmesh("tavern_port_road_left_07")
                 .Animate("custom_02")
-                .Face(Direction.Left)
+                .Face(Direction.West)
                 .WaitGameMinutes(30, 60)
                 .WalkNavmesh("tavern_port_road_right_06")
                 .Walk(_barFront)
                 .WalkNavmesh(_home)
-                .Face(Direction.Left);
+                .Face(Direction.West);
 
     /// <summary>Over to the cat and back to the entrance.</summary>
     private static TaldatiaNpcSteps Cat() => new TaldatiaNpcSteps()
                 .Walk("port_linda_02")
                 .WalkNavmesh("tavern_port_road_left_01")
-                .WalkNavmesh(_catX, _catZ).Face(Direction.Up)
+                .WalkNavmesh(_catX, _catZ).Face(Direction.North)
                 .WaitGameMinutes(15, 30)
                 .WalkNavmesh("tavern_port_road_left_01")
                 .WalkNavmesh("port_linda_02")

@@ -86,7 +86,7 @@ namespace Taldatia.GraveyardKeeperTwo.LivingTown
                 GraveyardVisitors.Log(
                     $"{npc.Id} visits the {_name} at {GraveyardVisitors.Flat(position)}, one of {free.Count} free out of {targets.Count}, and stands at {GraveyardVisitors.Flat(stand)}.");
                 return visitors.Paths.Walk(npc, new TaldatiaNpcSteps(), stand)
-                    .Face(stand.z < position.z ? Direction.U : Direction.D)
+                    .Face(stand.z < position.z ? Direction.North : Direction.South)
                     .WaitGameMinutes(stay);
             }
 
