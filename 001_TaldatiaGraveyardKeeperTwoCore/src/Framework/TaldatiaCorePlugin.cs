@@ -16,6 +16,8 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             Subscriptions.Add(TaldatiaPatchedEvents.WorldObjectRemoved(TaldatiaNavmeshBake.Remove));
             TaldatiaExpressionFunctions.Register();
             Subscriptions.Add(new TaldatiaUndo(TaldatiaMoveBuildingsLink.Detach));
+            Subscriptions.Add(TaldatiaQuests.Hook());
+            Subscriptions.Add(TaldatiaDialog.Hook());
         }
 
         internal override void Tick()
@@ -23,9 +25,11 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             TaldatiaGameEvents.Tick();
             TaldatiaPlayerGrid.Tick();
             TaldatiaPlayerAnimation.Tick();
-            TaldatiaGameMoves.Tick();
+            TaldatiaNpcs.Tick();
             TaldatiaOverhead.Check();
             TaldatiaMoveBuildingsLink.Check();
+            TaldatiaQuests.Tick();
+            TaldatiaDialog.Tick();
             base.Tick();
         }
 
@@ -42,12 +46,14 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
         private static void OnGameStarted()
         {
             TaldatiaSaves.OnGameStarted();
+            TaldatiaNpcs.OnGameStarted();
         }
 
         /// <summary>Each time the loaded save is left.</summary>
         private static void OnLeftGame()
         {
             TaldatiaNavmeshBake.OnLeftGame();
+            TaldatiaNpcs.OnLeftGame();
             TaldatiaPlayerGrid.Forget();
             TaldatiaPlayerAnimation.ReleaseAll();
             TaldatiaMovement.ReleaseAll();

@@ -26,8 +26,11 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             SessionSubscriptions = new TaldatiaSubscriptions(PluginLogger);
             Settings = new TaldatiaPluginSettings(this);
             Events = new TaldatiaPluginEvents(this);
+            Dialog = new TaldatiaPluginDialog();
+            Quests = new TaldatiaPluginQuests(this);
             Saves = new TaldatiaPluginSaves(this);
             Player = new TaldatiaPluginPlayer(this);
+            Npcs = new TaldatiaPluginNpcs(this);
             Balance = new TaldatiaPluginBalance(this);
             Techs = new TaldatiaPluginTechs(this);
             Stations = new TaldatiaPluginStations(this);
@@ -59,8 +62,13 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
 
         public TaldatiaPluginEvents Events { get; }
 
+        public TaldatiaPluginDialog Dialog { get; }
+
+        public TaldatiaPluginQuests Quests { get; }
+
         public TaldatiaPluginSaves Saves { get; }
         public TaldatiaPluginPlayer Player { get; }
+        public TaldatiaPluginNpcs Npcs { get; }
         public TaldatiaPluginBalance Balance { get; }
 
         public TaldatiaPluginTechs Techs { get; }
