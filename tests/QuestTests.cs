@@ -188,11 +188,21 @@ public class QuestTests
         game.Step();
         HUD hud = LazyUI.Get<HUD>();
         Assert.True(hud.HasWorkInteractionEvent(herm));
+        var glass = new GameObject("glass").AddComponent<UIMagnifyingGlassWidget>();
+        var white = new Texture2D(2, 2, TextureFormat.RGBA32, false);
+        white.SetPixels32(Enumerable.Repeat((Color32)Color.white, 4).ToArray());
+        AccessTools.Field(typeof(UIMagnifyingGlassWidget), "originalIconSprite").SetValue(glass, Sprite.Create(white, new Rect(0, 0, 2, 2), Vector2.zero));
+        glass.Draw(new UIMagnifyingGlassWidgetData(herm.UniqueId, false));
+        Assert.Equal(Color.red, glass.iconImage.sprite.texture.GetPixel(0, 0));
 
         quest.Start();
         game.Step();
         Assert.False(hud.HasWorkInteractionEvent(herm));
         Assert.True(hud.HasWorkInteractionEvent(linda));
+
+        Quests.Add("q_later", "herm", "Later", q => q.ReadyByCode());
+        List<QuestData> book = MainGame.Instance.GameSave.questSystemData.questCollection.quests;
+        Assert.Equal([new Vector2Int(0, 0), new Vector2Int(0, -1)], new[] { "q_marked", "q_later" }.Select(id => book.Find(data => data.id == id).treeCell));
 
         var line = new GameObject("line").AddComponent<QuestTreeConnector>();
         var piece = new GameObject("piece").AddComponent<QuestTreeConnectorElement>();
@@ -233,5 +243,24 @@ public class QuestTests
         Assert.Equal(1, MainGame.PlayerData.GetRes("money"));
         Assert.Contains(MainGame.PlayerData.Inventory.Data.Inventory, item => item.id == "bone");
         Assert.Equal(["Bye"], Answers.Answers.Select(answer => answer.Text));
+    }
+
+    [Fact]
+    public void AVendorsShopStaysShutWhileThePlugInsConditionHoldsTheVendorSayingTheLine()
+    {
+        using TestGame game = Start(out WgoData herm);
+        GameBalance.Me.wgoDefs.Add(new WGODef { id = "herm" });
+        bool closed = true, told = false;
+        ContentPlugin.Instance.Npcs.CloseTradeWhen("herm", () => closed, "shop_shut");
+        var shop = LazyUI.GetWindow<UIVendorWindow>();
+        var data = new UIVendorWindowData { Vendor = herm, OnWindowClosed = () => told = true };
+
+        shop.Open(data);
+        Assert.False(shop.IsShown);
+        Assert.Equal(["herm: shop_shut"], Listen(game));
+        Assert.True(told);
+        closed = false;
+        shop.Open(data);
+        Assert.True(shop.IsShown);
     }
 }

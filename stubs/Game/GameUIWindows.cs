@@ -110,6 +110,13 @@ public class UISwitchButton : MonoBehaviour
         if (notify) onChanged?.Invoke(this.index);
     }
 
+    /// <summary>The arrows step the choice, as the keys do.</summary>
+    private void Awake()
+    {
+        increaseButton?.onClick.AddListener(() => Step(1));
+        decreaseButton?.onClick.AddListener(() => Step(-1));
+    }
+
     private void Update()
     {
         if (!UIFocus.Has(gamepadNavigationItem)) return;
@@ -164,6 +171,13 @@ public class UISlider : MonoBehaviour
         this.step = step;
     }
 
+    /// <summary>The plus and minus buttons move the slider a notch, as the keys do.</summary>
+    private void Awake()
+    {
+        increaseButton?.onClick.AddListener(() => Nudge(1));
+        decreaseButton?.onClick.AddListener(() => Nudge(-1));
+    }
+
     private void Update()
     {
         if (!UIFocus.Has(gamepadNavigationItem)) return;
@@ -205,8 +219,9 @@ public class UIGameBindingSettingsWindow : LazyWindow<LazyWidgetDataBase>
         restoreDefaultBindings = UIParts.Button(transform, Keyboard + "ButtonContent/RedButtonWithTextStretch");
         UIParts.Part<Image>(transform, Keyboard + "ButtonContent/RedButtonWithTextStretch/Content/Back");
         UIParts.Label(transform, Keyboard + "ButtonContent/RedButtonWithTextStretch/Content/Text");
-        UIParts.Part<ScrollRect>(transform, Keyboard + "Scroll");
-        UIParts.Path(transform, Keyboard + "Scroll/Viewport/Content");
+        ScrollRect scroll = UIParts.Part<ScrollRect>(transform, Keyboard + "Scroll");
+        scroll.content = (RectTransform)UIParts.Path(transform, Keyboard + "Scroll/Viewport/Content");
+        scroll.viewport = (RectTransform)UIParts.Path(transform, Keyboard + "Scroll/Viewport");
         UIParts.Path(transform, Keyboard + "Scroll/FadeTop");
         UIParts.Path(transform, Keyboard + "Scroll/FadeBot");
     }
