@@ -202,7 +202,8 @@ public class QuestTests
 
         Quests.Add("q_later", "herm", "Later", q => q.ReadyByCode());
         List<QuestData> book = MainGame.Instance.GameSave.questSystemData.questCollection.quests;
-        Assert.Equal([new Vector2Int(0, 0), new Vector2Int(0, -1)], new[] { "q_marked", "q_later" }.Select(id => book.Find(data => data.id == id).treeCell));
+        // Parked above Living Town's request and delivery quests, which are not started either.
+        Assert.Equal([new Vector2Int(0, 0), new Vector2Int(0, -3)], new[] { "q_marked", "q_later" }.Select(id => book.Find(data => data.id == id).treeCell));
 
         var line = new GameObject("line").AddComponent<QuestTreeConnector>();
         var piece = new GameObject("piece").AddComponent<QuestTreeConnectorElement>();
