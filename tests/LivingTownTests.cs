@@ -46,9 +46,10 @@ public class LivingTownTests : IDisposable
     /// <summary>An NPC in the world; with a group, a villager of that life-sim group.</summary>
     private static WgoData Npc(string id, Vector3 at, string group = null)
     {
+        // Defined, as the game's own are, so the save keeps them.
+        GameBalance.Me.wgoDefs.Add(new WGODef { id = id, npcLifeSimGroup = group });
         if (group != null)
         {
-            GameBalance.Me.wgoDefs.Add(new WGODef { id = id, npcLifeSimGroup = group });
             var life = MainGame.Instance.GameSave.npcLifeSimulatorData;
             if (life.GetGroupById(group) == null) life.groups.Add(new NPCGroupPointOfInterestData(group));
         }
@@ -58,6 +59,8 @@ public class LivingTownTests : IDisposable
 
     private static void Grave(string id, Vector3 at)
     {
+        GameBalance.Me.wgoDefs.Add(new WGODef { id = id });
+        GameBalance.Me.itemDefinitions.Add(new ItemDef { id = "body_corpse" });
         MainGame.WorldData.AddWgoData(id, at, TaldatiaPlayer.SceneId, null, out WgoData grave, false);
         grave.inventory = Inventory.Create(1, false, null, id, null);
         grave.inventory.AddItemToInventory(new Item("body_corpse", 1), null);
