@@ -33,6 +33,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             TaldatiaMoveBuildingsLink.Check();
             TaldatiaQuests.Tick();
             TaldatiaDialog.Tick();
+            TaldatiaInteractionSpots.Tick();
             base.Tick();
             TaldatiaUI.Tick();
             TaldatiaKeyHints.Tick();

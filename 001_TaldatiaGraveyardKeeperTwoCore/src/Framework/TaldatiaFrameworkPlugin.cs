@@ -43,6 +43,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             UI = new TaldatiaPluginUI(this);
             MainMenu = new TaldatiaPluginMainMenu(this);
             Clock = new TaldatiaPluginClock(this);
+            Interactions = new TaldatiaPluginInteractions(this);
         }
 
         public BepInPlugin Metadata => Info.Metadata;
@@ -95,6 +96,8 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
         public TaldatiaPluginMainMenu MainMenu { get; }
 
         public TaldatiaPluginClock Clock { get; }
+
+        public TaldatiaPluginInteractions Interactions { get; }
 
         /// <summary>What the Mods screen tells of the plug-in and the group it is shown in.</summary>
         protected virtual TaldatiaModInfo ModInfo => null;
