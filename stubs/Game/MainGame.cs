@@ -1,6 +1,7 @@
 // Stand-in for the game's MainGame, its save (GameSave, SaveSlotData, the player's PlayerData and
 // the save's systems) and GlobalEventsSystem: plain state holders. Starting a new or continued game
-// prepares the save, puts the player and the scene's managers in place and raises GameStarted;
+// prepares the save, puts the player and the scene's managers in place, shows the objects of the
+// player's scene and raises GameStarted;
 // saving writes the GameSave into its slot's file through the game's serializer; each frame the stations' crafts tick and the world's objects take a step of their walks; leaving destroys MainGame.
 using System;
 using System.Collections.Generic;
@@ -73,6 +74,12 @@ public class MainGame : MonoBehaviour
         if (AstarPath.active == null) new GameObject("Pathfinding").AddComponent<AstarPath>();
         if (WgoDataScriptsManager.Instance == null) new GameObject("WgoDataScriptsManager").AddComponent<WgoDataScriptsManager>();
         LazyBearTechnology.LazyUI.Init();
+        // The player's scene is loaded: its objects are shown.
+        foreach (WgoData data in save.worldData.GetGameSceneDataById(save.playerData.currentGameSceneId)?.wgoDataList.Where(data => data != null && data.View == null).ToList() ?? new List<WgoData>())
+        {
+            new GameObject(data.id).AddComponent<Wgo>().Init(data);
+        }
+
         GameStarted?.Invoke();
     }
 

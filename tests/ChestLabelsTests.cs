@@ -1,0 +1,57 @@
+using LazyBearTechnology;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Taldatia.Tests;
+
+public class ChestLabelPromptTests
+{
+    private static Wgo View(WgoData data) => Resources.FindObjectsOfTypeAll<Wgo>().Single(w => w.Data == data);
+
+    /// <summary>Uses the chest's second interaction, as the player's action key does, and answers the prompt with the text.</summary>
+    private static void Label(WgoData chest, string text)
+    {
+        Wgo view = View(chest);
+        view.InteractionHandler = new ChestInteractionHandler(view);
+        Assert.True(view.InteractionHandler.HasInteraction2(MainGame.PlayerController) && view.InteractionHandler.Interact2(MainGame.PlayerController));
+        GameObject page = UnityEngine.Object.FindObjectsByType<Transform>(FindObjectsInactive.Include, FindObjectsSortMode.None)
+            .Select(t => t.gameObject).Where(o => o.name.StartsWith("TaldatiaPageWindow") && o.activeSelf).MaxBy(o => o.name);
+        Assert.Contains(LLBase.L("taldatia_chest_labels_title"), page.GetComponentsInChildren<TMP_Text>(true).Select(t => t.text));
+        page.GetComponentInChildren<TMP_InputField>().text = text;
+        page.GetComponentsInChildren<Button>(true)
+            .First(b => b.GetComponentsInChildren<TMP_Text>(true).Any(t => t.text == LLBase.L("btn_ok"))).onClick.Invoke();
+    }
+
+    private static List<string> Tooltip(WgoData chest) =>
+        View(chest).GetWidgetData().OfType<UIQualityTooltipWidgetData>().Select(w => w.Text).ToList();
+
+    [Fact]
+    public void ATypedLabelHeadsTheChestsTooltipIsKeptInTheSaveAndGoesWithTheChest()
+    {
+        using var game = new TestGame();
+        game.StartNewGame();
+        string scene = MainGame.PlayerData.currentGameSceneId;
+        MainGame.WorldData.AddWgoData("chest_wood", Vector3.zero, scene, null, out WgoData chest, true);
+        MainGame.WorldData.AddWgoData("chest_stone", Vector3.one, scene, null, out WgoData other, true);
+        Label(chest, " Bones ");
+        Label(other, "Tools");
+        Label(other, "  ");
+        Assert.Equal(["Bones"], Tooltip(chest));
+        Assert.Empty(Tooltip(other));
+        // The label's line is drawn without an icon.
+        UIObjectBubbleManager.Instance.TryGetDisplayedBubble(chest.UniqueId, out UIObjectBubble bubble);
+        Assert.False(bubble.GetComponentInChildren<UIQualityTooltipWidget>().transform.Find("IconLabel").gameObject.activeSelf);
+
+        SaveSlotData slot = game.Save("labels");
+        game.Leave();
+        game.Continue(slot);
+        chest = MainGame.WorldData.GetWgoData(chest.UniqueId);
+        Assert.Equal(["Bones"], Tooltip(chest));
+
+        MainGame.WorldData.RemoveWgoDataFromGameScene(chest, true);
+        game.Save("labels");
+        Assert.DoesNotContain("Bones", File.ReadAllText(MainGame.SavePath(slot) + ".taldatia.json"));
+    }
+}
