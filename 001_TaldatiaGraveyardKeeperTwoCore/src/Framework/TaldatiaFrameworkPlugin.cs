@@ -150,7 +150,8 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
         private void Patch()
         {
             _harmony = new Harmony(Metadata.GUID);
-            foreach (Type type in AccessTools.GetTypesFromAssembly(GetType().Assembly))
+            // Only patch classes: Harmony runs any other class's Prepare method as if it were one.
+            foreach (Type type in AccessTools.GetTypesFromAssembly(GetType().Assembly).Where(type => type.IsDefined(typeof(HarmonyPatch), false)))
             {
                 try
                 {
