@@ -19,7 +19,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
         // patch skipped if a version without them arrives.
         private const string _scriptEngineType = "ScriptEngine.ScriptEngine";
         /// <summary>
-        /// UnpatchSelf removes only patches under this id, leaving other mods' patches on the same
+        /// UnpatchAll with this id removes only patches under this id, leaving other mods' patches on the same
         /// methods in place.
         /// </summary>
         private const string _harmonyId = "Taldatia.GraveyardKeeperTwo.Core.ScriptReloads";
@@ -57,7 +57,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             harmony.Patch(load, finalizer: Hook(nameof(LoadDLLFinalizer)));
             return new TaldatiaUndo(() =>
             {
-                harmony.UnpatchSelf();
+                harmony.UnpatchAll(harmony.Id);
                 _logger = null;
             });
         }
