@@ -21,6 +21,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             Subscriptions.Add(new TaldatiaUndo(TaldatiaMoveBuildingsLink.Detach));
             Subscriptions.Add(TaldatiaQuests.Hook());
             Subscriptions.Add(TaldatiaDialog.Hook());
+            Subscriptions.Add(TaldatiaScriptReloads.Install(PluginLogger));
         }
 
         internal override void Tick()
