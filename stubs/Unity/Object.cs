@@ -144,8 +144,8 @@ namespace UnityEngine
 
         public static bool operator ==(Object a, Object b)
         {
-            bool aNull = a is null || a.Destroyed, bNull = b is null || b.Destroyed;
-            if (aNull || bNull) return aNull && bNull;
+            // As in Unity: a destroyed object equals null, but two objects are equal only when they are one.
+            if (a is null || b is null) return (a is null || a.Destroyed) && (b is null || b.Destroyed);
             return ReferenceEquals(a, b);
         }
 
