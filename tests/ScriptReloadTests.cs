@@ -1,0 +1,41 @@
+using BepInEx;
+using BepInEx.Logging;
+using Xunit;
+
+namespace Taldatia.Tests;
+
+public class ScriptReloadTests
+{
+    [Fact]
+    public void AReloadKeepsWhatTheScriptsRegisterAgainDropsTheRestAndABrokenScriptFailsAlone()
+    {
+        using var game = new TestGame();
+        var engine = new ScriptEngine.ScriptEngine();
+        Directory.CreateDirectory(engine.ScriptDirectory);
+        void Deploy(string name) => File.Copy(Path.Combine(AppContext.BaseDirectory, name + ".dll"), Path.Combine(engine.ScriptDirectory, name + ".dll"));
+        var errors = new List<string>();
+        Action<LogLevel, string, object> log = (level, _, data) => { if (level == LogLevel.Error) errors.Add(data.ToString()); };
+        ManualLogSource.Logged += log;
+        try
+        {
+            Deploy("Taldatia.Tests.Script");
+            AppDomain.CurrentDomain.SetData("Taldatia.Tests.Script.Perks", new[] { "script_kept", "script_dropped" });
+            engine.ReloadPlugins();
+            game.Step();
+            Assert.NotNull(GameBalance.Me.GetDataOrNull<PerkDef>("script_dropped"));
+
+            Deploy("Taldatia.Tests.BrokenScript");
+            AppDomain.CurrentDomain.SetData("Taldatia.Tests.Script.Perks", new[] { "script_kept" });
+            engine.ReloadPlugins();
+            game.Step(2);
+            Assert.NotNull(GameBalance.Me.GetDataOrNull<PerkDef>("script_kept"));
+            Assert.Null(GameBalance.Me.GetDataOrNull<PerkDef>("script_dropped"));
+            Assert.Contains(errors, e => e.StartsWith("Could not reload Taldatia.Tests.BrokenScript,"));
+            Assert.Contains(errors, e => e.StartsWith("F6 reload skipped 1 script(s)"));
+        }
+        finally
+        {
+            ManualLogSource.Logged -= log;
+        }
+    }
+}
