@@ -446,8 +446,6 @@ namespace UnityEngine
 
         public Vector3 TransformPoint(Vector3 position) => localToWorldMatrix.MultiplyPoint3x4(position);
 
-        internal Vector3 InverseTransformPoint(Vector3 position) => worldToLocalMatrix.MultiplyPoint3x4(position);
-
         public IEnumerator GetEnumerator() => Children.ToList().GetEnumerator();
 
         /// <summary>The transform and everything below it, depth first.</summary>
@@ -499,13 +497,6 @@ namespace UnityEngine
             Routines.Add(coroutine);
             PlayerLoop.Resume(coroutine);
             return coroutine;
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine == null) return;
-            routine.Finished = true;
-            Routines.Remove(routine);
         }
 
         public void StopAllCoroutines()

@@ -18,10 +18,6 @@ namespace UnityEngine
         private static readonly Dictionary<Type, int> _orders = new Dictionary<Type, int>();
         private static bool _inEndOfFrame;
 
-        /// <summary>Every GameObject that has not been destroyed.</summary>
-        public static IEnumerable<GameObject> GameObjects =>
-            Object.Live.Values.OfType<GameObject>().Where(go => !go.Dying).ToList();
-
         /// <summary>Runs one frame of <paramref name="deltaTime"/> seconds.</summary>
         public static void Step(float deltaTime = 1f / 60f)
         {
@@ -308,7 +304,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.WriteLine("[Warning] " + message);
         public static void LogError(object message) => Console.Error.WriteLine("[Error] " + message);
         public static void LogException(Exception exception) => Console.Error.WriteLine("[Exception] " + exception);
     }
