@@ -81,28 +81,6 @@ public class LivingTownTests : IDisposable
 
     private static int Spawned => TaldatiaWorld.Objects(data => data.CustomTag == "taldatia_spawned_npc").Count();
 
-    /// <summary>Lets the bubbles say their lines; what was said, by whom.</summary>
-    private static List<string> Said(TestGame game)
-    {
-        var said = new List<string>();
-        for (int frame = 0; frame < 50; frame++)
-        {
-            foreach (UISpeechBubble bubble in UISpeechBubble.activeBubbles.Values.ToList())
-            {
-                said.Add((bubble.phrase.isPlayer ? "player" : bubble.phrase.speaker.id) + ": " + bubble.phrase.text);
-                bubble.Skip();
-            }
-            game.Step();
-        }
-        return said;
-    }
-
-    private static void Pick(string text)
-    {
-        var answers = LazyUI.Get<UIMultiAnswer>();
-        answers.Pick(answers.Answers.ToList().FindIndex(answer => answer.Text == text));
-    }
-
     /// <summary>Days go by until the NPC has a run of a Living Town quest.</summary>
     private static void DaysUntilRun(TestGame game, string npcId)
     {
@@ -118,7 +96,7 @@ public class LivingTownTests : IDisposable
     private static WgoData Sender(TestGame game, params WgoData[] npcs) => npcs.First(npc =>
     {
         npc.FireInteractionEvent();
-        return Said(game).Any(line => line.Contains("Would you take this potion to"));
+        return game.Said().Any(line => line.Contains("Would you take this potion to"));
     });
 
     [Fact]
@@ -177,7 +155,7 @@ public class LivingTownTests : IDisposable
         Clock.TimeOfDay = 0.2f;
         shop.Open(data);
         Assert.False(shop.IsShown);
-        Assert.Equal(["npc_herm: My stall is closed for the night. Come back after six in the morning."], Said(game));
+        Assert.Equal(["npc_herm: My stall is closed for the night. Come back after six in the morning."], game.Said());
         Clock.TimeOfDay = 0.5f;
         shop.Open(data);
         Assert.True(shop.IsShown);
@@ -262,15 +240,15 @@ public class LivingTownTests : IDisposable
         Assert.True(hud.HasWorkInteractionEvent(villager));
 
         villager.FireInteractionEvent();
-        Assert.Equal(["villager_1: I can't stop thinking about soup. Could you cook one for me?"], Said(game));
-        Pick("I'll cook it for you.");
-        Said(game);
+        Assert.Equal(["villager_1: I can't stop thinking about soup. Could you cook one for me?"], game.Said());
+        TestGame.Pick("I'll cook it for you.");
+        game.Said();
         TaldatiaItems.GiveToPlayer(new Item("soup", 1));
         game.Step(61);
         villager.FireInteractionEvent();
-        Assert.Equal(["villager_1: Did you bring the soup?"], Said(game));
-        Pick("Here it is.");
-        Said(game);
+        Assert.Equal(["villager_1: Did you bring the soup?"], game.Said());
+        TestGame.Pick("Here it is.");
+        game.Said();
         Assert.Equal(12, MainGame.PlayerData.GetRes("money"));
         Assert.False(TaldatiaQuests.HasQuestRun("villager_1"));
 
@@ -295,21 +273,21 @@ public class LivingTownTests : IDisposable
 
         DaysUntilRun(game, "villager_1");
         WgoData sender = Sender(game, villager, townie), recipient = sender == villager ? townie : villager;
-        Pick("I'll take it.");
-        Said(game);
+        TestGame.Pick("I'll take it.");
+        game.Said();
         Assert.Contains(MainGame.PlayerData.Inventory.Data.Inventory, item => item.id == "heal_potion");
         game.Step(61);
         Assert.True(LazyUI.Get<HUD>().HasWorkInteractionEvent(recipient));
         recipient.FireInteractionEvent();
-        Said(game);
-        Pick("I have a parcel for you.");
-        Said(game);
+        game.Said();
+        TestGame.Pick("I have a parcel for you.");
+        game.Said();
         Assert.Equal(70, MainGame.PlayerData.GetRes("money"));
 
         DaysUntilRun(game, "villager_1");
         Sender(game, villager, townie);
-        Pick("I'll take it.");
-        Said(game);
+        TestGame.Pick("I'll take it.");
+        game.Said();
         Clock.Day += 7;
         game.Step();
         Assert.Equal(50, MainGame.PlayerData.GetRes("money"));

@@ -27,27 +27,7 @@ public class QuestTests
         return npc;
     }
 
-    /// <summary>Lets the bubbles say their lines until the talk asks or ends; what was said, by whom.</summary>
-    private static List<string> Listen(TestGame game)
-    {
-        var said = new List<string>();
-        for (int frame = 0; frame < 50; frame++)
-        {
-            foreach (UISpeechBubble bubble in UISpeechBubble.activeBubbles.Values.ToList())
-            {
-                said.Add((bubble.phrase.isPlayer ? "player" : bubble.phrase.speaker.id) + ": " + bubble.phrase.text);
-                bubble.Skip();
-            }
-
-            game.Step();
-        }
-
-        return said;
-    }
-
     private static UIMultiAnswer Answers => LazyUI.Get<UIMultiAnswer>();
-
-    private static void Pick(string text) => Answers.Pick(Answers.Answers.ToList().FindIndex(answer => answer.Text == text));
 
     [Fact]
     public void AQuestIdAnotherPlugInAddsIsSkippedAndReported()
@@ -72,10 +52,10 @@ public class QuestTests
             .ReadyByCode());
 
         herm.FireInteractionEvent();
-        Assert.Equal(["herm: Will you help?"], Listen(game));
+        Assert.Equal(["herm: Will you help?"], game.Said());
         Assert.Equal(["Yes", "No"], Answers.Answers.Select(answer => answer.Text));
-        Pick("Yes");
-        Assert.Equal(["herm: Good."], Listen(game));
+        TestGame.Pick("Yes");
+        Assert.Equal(["herm: Good."], game.Said());
         Assert.Equal(QuestStatus.InProgress, offered.Status);
         Assert.Equal(6, MainGame.PlayerData.GetRes("money"));
 
@@ -101,14 +81,14 @@ public class QuestTests
         bones.Start();
         TaldatiaItems.GiveToPlayer(new Item("bone", 2));
         herm.FireInteractionEvent();
-        Assert.Empty(Listen(game));
+        Assert.Empty(game.Said());
 
         TaldatiaItems.GiveToPlayer(new Item("skull", 1));
         game.Step(61);
         herm.FireInteractionEvent();
-        Assert.Equal(["herm: Got them?"], Listen(game));
-        Pick("Here");
-        Listen(game);
+        Assert.Equal(["herm: Got them?"], game.Said());
+        TestGame.Pick("Here");
+        game.Said();
         Assert.Equal(QuestStatus.Completed, bones.Status);
         Assert.Equal(5, MainGame.PlayerData.GetRes("money"));
         Assert.DoesNotContain(MainGame.PlayerData.Inventory.Data.Inventory, item => item.id == "bone");
@@ -122,7 +102,7 @@ public class QuestTests
         ready = true;
         game.Step();
         Assert.Equal(QuestStatus.Completed, waited.Status);
-        Assert.Equal(["herm: Well done."], Listen(game));
+        Assert.Equal(["herm: Well done."], game.Said());
         Assert.True(done);
     }
 
@@ -232,15 +212,15 @@ public class QuestTests
             .ReadyByCode());
 
         herm.FireInteractionEvent();
-        Assert.Equal(["herm: Hello, keeper.", "player: Hi.", "linda: Me too!"], Listen(game));
+        Assert.Equal(["herm: Hello, keeper.", "player: Hi.", "linda: Me too!"], game.Said());
         Assert.Equal([true, false], Answers.Answers.Select(answer => answer.IsAvailable));
         var option = Answers.GetComponentsInChildren<UIMultiAnswerOption>()[1];
         option.ChangeColor(Color.gray);
         Assert.Equal(Color.blue, AccessTools.Field(typeof(UIMultiAnswerOption), "color").GetValue(option));
 
-        Pick("Buy a house");
-        Pick("Buy a bone");
-        Assert.Equal(["herm: Thanks."], Listen(game));
+        TestGame.Pick("Buy a house");
+        TestGame.Pick("Buy a bone");
+        Assert.Equal(["herm: Thanks."], game.Said());
         Assert.Equal(1, MainGame.PlayerData.GetRes("money"));
         Assert.Contains(MainGame.PlayerData.Inventory.Data.Inventory, item => item.id == "bone");
         Assert.Equal(["Bye"], Answers.Answers.Select(answer => answer.Text));
@@ -258,7 +238,7 @@ public class QuestTests
 
         shop.Open(data);
         Assert.False(shop.IsShown);
-        Assert.Equal(["herm: shop_shut"], Listen(game));
+        Assert.Equal(["herm: shop_shut"], game.Said());
         Assert.True(told);
         closed = false;
         shop.Open(data);

@@ -1,6 +1,7 @@
 using System.Reflection;
 using BepInEx;
 using BepInEx.Bootstrap;
+using LazyBearTechnology;
 using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -71,6 +72,29 @@ internal sealed class TestGame : IDisposable
         Step();
         MainGame.Instance.ContinueGame(slot, MainGame.LoadGameSave(slot));
         Step();
+    }
+
+    /// <summary>Lets the speech bubbles say their lines, skipping each; what was said, by whom.</summary>
+    public List<string> Said()
+    {
+        var said = new List<string>();
+        for (int frame = 0; frame < 50; frame++)
+        {
+            foreach (UISpeechBubble bubble in UISpeechBubble.activeBubbles.Values.ToList())
+            {
+                said.Add((bubble.phrase.isPlayer ? "player" : bubble.phrase.speaker.id) + ": " + bubble.phrase.text);
+                bubble.Skip();
+            }
+            Step();
+        }
+        return said;
+    }
+
+    /// <summary>Picks the answer of the shown dialogue with the words, as the player's click does.</summary>
+    public static void Pick(string text)
+    {
+        var answers = LazyUI.Get<UIMultiAnswer>();
+        answers.Pick(answers.Answers.ToList().FindIndex(answer => answer.Text == text));
     }
 
     public void Step(int frames = 1)

@@ -199,6 +199,17 @@ public class UiTests
         return Page();
     }
 
+    /// <summary>Opens the Mods screen on Pack One's page, inside the folded Test Pack.</summary>
+    private static GameObject OpenPackOne(TestGame game)
+    {
+        GameObject screen = OpenModsScreen(game);
+        Pick(screen, "Test Pack");
+        game.Step(2);
+        Pick(screen, "Pack One");
+        game.Step(2);
+        return screen;
+    }
+
     [Fact]
     public void TheModsScreenListsThePluginsWithCoreFirstAndTheGroupFolded()
     {
@@ -225,11 +236,7 @@ public class UiTests
     public void APluginsSettingIsChangedOnItsPageAndSaved()
     {
         using var game = new TestGame(typeof(PackOnePlugin).Assembly);
-        GameObject screen = OpenModsScreen(game);
-        Pick(screen, "Test Pack");
-        game.Step(2);
-        Pick(screen, "Pack One");
-        game.Step(2);
+        GameObject screen = OpenPackOne(game);
         ClickNamed(Row(screen, "Lanterns"), "ToRight");
         Assert.Contains("Off since a game update changed", string.Join(" ", Texts(Row(screen, "Fireflies"))));
         Assert.False(Row(screen, "Fireflies").GetComponent<CanvasGroup>().interactable);
@@ -264,11 +271,7 @@ public class UiTests
     public void AKeyIsReboundWithItsModifiersAndEscCancelsAndBackspaceClears()
     {
         using var game = new TestGame(typeof(PackOnePlugin).Assembly);
-        GameObject screen = OpenModsScreen(game);
-        Pick(screen, "Test Pack");
-        game.Step(2);
-        Pick(screen, "Pack One");
-        game.Step(2);
+        GameObject screen = OpenPackOne(game);
         GameObject row = Row(screen, "LightKey");
         ClickNamed(row, "Art");
         Input.SetKey(KeyCode.LeftShift, true);
@@ -301,11 +304,7 @@ public class UiTests
         try
         {
             PackOnePlugin.Instance.UI.AddSettingsPage("Extra", page => page.Add(new TaldatiaText("The extra tab")));
-            GameObject screen = OpenModsScreen(game);
-            Pick(screen, "Test Pack");
-            game.Step(2);
-            Pick(screen, "Pack One");
-            game.Step(2);
+            GameObject screen = OpenPackOne(game);
 
             Press(game, GameKey.NextTab);
             game.Step();
