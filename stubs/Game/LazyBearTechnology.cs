@@ -484,13 +484,8 @@ namespace LazyBearTechnology
     {
         public string langToken = "";
 
-        /// <summary>
-        /// Writes the token's words into the label. The words come from LLBase.L and the label's
-        /// text from the TMP stand-in; neither is in reach of this file yet, so the token is kept.
-        /// </summary>
-        public void Localize()
-        {
-        }
+        /// <summary>Writes the token's words into the label.</summary>
+        public void Localize() => GetComponent<TMP_Text>().text = LLBase.L(langToken);
     }
 
     /// <summary>A bubble over something in the world.</summary>
