@@ -70,7 +70,6 @@ public static class TaldatiaBalance
     internal static void OnBalanceLoaded(GameBalance balance)
     {
         foreach (Entry entry in _entries.ToList()) entry.Apply(balance);
-        RefreshQuestCaches(balance);
         TaldatiaModels.OnBalanceLoaded();
     }
 
