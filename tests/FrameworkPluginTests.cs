@@ -2,7 +2,6 @@ using BepInEx;
 using BepInEx.Configuration;
 using HarmonyLib;
 using Taldatia.GraveyardKeeperTwo.Core.Framework;
-using UnityEngine;
 using Xunit;
 
 namespace Taldatia.Tests;

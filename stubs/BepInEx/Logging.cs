@@ -1,7 +1,6 @@
 // Stand-in for BepInEx's logging: a ManualLogSource writes each line to the console with its
 // level and source name.
 using System;
-using System.Collections.Generic;
 
 namespace BepInEx.Logging
 {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using LazyBearTechnology;
 using UnityEngine;
 
 public enum QuestStatus

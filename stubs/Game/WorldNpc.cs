@@ -5,7 +5,6 @@
 // are left alone.
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine;
 
 // A private field below is read by name (reflection) by the mods.
 #pragma warning disable CS0169, CS0414, CS0649

@@ -1,5 +1,4 @@
 using BepInEx.Configuration;
-using HarmonyLib;
 using Taldatia.GraveyardKeeperTwo.Core.Framework;
 
 namespace Taldatia.Tests;

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using BepInEx;
 using Taldatia.GraveyardKeeperTwo.Core.Framework;
 

@@ -1,6 +1,5 @@
 using System.Collections;
 using BepInEx.Logging;
-using LazyBearTechnology;
 using Sirenix.Serialization;
 
 namespace Taldatia.GraveyardKeeperTwo.Core.Framework;

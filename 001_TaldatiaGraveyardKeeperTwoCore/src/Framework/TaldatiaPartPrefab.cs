@@ -1,5 +1,3 @@
-using LazyBearTechnology;
-
 namespace Taldatia.GraveyardKeeperTwo.Core.Framework;
 
 internal sealed partial class TaldatiaPartPrefab
