@@ -105,8 +105,8 @@ public class UISwitchButton : MonoBehaviour
     /// <summary>Shows the option at <paramref name="index"/>; with <paramref name="notify"/> the change is reported.</summary>
     public void UpdateField(int index, bool notify)
     {
-        // The option's words go into amountLabel's text, a member of the TMP stand-in.
         this.index = Mathf.Clamp(index, 0, Math.Max(0, options.Length - 1));
+        if (amountLabel != null) amountLabel.text = options.Length == 0 ? "" : LLBase.L(tokenPrefix + options[this.index]);
         if (notify) onChanged?.Invoke(this.index);
     }
 
@@ -459,13 +459,13 @@ public class CharPageTabButton : MonoBehaviour
 {
     private GameObject rightSeparator;
     private GameObject selectedMark;
-    private string title = "";
-    private Action onClick;
+    private LazyButton button;
+    private TextMeshProUGUI label;
 
     private void Awake()
     {
-        UIParts.Get<LazyButton>(gameObject);
-        UIParts.Label(transform, "Label");
+        button = UIParts.Get<LazyButton>(gameObject);
+        label = UIParts.Label(transform, "Label");
         selectedMark = UIParts.Path(transform, "Selected").gameObject;
         rightSeparator = UIParts.Path(transform, "RightSeparator").gameObject;
     }
@@ -473,10 +473,9 @@ public class CharPageTabButton : MonoBehaviour
     /// <summary>Names the tab and sets what a click on it does; the last tab has no separator.</summary>
     public void Init(string title, Action onClick, bool isLast)
     {
-        // The title goes into the label's text (a member of the TMP stand-in) and the click onto
-        // the tab's button (the Unity stand-in's onClick); both are kept here.
-        this.title = title;
-        this.onClick = onClick;
+        label.text = title;
+        button.onClick.RemoveAllListeners();
+        button.onClick.AddListener(() => onClick?.Invoke());
         rightSeparator.SetActive(!isLast);
     }
 
