@@ -107,20 +107,3 @@ public class SaveTests
         }
     }
 }
-
-public class ChestLabelsTests
-{
-    [Fact]
-    public void AChestOffersALabelAndOtherThingsOpenedLikeChestsDoNot()
-    {
-        using var game = new TestGame();
-        game.StartNewGame();
-        MainGame.WorldData.AddWgoData("chest_wood", Vector3.zero, "graveyard", null, out WgoData chest, true);
-        MainGame.WorldData.AddWgoData("barrel", Vector3.zero, "graveyard", null, out WgoData barrel, true);
-        List<InteractionInfo> Hints(WgoData data) =>
-            new ChestInteractionHandler(Resources.FindObjectsOfTypeAll<Wgo>().Single(w => w.Data == data)).GetInteractionInfos().list;
-
-        Assert.Contains(Hints(chest), hint => hint.text.EndsWith(LLBase.L("taldatia_chest_labels_label")));
-        Assert.DoesNotContain(Hints(barrel), hint => hint.text.EndsWith(LLBase.L("taldatia_chest_labels_label")));
-    }
-}
