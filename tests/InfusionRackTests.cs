@@ -18,7 +18,7 @@ public class InfusionRackTests
         new LLBase("en", new Dictionary<string, string>()).InitHashDictionary();
         GameBalance.Me = new GameBalance
         {
-            techDefs = { new TechDef { id = "body_places_2" } },
+            techDefs = { new TechDef { id = "body_places_2" }, new TechDef { id = "body_places_3", parents = { "body_places_2" } } },
             itemDefinitions = { new ItemDef { id = "embalm_white:1", whiteSkulls = 2, quality = 1 } },
             craftDefs = { new CraftDef { id = "fragrance" }, new CraftDef { id = "pocket_extract_item_craft" } },
             wgoDefs = { new WGODef { id = "zombie" }, new WGODef { id = "kitchen_oven" }, new WGODef { id = "resurrection_table_1" }, new WGODef { id = "woodworking_workbench_1_place" } },
@@ -57,6 +57,14 @@ public class InfusionRackTests
         Assert.Equal(14, tech.craftsAfterUnlock.Count(id => GameBalance.Me.GetDataOrNull<CraftDef>(id).outputItems.chanceOutputItems[0].id.StartsWith("taldatia_spirit_solution_")));
         Assert.Equal(["taldatia_infusion_stand_place_p", "taldatia_infusion_machine_place_p"], tech.buildingsAfterUnlock);
         Assert.Equal("Infusion Rack", LLBase.L("taldatia_infusion_rack"));
+        for (int load = 0; load < 2; load++, GameBalance.LoadGameBalance())
+        {
+            TechDef parent = GameBalance.Me.GetDataOrNull<TechDef>("body_places_2");
+            tech = GameBalance.Me.GetDataOrNull<TechDef>("taldatia_infusion_rack");
+            Assert.Equal([GameBalance.Me.GetDataOrNull<TechDef>("body_places_3"), tech], parent.childDefinitionList);
+            Assert.Equal([parent], tech.parentDefinitionList);
+            Assert.Empty(tech.childDefinitionList);
+        }
     }
 
     [Fact]

@@ -6,7 +6,7 @@ namespace Taldatia.Tests;
 public class ScriptReloadTests
 {
     [Fact]
-    public void AReloadKeepsWhatTheScriptsRegisterAgainDropsTheRestAndABrokenScriptFailsAlone()
+    public void AReloadKeepsWhatTheScriptsRegisterAgainAppliedOnceDropsTheRestAndABrokenScriptFailsAlone()
     {
         using var game = new TestGame();
         var engine = new ScriptEngine.ScriptEngine();
@@ -17,6 +17,7 @@ public class ScriptReloadTests
         ManualLogSource.Logged += log;
         try
         {
+            GameBalance.Me.itemDefinitions.Add(new ItemDef { id = "soil", price = 10 });
             Deploy("Taldatia.Tests.Script");
             AppDomain.CurrentDomain.SetData("Taldatia.Tests.Script.Perks", new[] { "script_kept", "script_dropped" });
             engine.ReloadPlugins();
@@ -31,6 +32,12 @@ public class ScriptReloadTests
             Assert.Null(GameBalance.Me.GetDataOrNull<PerkDef>("script_dropped"));
             Assert.Contains(errors, e => e.StartsWith("Could not reload Taldatia.Tests.BrokenScript,"));
             Assert.Contains(errors, e => e.StartsWith("F6 reload skipped 1 script(s)"));
+            Assert.Equal(17, GameBalance.Me.GetDataOrNull<ItemDef>("soil").price);
+
+            foreach (string script in Directory.GetFiles(engine.ScriptDirectory)) File.Delete(script);
+            engine.ReloadPlugins();
+            game.Step(2);
+            Assert.Equal(10, GameBalance.Me.GetDataOrNull<ItemDef>("soil").price);
         }
         finally
         {

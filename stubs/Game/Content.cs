@@ -419,10 +419,12 @@ public class TechDef : BalanceBaseObject
     /// <summary>The rows shown under the node for what it unlocks.</summary>
     public List<LinkedEntityWidgetData> linkedEntityWidgetDatas = new List<LinkedEntityWidgetData>();
 
-    /// <summary>The techs named in <see cref="parents"/>, once linked.</summary>
+    /// <summary>The techs named in <see cref="parents"/>, once linked (built on each load, never copied).</summary>
+    [System.NonSerialized]
     public List<TechDef> parentDefinitionList = new List<TechDef>();
 
-    /// <summary>The techs that name this one as a parent, once linked.</summary>
+    /// <summary>The techs that name this one as a parent, once linked (built on each load, never copied).</summary>
+    [System.NonSerialized]
     public List<TechDef> childDefinitionList = new List<TechDef>();
 
     /// <summary>Links every tech of the balance into the tree, afresh.</summary>

@@ -171,9 +171,10 @@ public static class TaldatiaBalance
             _edited = null;
         }
 
+        /// <summary>Reverted first, having been applied once already, so it stands applied once.</summary>
         public override void Reapply(GameBalance balance)
         {
-            _edited = null;
+            Remove(balance);
             Apply(balance);
         }
     }

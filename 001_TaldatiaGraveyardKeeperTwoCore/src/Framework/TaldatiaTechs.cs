@@ -77,7 +77,13 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
                 tech.Id,
                 delegate (GameBalance _, TechDef def)
                 {
-                    // Kept so the undo below can detach the copy from its parents.
+                    // Kept so the undo below can detach the copy from its parents; the copy it
+                    // replaces (a balance loaded again) is detached now.
+                    if (added != null)
+                    {
+                        Unlink(added);
+                    }
+
                     added = def;
 
                     def.tab = tech.TabId;
