@@ -79,7 +79,10 @@ public class UiTests
         ui.ShowPage("Own page", (page, close) => page.Add(new TaldatiaText("Hello")));
         Assert.Contains("Hello", Texts(Page()));
         ui.ShowItemCount("bone", 1, 5, count => { });
-        ui.OpenStorage(new Dictionary<string, int> { ["bone"] = 3 }, "chest", 4);
+        var bones = new Dictionary<string, int> { ["bone"] = 3 };
+        ui.OpenStorage(bones, "chest", 4);
+        var chest = HarmonyLib.Traverse.Create(LazyUI.GetWindow<UIChestWindow>()).Field<UIBaseChestWindowData>("data").Value;
+        Assert.Equal(1, chest.Wgo.inventory.RemoveItems("bone", 1));
         ui.ShowItemPicker(id => true, id => { });
         Assert.True(LazyUI.GetWindow<UIItemCountWindow>().IsShown);
         Assert.True(LazyUI.GetWindow<UIChestWindow>().IsShown);
@@ -92,6 +95,7 @@ public class UiTests
         Assert.False(LazyUI.GetWindow<UIChestWindow>().IsShown);
         Assert.False(LazyUI.GetWindow<UIMultiInventoryWindow>().IsShown);
         Assert.False(clock.IsPaused);
+        Assert.Equal(2, bones["bone"]);
     }
 
     [Fact]
@@ -146,6 +150,10 @@ public class UiTests
         Assert.True(bubbles.TryGetDisplayedBubble(((IBubbleDrawable)hint).BubbleDrawableUniqueId, out _));
         Assert.True(bubbles.TryGetDisplayedBubble(((IBubbleDrawable)bubble).BubbleDrawableUniqueId, out _));
         Assert.Contains("Leave", Texts(Window("TaldatiaKeyHints")));
+        LazyInput.IsGamepadActive = true;
+        game.Step();
+        LazyInput.IsGamepadActive = false;
+        Assert.EndsWith("Leave", Window("TaldatiaKeyHints").GetComponentInChildren<LazyButtonTipsStr>().GetComponent<TMP_Text>().text);
 
         game.Dispose();
         Assert.False(bubbles.TryGetDisplayedBubble(((IBubbleDrawable)hint).BubbleDrawableUniqueId, out _));
@@ -304,7 +312,9 @@ public class UiTests
         try
         {
             PackOnePlugin.Instance.UI.AddSettingsPage("Extra", page => page.Add(new TaldatiaText("The extra tab")));
+            PackOnePlugin.Instance.Config.BindRange("Lights", "Graves", 5, "", 1, 9);
             GameObject screen = OpenPackOne(game);
+            Assert.Contains("Save", screen.GetComponentInChildren<LazyButtonTipsStr>().GetComponent<TMP_Text>().text);
 
             Press(game, GameKey.NextTab);
             game.Step();
@@ -312,6 +322,12 @@ public class UiTests
             Press(game, GameKey.PrevTab);
             game.Step();
             Assert.DoesNotContain("The extra tab", Texts(screen));
+
+            ClickNamed(Row(screen, "Graves"), "Plus");
+            ClickNamed(Row(screen, "Graves"), "Plus");
+            screen.GetComponent<GamepadNavigationController>().SetFocusedItem(Row(screen, "Graves").GetComponentInChildren<GamepadNavigationItem>());
+            Press(game, GameKey.DpadRight);
+            Assert.Contains("8", Texts(Row(screen, "Graves")));
 
             var lanterns = Row(screen, "Lanterns").GetComponentInChildren<GamepadNavigationItem>();
             screen.GetComponent<GamepadNavigationController>().SetFocusedItem(lanterns);

@@ -161,7 +161,6 @@ public class UISlider : MonoBehaviour
     private Action<float> onValueChanged;
     private float minValue;
     private float step = 1f;
-    private int notch;
 
     /// <summary>Sets what runs when the value changes, the lowest value and the size of a step.</summary>
     public void Initialize(Action<float> onValueChanged, float minValue, float step)
@@ -176,6 +175,7 @@ public class UISlider : MonoBehaviour
     {
         increaseButton?.onClick.AddListener(() => Nudge(1));
         decreaseButton?.onClick.AddListener(() => Nudge(-1));
+        slider?.onValueChanged.AddListener(value => onValueChanged?.Invoke(minValue + value * step));
     }
 
     private void Update()
@@ -185,13 +185,8 @@ public class UISlider : MonoBehaviour
         else if (increaseKeys.Any(LazyInput.GetKeyDown)) Nudge(1);
     }
 
-    private void Nudge(int delta)
-    {
-        // The track's own value and limits are members of the Unity stand-in's Slider; the row
-        // counts its steps from the lowest value.
-        notch = Math.Max(0, notch + delta);
-        onValueChanged?.Invoke(minValue + notch * step);
-    }
+    /// <summary>Moves the track a notch; the row reports where the track then sits.</summary>
+    private void Nudge(int delta) => slider.value += delta;
 
     /// <summary>A slider row with its minus and plus buttons and its track.</summary>
     internal static UISlider Build(Transform row)

@@ -376,13 +376,9 @@ namespace LazyBearTechnology
     {
         private const string DefaultSeparator = "   ";
 
-        /// <summary>What the line says now.</summary>
-        public string Text { get; private set; } = "";
-
         public void Print(IEnumerable<LazyGameKeyTip> tips, string separator = DefaultSeparator)
         {
-            // Kept here; writing it into the TMP text on the object needs the TMP stand-in's text member.
-            Text = string.Join(separator, tips.Select(tip => tip.ToString()));
+            GetComponent<TMP_Text>().text = string.Join(separator, tips.Select(tip => tip.ToString()));
         }
     }
 

@@ -301,7 +301,7 @@ public class Inventory
 
     /// <summary>A new inventory of <paramref name="size"/> slots that takes only what the filter lets in.</summary>
     public static Inventory Create(int size, bool unlimited, WhiteListItemFilter filter, string ownerId, string nameKey) =>
-        new Inventory(new Item(nameKey ?? ownerId ?? "inventory", 1), size, unlimited, filter);
+        new Inventory(new Item(nameKey ?? ownerId ?? "inventory", 1) { InventorySize = size }, size, unlimited, filter);
 
     /// <summary>Puts the item in a free slot, when one is free and the filter lets it in.</summary>
     public bool AddItemToInventory(Item item, List<Item> added)
