@@ -415,7 +415,7 @@ namespace LazyBearTechnology
         /// <summary>The icon, then the words; a disabled tip is shown faded.</summary>
         public override string ToString()
         {
-            string tip = ControllerIconLibrary.GetIconId(Key, null, true) + Text;
+            string tip = ControllerIconLibrary.GetIconId(Key, null, true) + (Localize ? LLBase.L(Text) : Text);
             return IsEnabled ? tip : "<alpha=#80>" + tip + "<alpha=#FF>";
         }
     }
