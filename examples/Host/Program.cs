@@ -20,6 +20,19 @@ foreach (string dll in Directory.GetFiles(AppContext.BaseDirectory, "Taldatia.Gr
         File.Copy(file, Path.Combine(folder, "lang", Path.GetFileName(file)));
 }
 
+// The game's own definitions that the plug-ins copy or build on, as the game's balance holds them.
+GameBalance.Me = new GameBalance
+{
+    techDefs = { new TechDef { id = "body_places_2" } },
+    itemDefinitions = { new ItemDef { id = "embalm_white:1" } },
+    craftDefs = { new CraftDef { id = "fragrance" }, new CraftDef { id = "pocket_extract_item_craft" } },
+    wgoDefs = { new WGODef { id = "zombie" }, new WGODef { id = "kitchen_oven" }, new WGODef { id = "resurrection_table_1" },
+        new WGODef { id = "woodworking_workbench_1_place" } },
+    buildingDefs = { new BuildingDef { id = "woodworking_workbench_1_place_p" }, new BuildingDef { id = "woodworking_workbench_1_r" },
+        new BuildingDef { id = "woodworking_workbench_1_place_r" } },
+};
+GameBalance.LoadGameBalance();
+
 Console.WriteLine("== Loading plug-ins from " + Paths.PluginPath);
 Chainloader.Start(Paths.PluginPath);
 foreach (PluginInfo info in Chainloader.PluginInfos.Values)
