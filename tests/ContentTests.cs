@@ -70,6 +70,8 @@ public class ContentPresentationTests
     public void SpritesAreFoundByTheGamesIconLookupUntilThePluginUnloads()
     {
         var game = new TestGame(typeof(ContentPlugin).Assembly);
+        Sprite flag = GameSprites["bars_flag"] = Sprite.Create(new Texture2D(3, 3, TextureFormat.RGBA32, false), new Rect(0, 0, 3, 3), Vector2.zero);
+        ContentPlugin.Instance.Sprites.Add("bars_flag", Png(4));
         ContentPlugin.Instance.Sprites.Add("taldatia_ghost", Png(4), TaldatiaSpriteKind.Item);
         IDisposable second = ContentPlugin.Instance.Sprites.Add("taldatia_ghost", Png(2));
         ContentPlugin.Instance.Sprites.AddEmbedded("taldatia_blank.png");
@@ -82,17 +84,18 @@ public class ContentPresentationTests
 
         game.Dispose();
         Assert.False(GameSprites.ContainsKey("taldatia_ghost") || GameSprites.ContainsKey("taldatia_blank"));
+        Assert.Same(flag, GameSprites["bars_flag"]);
     }
 
     [Fact]
     public void TextsAndLanguageFilesReachTheGamesTableAlsoAfterItIsRebuilt()
     {
         using var game = new TestGame();
-        new LLBase("en", new Dictionary<string, string> { ["game_name"] = "Keeper" }).InitHashDictionary();
+        new LLBase("en", new Dictionary<string, string> { ["game_name"] = "Keeper", ["game_smith"] = "Blacksmith Fred" }).InitHashDictionary();
         string folder = Path.Combine(Paths.PluginPath, "Content");
         Directory.CreateDirectory(Path.Combine(folder, "lang"));
         File.Copy(typeof(ContentPlugin).Assembly.Location, Path.Combine(folder, "Taldatia.Tests.ContentPlugins.dll"));
-        File.WriteAllText(Path.Combine(folder, "lang", "en.json"), "{\"greeting\": \"(*coin*) Hello #(who), press @(Interact)\"}");
+        File.WriteAllText(Path.Combine(folder, "lang", "en.json"), "{\"greeting\": \"(*coin*) Hello #(who), press @(Interact)\", \"bye\": \"Bye\"}");
         File.WriteAllText(Path.Combine(folder, "lang", "de.json"), "{\"greeting\": \"Hallo #(who)\"}");
         string seenInAwake = null;
         ContentPlugin.Awakes = plugin => seenInAwake = plugin.Text.Get("greeting");
@@ -105,11 +108,13 @@ public class ContentPresentationTests
             ContentPlugin.Awakes = null;
         }
         ContentPlugin.Instance.Text.Add("who", "#(game_name)");
+        ContentPlugin.Instance.Text.Add("game_smith", "Smith").Dispose();
 
         Assert.StartsWith("<sprite name=\"coin\"> Hello", seenInAwake);
         Assert.Equal("<sprite name=\"coin\"> Hello Keeper, press @(Interact)", LLBase.L("greeting"));
+        Assert.Equal("Blacksmith Fred", LLBase.L("game_smith"));
         new LLBase("de", new Dictionary<string, string> { ["game_name"] = "Hüter" }).InitHashDictionary();
-        Assert.Equal("Hallo Hüter", LLBase.L("greeting"));
+        Assert.Equal(("Hallo Hüter", "Bye"), (LLBase.L("greeting"), LLBase.L("bye")));
         new LLBase("fr", new Dictionary<string, string>()).InitHashDictionary();
         Assert.StartsWith("<sprite name=\"coin\"> Hello", LLBase.L("greeting"));
     }

@@ -1,3 +1,4 @@
+using System.Runtime.CompilerServices;
 using LazyBearTechnology;
 
 namespace Taldatia.GraveyardKeeperTwo.Core.Framework;
@@ -14,6 +15,8 @@ internal static class TaldatiaLocale
     private static readonly List<Func<string, IReadOnlyDictionary<string, string>>> _texts = new List<Func<string, IReadOnlyDictionary<string, string>>>();
     private static readonly List<IReadOnlyDictionary<string, IReadOnlyDictionary<string, string>>> _files = new List<IReadOnlyDictionary<string, IReadOnlyDictionary<string, string>>>();
     private static readonly List<(List<string> Keys, Func<string, string> Fill)> _fills = new List<(List<string>, Func<string, string>)>();
+    // Each table's own entries under the keys the plug-ins write, for the undo to bring back (no text: the table had none).
+    private static readonly ConditionalWeakTable<LLBase, Dictionary<string, (string Text, NestedLocalesMetaInfo Nested, ReplacementKeysMetadata Replacement)>> _games = new();
 
     private static readonly AccessTools.FieldRef<LLBase, Dictionary<string, string>> _table = AccessTools.FieldRefAccess<LLBase, Dictionary<string, string>>("hashDictionary");
     private static readonly AccessTools.FieldRef<LLBase, Dictionary<string, NestedLocalesMetaInfo>> _nested = AccessTools.FieldRefAccess<LLBase, Dictionary<string, NestedLocalesMetaInfo>>("nestedLocales");
@@ -25,18 +28,19 @@ internal static class TaldatiaLocale
 
     internal static IDisposable Add(IReadOnlyDictionary<string, string> texts) => Register(_ => texts);
 
-    /// <summary>The files' texts of the current language, or of English where that language has no file.</summary>
+    /// <summary>The files' texts of the current language, and English for each key that language's file lacks.</summary>
     internal static IDisposable AddFromFiles(IReadOnlyDictionary<string, IReadOnlyDictionary<string, string>> files)
     {
         _files.Add(files);
-        IDisposable texts = Register(language => files.TryGetValue(language, out var own) ? own
-            : files.TryGetValue(_fallbackLanguage, out var english) ? english : new Dictionary<string, string>());
+        IDisposable texts = Register(language => new[] { _fallbackLanguage, language }.Where(files.ContainsKey)
+            .SelectMany(file => files[file]).GroupBy(pair => pair.Key).ToDictionary(pair => pair.Key, pair => pair.Last().Value));
         return TaldatiaUndo.All(new TaldatiaUndo(() => _files.Remove(files)), texts);
     }
 
     /// <summary>Writes every plug-in text into the table the game has just built.</summary>
     internal static void ApplyTo(LLBase lang)
     {
+        _games.Remove(lang);
         foreach (var texts in _texts.ToList())
             foreach (var pair in texts(lang.language)) Write(lang, pair.Key, pair.Value);
     }
@@ -99,6 +103,12 @@ internal static class TaldatiaLocale
                 _table(now).Remove(key);
                 _nested(now).Remove(key);
                 _replacements(now).Remove(key);
+                if (_games.TryGetValue(now, out var games) && games.TryGetValue(key, out var game) && game.Text != null)
+                {
+                    _table(now)[key] = game.Text;
+                    _nested(now)[key] = game.Nested;
+                    if (game.Replacement != null) _replacements(now)[key] = game.Replacement;
+                }
             }
             Rewrite(keys);
         });
@@ -107,6 +117,9 @@ internal static class TaldatiaLocale
     private static void Write(LLBase lang, string key, string text)
     {
         foreach (var fill in _fills.Where(fill => fill.Keys.Contains(key))) text = fill.Fill(text);
+        var games = _games.GetOrCreateValue(lang);
+        if (!games.ContainsKey(key))
+            games[key] = (_table(lang).GetValueOrDefault(key), _nested(lang).GetValueOrDefault(key), _replacements(lang).GetValueOrDefault(key));
         _table(lang)[key] = TaldatiaLocaleMarkup.Parse(lang, key, text ?? "", out NestedLocalesMetaInfo nested, out ReplacementKeysMetadata replacement);
         _nested(lang)[key] = nested;
         if (replacement != null) _replacements(lang)[key] = replacement;

@@ -9,6 +9,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework;
 internal static class TaldatiaSprites
 {
     private static readonly Dictionary<string, List<Sprite>> _sprites = new Dictionary<string, List<Sprite>>();
+    private static readonly Dictionary<string, Sprite> _games = new Dictionary<string, Sprite>();
     private static List<Action> _held;
 
     /// <summary>The game keeps one collection of sprites for every kind, so the kind changes nothing here.</summary>
@@ -55,7 +56,11 @@ internal static class TaldatiaSprites
     private static IDisposable Put(string name, Sprite sprite)
     {
         sprite.name = name;
-        if (!_sprites.TryGetValue(name, out List<Sprite> stack)) _sprites[name] = stack = new List<Sprite>();
+        if (!_sprites.TryGetValue(name, out List<Sprite> stack))
+        {
+            _sprites[name] = stack = new List<Sprite>();
+            if (Collection.TryGetValue(name, out Sprite game)) _games[name] = game;
+        }
         stack.Add(sprite);
         Collection[name] = sprite;
         return new TaldatiaUndo(() =>
@@ -73,7 +78,12 @@ internal static class TaldatiaSprites
         else
         {
             _sprites.Remove(name);
-            if (Collection.TryGetValue(name, out Sprite shown) && shown == sprite) Collection.Remove(name);
+            _games.Remove(name, out Sprite game);
+            if (Collection.TryGetValue(name, out Sprite shown) && shown == sprite)
+            {
+                if (game != null) Collection[name] = game;
+                else Collection.Remove(name);
+            }
         }
 
         Object.Destroy(sprite.texture);
