@@ -18,7 +18,7 @@ public class ChestLabelsTests
         Assert.True(view.InteractionHandler.HasInteraction2(MainGame.PlayerController) && view.InteractionHandler.Interact2(MainGame.PlayerController));
         GameObject page = UnityEngine.Object.FindObjectsByType<Transform>(FindObjectsInactive.Include, FindObjectsSortMode.None)
             .Select(t => t.gameObject).Where(o => o.name.StartsWith("TaldatiaPageWindow") && o.activeSelf).MaxBy(o => o.name);
-        Assert.Contains(LLBase.L("taldatia_chest_labels_title"), page.GetComponentsInChildren<TMP_Text>(true).Select(t => t.text));
+        Assert.Contains("Chest label", page.GetComponentsInChildren<TMP_Text>(true).Select(t => t.text));
         page.GetComponentInChildren<TMP_InputField>().text = text;
         page.GetComponentsInChildren<Button>(true)
             .First(b => b.GetComponentsInChildren<TMP_Text>(true).Any(t => t.text == LLBase.L("btn_ok"))).onClick.Invoke();
@@ -68,7 +68,7 @@ public class ChestLabelsTests
         List<InteractionInfo> Hints(WgoData data) =>
             new ChestInteractionHandler(Resources.FindObjectsOfTypeAll<Wgo>().Single(w => w.Data == data)).GetInteractionInfos().list;
 
-        Assert.Contains(Hints(chest), hint => hint.text.EndsWith(LLBase.L("taldatia_chest_labels_label")));
-        Assert.DoesNotContain(Hints(barrel), hint => hint.text.EndsWith(LLBase.L("taldatia_chest_labels_label")));
+        Assert.Contains(Hints(chest), hint => hint.text.EndsWith("Label"));
+        Assert.DoesNotContain(Hints(barrel), hint => hint.text.EndsWith("Label"));
     }
 }
