@@ -26,6 +26,45 @@ public class WorldTests
         Assert.True(Vector3.Distance(new Vector3(3, 0, 2), MainGame.PlayerController.MovablePosition) < 0.3f);
     }
 
+    private static readonly List<(Bounds Area, Bounds[] StandIns)> GraphUpdates = [];
+
+    /// <summary>Notes each graph update the pathfinding is asked for, with the navmesh stand-ins in its area then.</summary>
+    private static void UpdateGraphsAsked(Pathfinding.GraphUpdateObject ob)
+    {
+        var area = Traverse.Create(ob).Field<Bounds>("bounds").Value;
+        GraphUpdates.Add((area, Physics.OverlapBox(area.center, area.extents, Quaternion.identity)
+            .Where(collider => collider.name.EndsWith("navmesh stand in")).Select(collider => collider.bounds).ToArray()));
+    }
+
+    [Fact]
+    public void APlacedObjectHasItsNavmeshAreaBakedAndRemovingItRebuildsIt()
+    {
+        using var game = new TestGame();
+        game.StartNewGame();
+        var harmony = new Harmony("Taldatia.Tests.GraphUpdates");
+        harmony.Patch(AccessTools.Method(typeof(AstarPath), nameof(AstarPath.UpdateGraphs)), new HarmonyMethod(typeof(WorldTests), nameof(UpdateGraphsAsked)));
+        GraphUpdates.Clear();
+        GameBalance.Me.wgoDefs.Add(new WGODef { id = "tombstone" });
+        MainGame.WorldData.AddWgoData("tombstone", new Vector3(2, 0, 2), TaldatiaPlayer.SceneId, null, out WgoData stone, true);
+        var solid = GameObject.Find("tombstone").AddComponent<BoxCollider>();
+        solid.center = new Vector3(0, 0.5f, 0);
+        Bounds placed = solid.bounds;
+        bool Covers(Bounds area) => Vector3.Min(area.min, placed.min) == area.min && Vector3.Max(area.max, placed.max) == area.max;
+        // The bakes share a time budget per frame, so the first may wait a frame or two.
+        game.Step(3);
+        var (area, standIns) = Assert.Single(GraphUpdates);
+        Assert.True(Covers(area));
+        Assert.Equal([placed], standIns);
+
+        GraphUpdates.Clear();
+        MainGame.WorldData.RemoveWgoDataFromGameScene(stone, true);
+        game.Step(3);
+        harmony.UnpatchAll(harmony.Id);
+        (area, standIns) = Assert.Single(GraphUpdates);
+        Assert.True(Covers(area));
+        Assert.Empty(standIns);
+    }
+
     [Fact]
     public void TakeControlHoldsTheControlsUntilTheLastHoldIsDisposed()
     {

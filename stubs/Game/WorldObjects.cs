@@ -476,7 +476,8 @@ public class Wgo : MonoBehaviour, IBubbleDrawable
     public List<WgoPart> AdditionalWgoParts { get; } = new List<WgoPart>();
 
     /// <summary>Shows <paramref name="data"/> with this view, with a part for the object itself.</summary>
-    internal void Init(WgoData data)
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void Init(WgoData data)
     {
         Data = data;
         data.View = this;

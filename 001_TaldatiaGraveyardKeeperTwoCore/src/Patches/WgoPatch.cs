@@ -14,4 +14,12 @@ internal static class WgoPatch
         // Custom parts are tinted with the same color and amount the game applied.
         TaldatiaModels.TintParts(__instance, color, amount);
     }
+
+    [HarmonyPatch(nameof(Wgo.Init))]
+    [HarmonyPostfix]
+    private static void InitPostFix(Wgo __instance)
+    {
+        // The nav graph is rebuilt around the object wherever its view is set up.
+        TaldatiaNavmeshBake.Refresh(__instance);
+    }
 }
