@@ -195,6 +195,12 @@ public class LivingTownTests : IDisposable
         Assert.True(_log.Count(line => line.Contains("arrives at donkey_01")) < 30);
         Until(game, 0.75f);
         Assert.Equal(0, Spawned);
+
+        // Day 6 is Wrath, the sermon day.
+        Clock.Day = 6;
+        Clock.TimeOfDay = 0.25f;
+        game.Step();
+        Assert.Contains(_log, line => line.EndsWith(", the sermon day, 30 visitor(s) today."));
     }
 
     [Fact]

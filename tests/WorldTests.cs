@@ -135,6 +135,7 @@ public class WorldTests
         MainGame.PlayerData.AddRes("money", 5);
         Assert.Equal(5, TaldatiaPlayer.TakeMoney(8));
         Assert.Equal(0, MainGame.PlayerData.GetRes("money"));
+        MainGame.Instance.GameSave.environmentData.Day = 8;
         Assert.Equal(MainGame.Instance.GameSave.environmentData.Day, TaldatiaClock.Day);
     }
 }

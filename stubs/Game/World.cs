@@ -187,7 +187,9 @@ public class DropData
 public class EnvironmentData
 {
     public int Day = 1;
-    public int CurrentDayNumber = 1;
+
+    /// <summary>The weekday's number, 1 to 6, following the day.</summary>
+    public int CurrentDayNumber => (Day - 1) % 6 + 1;
     public float TimeOfDay = 0.25f;
 
     /// <summary>The weather now (Clear, Rain, Storm, ...).</summary>
@@ -212,7 +214,9 @@ public class EnvironmentEngine : MonoBehaviour
 
 public class ConstDef
 {
-    public static readonly Dictionary<string, ConstDef> All = new Dictionary<string, ConstDef>();
+    // The weekdays' numbers, which EnvironmentData.CurrentDayNumber counts through.
+    public static readonly Dictionary<string, ConstDef> All = new[] { "day_gluttony", "day_sloth", "day_lust", "day_envy", "day_pride", "day_wrath" }
+        .Select((id, index) => (id, index)).ToDictionary(day => day.id, day => new ConstDef { IntValue = day.index + 1 });
 
     public int IntValue;
 
