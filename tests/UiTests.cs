@@ -71,7 +71,7 @@ public class UiTests
         Press(game, GameKey.Select);
         Assert.Equal(["saved Crypt", "yes", "picked"], heard);
 
-        var clock = new GameObject("Environment").AddComponent<EnvironmentEngine>();
+        var clock = EnvironmentEngine.Instance;
         ui.ShowMessage("Note", "Something happened");
         Assert.Contains("Something happened", Texts(Page()));
         clock.IsPaused = false;

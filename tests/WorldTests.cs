@@ -137,5 +137,10 @@ public class WorldTests
         Assert.Equal(0, MainGame.PlayerData.GetRes("money"));
         MainGame.Instance.GameSave.environmentData.Day = 8;
         Assert.Equal(MainGame.Instance.GameSave.environmentData.Day, TaldatiaClock.Day);
+        // The game's clock is set through its engine and runs a game minute a second from there, but not while frozen.
+        Assert.True(TaldatiaClock.SetTime(1.5f));
+        game.Step(60);
+        using (TaldatiaCorePlugin.Instance.Clock.Freeze()) game.Step(60);
+        Assert.Equal("12:01", TaldatiaClock.TimeText);
     }
 }

@@ -72,6 +72,7 @@ public class MainGame : MonoBehaviour
         if (PlayerController == null) PlayerController = new GameObject("Player").AddComponent<PlayerController>();
         PlayerController.MovablePosition = save.playerData.position ?? Vector3.zero;
         if (AstarPath.active == null) new GameObject("Pathfinding").AddComponent<AstarPath>();
+        if (EnvironmentEngine.Instance == null) new GameObject("Environment").AddComponent<EnvironmentEngine>();
         if (WgoDataScriptsManager.Instance == null) new GameObject("WgoDataScriptsManager").AddComponent<WgoDataScriptsManager>();
         LazyBearTechnology.LazyUI.Init();
         // The player's scene is loaded: its objects are shown.

@@ -1,7 +1,8 @@
 // Stand-in for the game's world data: the game scenes with their objects (WgoData), the items
 // dropped in them and their zones, the map points (GdPointsData), the day clock (EnvironmentData,
 // EnvironmentEngine), the town, the vendors and the game's constants. Plain lists and lookups:
-// objects are added to, moved between and removed from scenes as asked, and found by unique id.
+// objects are added to, moved between and removed from scenes as asked, and found by unique id;
+// the day clock runs unless paused.
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -208,6 +209,23 @@ public class EnvironmentEngine : MonoBehaviour
     }
 
     private void Awake() => Instance = this;
+
+    /// <summary>Unless paused, the time of day runs a game minute a second; past midnight a new day begins.</summary>
+    private void Update()
+    {
+        EnvironmentData data = MainGame.Instance?.GameSave?.environmentData;
+        if (data == null || IsPaused)
+        {
+            return;
+        }
+
+        data.TimeOfDay += Time.deltaTime / (24f * 60f);
+        if (data.TimeOfDay >= 1f)
+        {
+            data.TimeOfDay -= 1f;
+            data.Day++;
+        }
+    }
 
     public void SetTimeOfDay(float timeOfDay) => MainGame.Instance.GameSave.environmentData.TimeOfDay = timeOfDay;
 }
