@@ -31,6 +31,7 @@ public class ChestLabelsTests
     public void ATypedLabelHeadsTheChestsTooltipIsKeptInTheSaveAndGoesWithTheChest()
     {
         using var game = new TestGame();
+        new LLBase("en", new Dictionary<string, string>()).InitHashDictionary();
         game.StartNewGame();
         string scene = MainGame.PlayerData.currentGameSceneId;
         // Defined, as the game's own are, so the save keeps them.
@@ -62,6 +63,7 @@ public class ChestLabelsTests
     public void AChestOffersALabelAndOtherThingsOpenedLikeChestsDoNot()
     {
         using var game = new TestGame();
+        new LLBase("en", new Dictionary<string, string>()).InitHashDictionary();
         game.StartNewGame();
         MainGame.WorldData.AddWgoData("chest_wood", Vector3.zero, "graveyard", null, out WgoData chest, true);
         MainGame.WorldData.AddWgoData("barrel", Vector3.zero, "graveyard", null, out WgoData barrel, true);
