@@ -50,6 +50,11 @@ public class QuestTests
         TaldatiaQuest offered = Quests.Add("q_offer", "herm", "Offer", q => q
             .Offer(talk => talk.Say("Will you help?").Accept("Yes", then => then.Say("Good."), cost: cost => cost.Money(4)).Decline("No"))
             .ReadyByCode());
+        GameBalance.Me.wgoDefs.Add(new WGODef { id = "herm" });
+        SaveSlotData slot = game.Save("offer");
+        game.Leave();
+        game.Continue(slot);
+        herm = MainGame.WorldData.GetWgoDataList("herm").Single();
 
         herm.FireInteractionEvent();
         Assert.Equal(["herm: Will you help?"], game.Said());
@@ -58,6 +63,8 @@ public class QuestTests
         Assert.Equal(["herm: Good."], game.Said());
         Assert.Equal(QuestStatus.InProgress, offered.Status);
         Assert.Equal(6, MainGame.PlayerData.GetRes("money"));
+        // No copy of the offer's talk event is left on Herm from the save or the game's start.
+        Assert.False(herm.FireInteractionEvent());
 
         TaldatiaQuest slept = Quests.Add("q_slept", "herm", "Slept", q => q.StartsOn(TaldatiaQuestEvent.Slept()).ReadyByCode());
         TaldatiaQuest next = Quests.Add("q_next", "herm", "Next", q => q.ContinuesFrom(offered).ReadyByCode());

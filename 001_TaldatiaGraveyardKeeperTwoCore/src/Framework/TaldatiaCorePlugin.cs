@@ -19,8 +19,8 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             Subscriptions.Add(TaldatiaPatchedEvents.WorldObjectRemoved(TaldatiaNavmeshBake.Remove));
             TaldatiaExpressionFunctions.Register();
             Subscriptions.Add(new TaldatiaUndo(TaldatiaMoveBuildingsLink.Detach));
-            Subscriptions.Add(TaldatiaQuests.Hook());
             Subscriptions.Add(TaldatiaDialog.Hook());
+            Subscriptions.Add(TaldatiaQuests.Hook());
             Subscriptions.Add(TaldatiaScriptReloads.Install(PluginLogger));
         }
 

@@ -133,6 +133,14 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             return Play(npc, talk.Id, talk.Play, talk.Color());
         }
 
+        /// <summary>Takes the queued talk events off their NPCs while the game writes its save; disposing puts them back.</summary>
+        internal static IDisposable RemoveForSave()
+        {
+            List<(WgoData Npc, string Id)> taken = _queued.SelectMany(queued => queued.Value.Select(id => (queued.Key, id))).ToList();
+            taken.ForEach(each => each.Npc.RemoveInteractionEvent(each.Id));
+            return new TaldatiaUndo(() => taken.ForEach(each => each.Npc.AddInteractionEvent(each.Id)));
+        }
+
         /// <summary>The game queued an event of its own on an NPC: ours move behind it, so the game's talk comes first.</summary>
         internal static void OnEventAdded(WgoData npc, string eventId)
         {

@@ -66,7 +66,7 @@ internal static partial class TaldatiaSaves
         var putBack = new List<IDisposable>
         {
             TaldatiaNpcs.RemoveSpawnedForSave(), TaldatiaNpcs.ReleaseClaimsForSave(), TaldatiaNpc.ClearAnimationsForSave(),
-            TaldatiaOverhead.RemoveForSave(), TaldatiaBaseGamePlaces.PlaceAllForSave(),
+            TaldatiaOverhead.RemoveForSave(), TaldatiaBaseGamePlaces.PlaceAllForSave(), TaldatiaDialog.RemoveForSave(),
         };
         StripContent(save, putBack);
         IDisposable all = TaldatiaUndo.All(putBack);
