@@ -50,13 +50,18 @@ public class QuestTests
         TaldatiaQuest offered = Quests.Add("q_offer", "herm", "Offer", q => q
             .Offer(talk => talk.Say("Will you help?").Accept("Yes", then => then.Say("Good."), cost: cost => cost.Money(4)).Decline("No"))
             .ReadyByCode());
-        GameBalance.Me.wgoDefs.Add(new WGODef { id = "herm" });
+        Npc("linda");
+        GameBalance.Me.wgoDefs.AddRange([new WGODef { id = "herm" }, new WGODef { id = "linda" }]);
+        Quests.Add("q_linda", "linda", "Linda", q => q.Offer(talk => talk.Say("Me too?").Accept("Yes")).ReadyByCode());
         SaveSlotData slot = game.Save("offer");
         game.Leave();
         game.Continue(slot);
         herm = MainGame.WorldData.GetWgoDataList("herm").Single();
+        WgoData linda = MainGame.WorldData.GetWgoDataList("linda").Single();
 
         herm.FireInteractionEvent();
+        // Linda's offer waits while Herm's talk plays.
+        linda.FireInteractionEvent();
         Assert.Equal(["herm: Will you help?"], game.Said());
         Assert.Equal(["Yes", "No"], Answers.Answers.Select(answer => answer.Text));
         TestGame.Pick("Yes");
@@ -65,6 +70,8 @@ public class QuestTests
         Assert.Equal(6, MainGame.PlayerData.GetRes("money"));
         // No copy of the offer's talk event is left on Herm from the save or the game's start.
         Assert.False(herm.FireInteractionEvent());
+        linda.FireInteractionEvent();
+        Assert.Equal(["linda: Me too?"], game.Said());
 
         TaldatiaQuest slept = Quests.Add("q_slept", "herm", "Slept", q => q.StartsOn(TaldatiaQuestEvent.Slept()).ReadyByCode());
         TaldatiaQuest next = Quests.Add("q_next", "herm", "Next", q => q.ContinuesFrom(offered).ReadyByCode());

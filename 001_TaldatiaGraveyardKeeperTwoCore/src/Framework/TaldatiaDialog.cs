@@ -119,7 +119,8 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
                 : null;
             if (talk == null || _playing != null)
             {
-                return false;
+                // While another talk plays, ours is kept queued for later and the game's is not fired in its place.
+                return talk != null;
             }
 
             npc.RemoveInteractionEvent(first);
