@@ -94,6 +94,7 @@ public class QuestTests
             .Talk(talk => talk.Say("Got them?").Accept("Here")));
         bones.Start();
         TaldatiaItems.GiveToPlayer(new Item("bone", 2));
+        game.Step(61);
         herm.FireInteractionEvent();
         Assert.Empty(game.Said());
 
