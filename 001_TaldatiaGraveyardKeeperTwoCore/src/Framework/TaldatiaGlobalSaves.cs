@@ -7,7 +7,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework;
 
 /// <summary>
 /// The Taldatia file shared by every save: one JSON object of sections by id. A section is read
-/// when its data is registered, and written when the data is saved or the game saves.
+/// when its data is registered, and written when the data is saved, the game saves or its plug-in unloads.
 /// </summary>
 internal static class TaldatiaGlobalSaves
 {
@@ -19,14 +19,21 @@ internal static class TaldatiaGlobalSaves
     {
         _entries.Add(entry);
         entry.Load(Read()[entry.Id]);
-        return new TaldatiaUndo(() => _entries.Remove(entry));
+        // Written as it goes, so the data a reloaded plug-in registers again reads it back.
+        return new TaldatiaUndo(() =>
+        {
+            Flush([entry]);
+            _entries.Remove(entry);
+        });
     }
 
     /// <summary>Writes every registered section; the sections of plug-ins not loaded stay as they are.</summary>
-    internal static void Flush()
+    internal static void Flush() => Flush(_entries);
+
+    private static void Flush(IEnumerable<ITaldatiaSaveEntry> entries)
     {
         JObject sections = Read();
-        foreach (ITaldatiaSaveEntry entry in _entries)
+        foreach (ITaldatiaSaveEntry entry in entries)
         {
             sections[entry.Id] = entry.Serialize();
         }

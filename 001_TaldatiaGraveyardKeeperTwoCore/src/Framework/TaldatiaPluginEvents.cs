@@ -26,9 +26,13 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             return _owner.Subscriptions.Add(() => _update.Remove(handler));
         }
 
-        /// <summary>Once a save is loaded and the game has started.</summary>
-        public IDisposable SaveReady(Action handler) =>
-            _owner.Subscriptions.Add(TaldatiaGameEvents.GameStarted(Safe(handler)));
+        /// <summary>Once a save is loaded and the game has started; at once too when a save is being played.</summary>
+        public IDisposable SaveReady(Action handler)
+        {
+            Action safe = Safe(handler);
+            if (TaldatiaGame.IsInGame) safe();
+            return _owner.Subscriptions.Add(TaldatiaGameEvents.GameStarted(safe));
+        }
 
         /// <summary>When the loaded save is left.</summary>
         public IDisposable SaveClosed(Action handler) =>

@@ -29,7 +29,12 @@ internal static partial class TaldatiaSaves
         {
             entry.Load(_sections[entry.Id]);
         }
-        return new TaldatiaUndo(() => _entries.Remove(entry));
+        // Undone while a save is played, it leaves its data in that save's sections (a reload reads it back).
+        return new TaldatiaUndo(() =>
+        {
+            if (TaldatiaGame.IsInGame) _sections[entry.Id] = entry.Serialize();
+            _entries.Remove(entry);
+        });
     }
 
     internal static void OnNewGameStarting()
