@@ -30,7 +30,7 @@ public class ChestLabelsTests
     [Fact]
     public void ATypedLabelHeadsTheChestsTooltipIsKeptInTheSaveAndGoesWithTheChest()
     {
-        using var game = new TestGame();
+        var game = new TestGame();
         game.StartNewGame();
         string scene = MainGame.PlayerData.currentGameSceneId;
         // Defined, as the game's own are, so the save keeps them.
@@ -48,13 +48,19 @@ public class ChestLabelsTests
         Assert.False(bubble.GetComponentInChildren<UIQualityTooltipWidget>().transform.Find("IconLabel").gameObject.activeSelf);
 
         SaveSlotData slot = game.Save("labels");
-        game.Leave();
-        game.Continue(slot);
+        // Continued with the plug-ins started afresh, so the label can only come from the save.
+        string kept = Path.Combine(Path.GetTempPath(), "taldatia-kept-" + Guid.NewGuid().ToString("N"));
+        Directory.Move(MainGame.SavesFolder, kept);
+        game.Dispose();
+        using var fresh = new TestGame();
+        Directory.Move(kept, MainGame.SavesFolder);
+        GameBalance.Me.wgoDefs.Add(new WGODef { id = "chest_wood" });
+        fresh.Continue(slot);
         chest = MainGame.WorldData.GetWgoData(chest.UniqueId);
         Assert.Equal(["Bones"], Tooltip(chest));
 
         MainGame.WorldData.RemoveWgoDataFromGameScene(chest, true);
-        game.Save("labels");
+        fresh.Save("labels");
         Assert.DoesNotContain("Bones", File.ReadAllText(MainGame.SavePath(slot) + ".taldatia.json"));
     }
 
