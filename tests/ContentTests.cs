@@ -34,28 +34,35 @@ public class ContentTests
         plugin.Balance.AddCopy<WGODef>("tool_rack", "rack_copy", def => def.inventorySize = 8);
         plugin.Balance.Add(new PerkDef { id = "calm" });
         plugin.Balance.Edit<WGODef>("tool_rack", def => def.inventorySize += 2, def => def.inventorySize -= 2);
+        // The game's soil, replaced by one plug-in and that one by another: each undo brings back the one before.
+        plugin.Balance.Add(new ItemDef { id = "soil", price = 20 });
+        IDisposable otherSoil = ListenerPlugin.Instance.Balance.Add(new ItemDef { id = "soil", price = 30 });
         LoadLanguage();
 
         for (int load = 0; load < 2; load++)
         {
             GameBalance balance = LoadBalance(new ItemDef { id = "embalm_white:1", whiteSkulls = 3, redSkulls = 1 },
-                new WGODef { id = "tool_rack", inventorySize = 4 });
+                new WGODef { id = "tool_rack", inventorySize = 4 }, new ItemDef { id = "soil", price = 10 });
             ItemDef spirit = balance.GetDataOrNull<ItemDef>("spirit");
             Assert.Equal((0, 1, "spirit_icon"), (spirit.whiteSkulls, spirit.redSkulls, spirit.customIconId));
             Assert.Equal(3, balance.GetDataOrNull<ItemDef>("embalm_white:1").whiteSkulls);
             Assert.Equal(8, balance.GetDataOrNull<WGODef>("rack_copy").inventorySize);
             Assert.Equal(6, balance.GetDataOrNull<WGODef>("tool_rack").inventorySize);
             Assert.NotNull(balance.GetDataOrNull<PerkDef>("calm"));
+            Assert.Equal(30, balance.GetDataOrNull<ItemDef>("soil").price);
         }
         GameBalance.LoadGameBalance();
         Assert.Equal(6, GameBalance.Me.GetDataOrNull<WGODef>("tool_rack").inventorySize);
         Assert.Equal(("Spirit", "A solution."), (LLBase.L("spirit"), LLBase.L("spirit_d")));
+        otherSoil.Dispose();
+        Assert.Equal(20, GameBalance.Me.GetDataOrNull<ItemDef>("soil").price);
 
         game.Dispose();
         Assert.Null(GameBalance.Me.GetDataOrNull<ItemDef>("spirit"));
         Assert.Null(GameBalance.Me.GetDataOrNull<WGODef>("rack_copy"));
         Assert.Null(GameBalance.Me.GetDataOrNull<PerkDef>("calm"));
         Assert.Equal(4, GameBalance.Me.GetDataOrNull<WGODef>("tool_rack").inventorySize);
+        Assert.Equal(10, GameBalance.Me.GetDataOrNull<ItemDef>("soil").price);
         Assert.False(LLBase.HasL("spirit"));
     }
 }

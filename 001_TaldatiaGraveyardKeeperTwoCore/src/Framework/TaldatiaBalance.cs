@@ -6,12 +6,14 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework;
 
 /// <summary>
 /// What plug-ins add to or change in the game balance. Every registration is put into the loaded
-/// balance at once and again after each load; its undo takes it out again (an edit is reverted).
+/// balance at once and again after each load; its undo takes it out again and brings back the
+/// definition it replaced (an edit is reverted).
 /// </summary>
 public static class TaldatiaBalance
 {
     private static readonly List<Entry> _entries = new List<Entry>();
     private static List<Entry> _held;
+    private static readonly HashSet<BalanceBaseObject> _made = new HashSet<BalanceBaseObject>();
 
     /// <summary>The balance the game plays with, or null before one is loaded.</summary>
     public static GameBalance Loaded => GameBalance.Me;
@@ -97,7 +99,13 @@ public static class TaldatiaBalance
         {
             _entries.Remove(entry);
             if (_held != null) _held.Add(entry);
-            else if (Loaded != null) entry.Remove(Loaded);
+            else if (Loaded != null)
+            {
+                entry.Remove(Loaded);
+                // What else stands under that id is put back over what the removal brought back.
+                foreach (Entry other in _entries.Where(other => other.Type == entry.Type && other.Id == entry.Id).ToList())
+                    other.Reapply(Loaded);
+            }
         });
     }
 
@@ -127,21 +135,30 @@ public static class TaldatiaBalance
     private sealed class Added(Type type, string id, Func<GameBalance, BalanceBaseObject> make, Func<GameBalance, bool> condition)
         : Entry(type, id)
     {
-        private BalanceBaseObject _def;
+        private BalanceBaseObject _def, _game;
+        private GameBalance _gameIn;
 
         public override void Apply(GameBalance balance)
         {
             if (condition != null && !condition(balance)) return;
             if (!TaldatiaSafe.Run(() => _def = make(balance), "TaldatiaBalance|Adding " + Type.Name + " " + Id)) return;
             IList list = ListOf(balance, _def.GetType());
-            foreach (object old in list.Cast<BalanceBaseObject>().Where(old => old?.id == Id && Type.IsInstanceOfType(old)).ToList())
-                list.Remove(old);
+            List<BalanceBaseObject> olds = list.Cast<BalanceBaseObject>().Where(old => old?.id == Id && Type.IsInstanceOfType(old)).ToList();
+            // The game's own definition it replaces (none a plug-in made) is kept to be put back; the
+            // same balance loaded again no longer holds it, so the one kept then stays.
+            BalanceBaseObject game = olds.FirstOrDefault(old => !_made.Contains(old));
+            if (game != null || balance != _gameIn) (_game, _gameIn) = (game, balance);
+            foreach (object old in olds) list.Remove(old);
+            _made.Add(_def);
             list.Add(_def);
         }
 
         public override void Remove(GameBalance balance)
         {
-            if (_def != null) ListOf(balance, _def.GetType()).Remove(_def);
+            if (_def == null) return;
+            IList list = ListOf(balance, _def.GetType());
+            list.Remove(_def);
+            if (_game != null && balance == _gameIn) list.Add(_game);
         }
     }
 
