@@ -21,7 +21,7 @@ public class InfusionRackTests
             techDefs = { new TechDef { id = "body_places_2" }, new TechDef { id = "body_places_3", parents = { "body_places_2" } } },
             itemDefinitions = { new ItemDef { id = "embalm_white:1", whiteSkulls = 2, quality = 1 } },
             craftDefs = { new CraftDef { id = "fragrance" }, new CraftDef { id = "pocket_extract_item_craft" } },
-            wgoDefs = { new WGODef { id = "zombie" }, new WGODef { id = "kitchen_oven" }, new WGODef { id = "resurrection_table_1" }, new WGODef { id = "woodworking_workbench_1_place" } },
+            wgoDefs = { new WGODef { id = "zombie", isMovable = true }, new WGODef { id = "kitchen_oven" }, new WGODef { id = "resurrection_table_1" }, new WGODef { id = "woodworking_workbench_1_place" } },
             buildingDefs = { new BuildingDef { id = "woodworking_workbench_1_place_p" }, new BuildingDef { id = "woodworking_workbench_1_r" },
                 new BuildingDef { id = "woodworking_workbench_1_place_r" } },
         };

@@ -32,10 +32,19 @@ public class NpcTests
     public void APluginWalksTalksTurnsTeleportsAndClaimsForAnNpc()
     {
         using var game = new TestGame();
-        var (herm, linda) = StartWithNpcs(game, "herm", "linda") switch { var d => (d[0], d[1]) };
-        TaldatiaNpc npc = Npcs.Find("herm");
+        GameBalance.Me.wgoDefs.AddRange([new WGODef { id = "herm", isMovable = true }, new WGODef { id = "linda", isMovable = true }, new WGODef { id = "bench_stone" }]);
+        WgoData herm = StartWithNpcs(game, "herm", "linda")[0];
         bool arrived = false;
 
+        // Saved in the middle of a walk, he walks again after a Continue.
+        Assert.True(Npcs.Find("herm").WalkTo("c"));
+        game.Step(60);
+        SaveSlotData slot = game.Save("walk");
+        game.Leave();
+        game.Continue(slot);
+        herm = MainGame.WorldData.GetWgoDataList("herm").Single();
+        MainGame.WorldData.AddWgoData("bench_stone", new Vector3(4.3f, 0, 0), herm.WorldId, null, out _, false);
+        TaldatiaNpc npc = Npcs.Find("herm");
         Assert.True(npc.WalkTo("c", arrived: () => arrived = true));
         game.Step(600);
         Assert.True(arrived);
@@ -48,7 +57,7 @@ public class NpcTests
         Assert.True(npc.Teleport("a"));
         Assert.Equal(Vector3.zero, herm.Position);
 
-        Assert.True(npc.Claim("b"));
+        Assert.True(TaldatiaNpcs.IsFree("b") && npc.Claim("b"));
         Assert.False(Npcs.Find("linda").Claim("b"));
         Assert.False(TaldatiaNpcs.IsFree("b"));
     }

@@ -96,7 +96,7 @@ public class MainGame : MonoBehaviour
         {
             (data as ZombieWgoData)?.UpdateBehaviour();
             data.CraftComponent?.Tick(data);
-            data.MovementComponent.Tick(Time.deltaTime);
+            data.MovementComponent?.Tick(Time.deltaTime);
         }
     }
 

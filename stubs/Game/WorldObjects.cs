@@ -59,7 +59,8 @@ public class SGuid : IEquatable<SGuid>
 public class WgoData : ObjectLinkedToDefinition<WGODef>
 {
     private readonly List<InteractionEvent> _interactionEvents = new List<InteractionEvent>();
-    private readonly MovementComponent _movement;
+    [NonSerialized]
+    private MovementComponent _movement;
     private CraftElementBase _runningCraft;
     private string _animatorTrigger;
 
@@ -87,7 +88,6 @@ public class WgoData : ObjectLinkedToDefinition<WGODef>
         Position = position;
         WorldId = worldId;
         UniqueId = new SGuid(System.Guid.NewGuid());
-        _movement = new MovementComponent(() => Position, value => Position = value);
     }
 
     public SGuid UniqueId { get; set; }
@@ -112,9 +112,10 @@ public class WgoData : ObjectLinkedToDefinition<WGODef>
     /// <summary>The point of interest of the life simulator the object stands at, if any.</summary>
     public string occupiedPointOfInterest;
 
-    /// <summary>What walks the object about; every world object can be walked.</summary>
+    /// <summary>What walks the object about; null for an object its definition says does not move.</summary>
     [Newtonsoft.Json.JsonIgnore]
-    public MovementComponent MovementComponent => _movement;
+    public MovementComponent MovementComponent =>
+        Definition?.isMovable == false ? null : _movement ??= new MovementComponent(() => Position, value => Position = value);
 
     public CraftComponent CraftComponent { get; set; } = new CraftComponent();
 
