@@ -66,8 +66,9 @@ public class NpcTests
     public void SpawnedAndAddedNpcsAreOutOfTheWorldWhileTheGameSavesAndBackAfter()
     {
         using var game = new TestGame();
-        GameBalance.Me.wgoDefs.AddRange([new WGODef { id = "farmer", npcLifeSimGroup = "town", npcLifeSimHome = "a" }, new WGODef { id = "visitor" }]);
+        GameBalance.Me.wgoDefs.AddRange([new WGODef { id = "farmer", npcLifeSimGroup = "town", npcLifeSimHome = "a", isMovable = true }, new WGODef { id = "visitor", isMovable = true }]);
         StartWithNpcs(game);
+        TaldatiaWorld.Point("a").Position = new Vector3(0, 0, -4);
         var life = MainGame.Instance.GameSave.npcLifeSimulatorData;
         life.points.Add(new NPCPointOfInterestData("c"));
         life.groups.Add(new NPCGroupPointOfInterestData("town") { Configuration = { AllPonts = ["c"] } });
@@ -75,7 +76,7 @@ public class NpcTests
         TaldatiaNpc visitor = Npcs.Spawn("visitor", "b"), farmer = Npcs.AddVillager("farmer");
         Npcs.Preload(["visitor"], 2);
         Assert.Equal(new Vector3(4, 0, 0), visitor.Position);
-        Assert.Equal(Vector3.zero, farmer.Position);
+        Assert.Equal(new Vector3(0, 0, -4), farmer.Position);
         Assert.Null(Npcs.AddVillager("farmer"));
         Assert.Equal(2, LazyBearTechnology.LazySingleton<WgoPartPool>.Instance.transform.childCount);
         Assert.True(visitor.Claim("c"));
