@@ -47,8 +47,10 @@ public class QuestTests
     {
         using TestGame game = Start(out WgoData herm);
         MainGame.PlayerData.AddRes("money", 10);
+        var bag = new Item("bag", 1) { Inventory = { new Item("bone", 2) } };
+        TaldatiaItems.GiveToPlayer(bag);
         TaldatiaQuest offered = Quests.Add("q_offer", "herm", "Offer", q => q
-            .Offer(talk => talk.Say("Will you help?").Accept("Yes", then => then.Say("Good."), cost: cost => cost.Money(4)).Decline("No"))
+            .Offer(talk => talk.Say("Will you help?").Accept("Yes", then => then.Say("Good."), cost: cost => cost.Money(4).Item("bone", 2)).Decline("No"))
             .ReadyByCode());
 
         herm.FireInteractionEvent();
@@ -58,6 +60,7 @@ public class QuestTests
         Assert.Equal(["herm: Good."], game.Said());
         Assert.Equal(QuestStatus.InProgress, offered.Status);
         Assert.Equal(6, MainGame.PlayerData.GetRes("money"));
+        Assert.Empty(bag.Inventory);
 
         TaldatiaQuest slept = Quests.Add("q_slept", "herm", "Slept", q => q.StartsOn(TaldatiaQuestEvent.Slept()).ReadyByCode());
         TaldatiaQuest next = Quests.Add("q_next", "herm", "Next", q => q.ContinuesFrom(offered).ReadyByCode());

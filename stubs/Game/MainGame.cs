@@ -318,7 +318,7 @@ public class Inventory
         return true;
     }
 
-    /// <summary>Takes up to <paramref name="count"/> of the item out of the stacks that hold it; how many were taken.</summary>
+    /// <summary>Takes up to <paramref name="count"/> of the item out of the stacks that hold it, then out of the bags; how many were taken.</summary>
     public int RemoveItems(string itemId, int count)
     {
         int taken = 0;
@@ -331,7 +331,27 @@ public class Inventory
             if (taken == count) break;
         }
 
+        foreach (Item held in Data.Inventory.Where(item => item != null))
+        {
+            taken += TakeOut(held.Inventory, count - taken);
+        }
+
         return taken;
+
+        // Takes up to wanted of the item out of a bag's contents, bags in it included; how many were taken.
+        int TakeOut(List<Item> items, int wanted)
+        {
+            int got = 0;
+            foreach (Item item in items.Where(item => item != null).ToList())
+            {
+                int take = item.id == itemId ? Math.Min(wanted - got, item.Count) : 0;
+                item.Count -= take;
+                got += take + TakeOut(item.Inventory, wanted - got - take);
+                if (take > 0 && item.Count == 0) items.Remove(item);
+            }
+
+            return got;
+        }
     }
 
     /// <summary>Takes the item out; false when it was not in.</summary>
