@@ -65,11 +65,16 @@ public class QuestTests
         TaldatiaQuest slept = Quests.Add("q_slept", "herm", "Slept", q => q.StartsOn(TaldatiaQuestEvent.Slept()).ReadyByCode());
         TaldatiaQuest next = Quests.Add("q_next", "herm", "Next", q => q.ContinuesFrom(offered).ReadyByCode());
         TaldatiaQuest coded = Quests.Add("q_coded", "herm", "Coded", q => q.ReadyByCode());
+        TaldatiaQuest crafted = Quests.Add("q_crafted", "herm", "Crafted", q => q.StartsOn(TaldatiaQuestEvent.Crafted("bone_glue")).ReadyByCode());
+        GameBalance.Me.craftDefs.Add(new CraftDef { id = "bone_glue" });
+        WgoData bench = Npc("workbench");
         GlobalEventsSystem.FireTrigger(GlobalEventsSystem.Event.Type.QEventSleep, "");
         Assert.True(offered.MarkReady());
         Assert.True(coded.Start());
-        Assert.Equal([QuestStatus.InProgress, QuestStatus.Completed, QuestStatus.InProgress, QuestStatus.InProgress],
-            new[] { slept, offered, next, coded }.Select(quest => quest.Status));
+        Assert.True(ContentPlugin.Instance.Crafts.Start(bench, "bone_glue"));
+        ContentPlugin.Instance.Crafts.Finish(bench);
+        Assert.Equal([QuestStatus.InProgress, QuestStatus.Completed, QuestStatus.InProgress, QuestStatus.InProgress, QuestStatus.InProgress],
+            new[] { slept, offered, next, coded, crafted }.Select(quest => quest.Status));
     }
 
     [Fact]

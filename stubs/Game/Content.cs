@@ -260,7 +260,7 @@ public class CraftComponent
         }
     }
 
-    /// <summary>Ends the running craft and takes it off the queue.</summary>
+    /// <summary>Ends the running craft, takes it off the queue and fires the game's craft-done trigger.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void FinishCraft(WgoData wgo)
     {
@@ -273,6 +273,7 @@ public class CraftComponent
         craftElementsQueue.Remove(element);
         curCraftQueueIdx = -1;
         wgo.OnCraftEnd(element);
+        GlobalEventsSystem.FireTrigger(GlobalEventsSystem.Event.Type.QEventCraftDone, element.CraftId);
     }
 }
 
