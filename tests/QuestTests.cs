@@ -48,7 +48,7 @@ public class QuestTests
         using TestGame game = Start(out WgoData herm);
         MainGame.PlayerData.AddRes("money", 10);
         TaldatiaQuest offered = Quests.Add("q_offer", "herm", "Offer", q => q
-            .Offer(talk => talk.Say("Will you help?").Accept("Yes", then => then.Say("Good."), cost: cost => cost.Money(4)).Decline("No"))
+            .Offer(talk => talk.Say("Will you help?").Accept("Yes", then => then.Say("Good."), cost: cost => cost.Money(4).Item("bone", 2)).Decline("No"))
             .ReadyByCode());
         Npc("linda");
         GameBalance.Me.wgoDefs.AddRange([new WGODef { id = "herm" }, new WGODef { id = "linda" }]);
@@ -56,6 +56,8 @@ public class QuestTests
         SaveSlotData slot = game.Save("offer");
         game.Leave();
         game.Continue(slot);
+        var bag = new Item("bag", 1) { Inventory = { new Item("bone", 2) } };
+        TaldatiaItems.GiveToPlayer(bag);
         herm = MainGame.WorldData.GetWgoDataList("herm").Single();
         WgoData linda = MainGame.WorldData.GetWgoDataList("linda").Single();
 
@@ -72,15 +74,21 @@ public class QuestTests
         Assert.False(herm.FireInteractionEvent());
         linda.FireInteractionEvent();
         Assert.Equal(["linda: Me too?"], game.Said());
+        Assert.Empty(bag.Inventory);
 
         TaldatiaQuest slept = Quests.Add("q_slept", "herm", "Slept", q => q.StartsOn(TaldatiaQuestEvent.Slept()).ReadyByCode());
         TaldatiaQuest next = Quests.Add("q_next", "herm", "Next", q => q.ContinuesFrom(offered).ReadyByCode());
         TaldatiaQuest coded = Quests.Add("q_coded", "herm", "Coded", q => q.ReadyByCode());
+        TaldatiaQuest crafted = Quests.Add("q_crafted", "herm", "Crafted", q => q.StartsOn(TaldatiaQuestEvent.Crafted("bone_glue")).ReadyByCode());
+        GameBalance.Me.craftDefs.Add(new CraftDef { id = "bone_glue" });
+        WgoData bench = Npc("workbench");
         GlobalEventsSystem.FireTrigger(GlobalEventsSystem.Event.Type.QEventSleep, "");
         Assert.True(offered.MarkReady());
         Assert.True(coded.Start());
-        Assert.Equal([QuestStatus.InProgress, QuestStatus.Completed, QuestStatus.InProgress, QuestStatus.InProgress],
-            new[] { slept, offered, next, coded }.Select(quest => quest.Status));
+        Assert.True(ContentPlugin.Instance.Crafts.Start(bench, "bone_glue"));
+        ContentPlugin.Instance.Crafts.Finish(bench);
+        Assert.Equal([QuestStatus.InProgress, QuestStatus.Completed, QuestStatus.InProgress, QuestStatus.InProgress, QuestStatus.InProgress],
+            new[] { slept, offered, next, coded, crafted }.Select(quest => quest.Status));
     }
 
     [Fact]
