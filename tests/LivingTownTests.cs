@@ -47,7 +47,7 @@ public class LivingTownTests : IDisposable
     private static WgoData Npc(string id, Vector3 at, string group = null)
     {
         // Defined, as the game's own are, so the save keeps them.
-        GameBalance.Me.wgoDefs.Add(new WGODef { id = id, npcLifeSimGroup = group });
+        GameBalance.Me.wgoDefs.Add(new WGODef { id = id, npcLifeSimGroup = group, isMovable = true });
         if (group != null)
         {
             var life = MainGame.Instance.GameSave.npcLifeSimulatorData;
@@ -148,7 +148,7 @@ public class LivingTownTests : IDisposable
     {
         using TestGame game = Start(debugLog: false);
         WgoData herm = Npc("npc_herm", Vector3.zero);
-        GameBalance.Me.wgoDefs.Add(new WGODef { id = "npc_herm" });
+        GameBalance.Me.wgoDefs.Add(new WGODef { id = "npc_herm", isMovable = true });
         var shop = LazyUI.GetWindow<UIVendorWindow>();
         var data = new UIVendorWindowData { Vendor = herm };
 

@@ -51,7 +51,7 @@ public class QuestTests
             .Offer(talk => talk.Say("Will you help?").Accept("Yes", then => then.Say("Good."), cost: cost => cost.Money(4).Item("bone", 2)).Decline("No"))
             .ReadyByCode());
         Npc("linda");
-        GameBalance.Me.wgoDefs.AddRange([new WGODef { id = "herm" }, new WGODef { id = "linda" }]);
+        GameBalance.Me.wgoDefs.AddRange([new WGODef { id = "herm", isMovable = true }, new WGODef { id = "linda", isMovable = true }]);
         Quests.Add("q_linda", "linda", "Linda", q => q.Offer(talk => talk.Say("Me too?").Accept("Yes")).ReadyByCode());
         SaveSlotData slot = game.Save("offer");
         game.Leave();
@@ -253,7 +253,7 @@ public class QuestTests
     public void AVendorsShopStaysShutWhileThePlugInsConditionHoldsTheVendorSayingTheLine()
     {
         using TestGame game = Start(out WgoData herm);
-        GameBalance.Me.wgoDefs.Add(new WGODef { id = "herm" });
+        GameBalance.Me.wgoDefs.Add(new WGODef { id = "herm", isMovable = true });
         bool closed = true, told = false;
         ContentPlugin.Instance.Npcs.CloseTradeWhen("herm", () => closed, "shop_shut");
         var shop = LazyUI.GetWindow<UIVendorWindow>();

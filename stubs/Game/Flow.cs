@@ -177,7 +177,7 @@ namespace GK2.FlowCanvasNodes
             WgoData wgo = GetWgoData();
             if (wgo != null)
             {
-                wgo.MovementComponent.ForceStop();
+                wgo.MovementComponent?.ForceStop();
                 wgo.Position = position;
             }
         }
