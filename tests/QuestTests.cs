@@ -92,6 +92,21 @@ public class QuestTests
     }
 
     [Fact]
+    public void ACinematicTalkLeftWhilePlayingLowersItsBarsWithTheSave()
+    {
+        using TestGame game = Start(out WgoData herm);
+        Quests.Add("q_scene", "herm", "Scene", q => q.Offer(talk => talk.Cinematic().Say("Listen.").Accept("Yes")).ReadyByCode());
+        game.Step(61);
+        herm.FireInteractionEvent();
+        Assert.Equal(["herm: Listen."], game.Said());
+        Assert.True(LazyUI.Get<UICinematic>().gameObject.activeSelf);
+
+        game.Leave();
+        game.StartNewGame();
+        Assert.False(LazyUI.Get<UICinematic>().gameObject.activeSelf);
+    }
+
+    [Fact]
     public void HandingInChecksTheNeedsTakesTheCostAndPaysAndCodeOrAConditionEndsAQuestWithItsLines()
     {
         using TestGame game = Start(out WgoData herm);

@@ -33,7 +33,7 @@ internal static class TaldatiaConditionalLooks
 				comparison = TaldatiaLookRules.OperatorFor(condition.Comparison),
 				targetValue = condition.Value
 			};
-		case TaldatiaLookKind.Working:
+		case TaldatiaLookKind.HasWorker:
 			return new WorkCondition
 			{
 				conditionType = WorkConditionType.HasWorker

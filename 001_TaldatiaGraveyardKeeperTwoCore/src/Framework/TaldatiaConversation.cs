@@ -154,6 +154,8 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
 
         private void Speak(WgoData speaker, bool isPlayer, string key, object[] values)
         {
+            // A game line the speaker has a clip of is said under the clip's key, in their voice.
+            key = TaldatiaGameTexts.Voiced(isPlayer ? "player" : speaker.id, key);
             string text = values.Length == 0 ? LLBase.L(key) : string.Format(LLBase.L(key), values);
             bool said = false;
             Action then = () =>

@@ -64,6 +64,9 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             TaldatiaPlayerAnimation.ReleaseAll();
             TaldatiaMovement.ReleaseAll();
             TaldatiaModels.OnLeftGame();
+            // A plug-in talk left while playing does not keep its cinematic bars up in the next game.
+            if (TaldatiaStoryScene.BarsAreOurs) TaldatiaStoryScene.HideBars();
+            TaldatiaStoryScene.Reset();
         }
     }
 }
