@@ -62,6 +62,8 @@ public class UiTests
         var heard = new List<string>();
 
         ui.ShowPrompt("Label", "old", text => heard.Add("saved " + text));
+        game.Step();
+        Assert.False(LazyInput.IsInputActive());
         Page().GetComponentInChildren<TMP_InputField>().text = "Crypt";
         Click(Page(), "btn_ok");
         ui.ShowConfirm("Sure?", "Really?", () => heard.Add("yes"));
@@ -314,6 +316,8 @@ public class UiTests
             PackOnePlugin.Instance.UI.AddSettingsPage("Extra", page => page.Add(new TaldatiaText("The extra tab")));
             PackOnePlugin.Instance.Config.BindRange("Lights", "Graves", 5, "", 1, 9);
             GameObject screen = OpenPackOne(game);
+            var nav = screen.GetComponent<GamepadNavigationController>();
+            Assert.NotNull(nav.FocusedItem);
             Assert.Contains("Save", screen.GetComponentInChildren<LazyButtonTipsStr>().GetComponent<TMP_Text>().text);
 
             Press(game, GameKey.NextTab);
@@ -336,6 +340,19 @@ public class UiTests
             Assert.Contains("Save changes", Texts(Page()));
             Press(game, GameKey.Select);
             Assert.False(PackOnePlugin.Lanterns.Value);
+
+            Transform nexus = screen.GetComponentsInChildren<TMP_Text>().First(t => t.text == "Nexus").transform;
+            while (nexus.GetComponent<GamepadNavigationItem>() == null) nexus = nexus.parent;
+            nav.SetFocusedItem(nexus.GetComponent<GamepadNavigationItem>());
+            var printed = new StringWriter();
+            TextWriter console = Console.Out;
+            Console.SetOut(printed);
+            Press(game, GameKey.Select);
+            Console.SetOut(console);
+            Assert.Contains("OpenURL https://www.nexusmods.com/mods/1", printed.ToString());
+            nav.SetFocusedItem(Row(screen, "LightKey").GetComponentInChildren<GamepadNavigationItem>());
+            Press(game, GameKey.Select);
+            Assert.Contains("Press a keyboard key", Texts(Row(screen, "LightKey")));
         }
         finally
         {

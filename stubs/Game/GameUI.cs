@@ -140,9 +140,10 @@ public class GamepadNavigationController : MonoBehaviour
 
     /// <summary>
     /// Lists the items again: the given ones, or every enabled item under the controller. The
-    /// given focus is taken; otherwise a focus that is reset, or no longer listed, is dropped.
+    /// given focus is taken; otherwise a focus no longer listed is dropped and one still listed
+    /// is kept, whatever the first argument says.
     /// </summary>
-    public void ReinitItems(bool resetFocus = false, List<GamepadNavigationItem> items = null,
+    public void ReinitItems(bool ignored = false, List<GamepadNavigationItem> items = null,
         GamepadNavigationItem focus = null)
     {
         selectableItems = items != null
@@ -152,7 +153,7 @@ public class GamepadNavigationController : MonoBehaviour
         {
             SetFocusedItem(focus);
         }
-        else if (resetFocus || (FocusedItem != null && !selectableItems.Contains(FocusedItem)))
+        else if (FocusedItem != null && !selectableItems.Contains(FocusedItem))
         {
             SetFocusedItem(null);
         }
@@ -271,11 +272,16 @@ public class GamepadNavigationItem : MonoBehaviour
         customDirections.TryGetValue(direction, out item);
 
     /// <summary>
-    /// Runs what selecting the item does. OnSelect's listeners, and the click of a button that
-    /// handed its callbacks to this item, run through UnityEvent.Invoke, which comes from the
-    /// Unity stand-in; here the game's own parts run theirs.
+    /// Runs what selecting the item does: the game's own parts run theirs, then OnSelect's
+    /// listeners, then the click of an interactable button on this object that handed its
+    /// callbacks to this item.
     /// </summary>
-    internal void Select() => Selected?.Invoke();
+    internal void Select()
+    {
+        Selected?.Invoke();
+        OnSelect.Invoke();
+        if (GetComponent<LazyButton>() is { PressedByNavigationItem: true, interactable: true } button) button.onClick.Invoke();
+    }
 
     private static GUIDirection Opposite(GUIDirection direction) => direction switch
     {

@@ -122,6 +122,7 @@ namespace LazyBearTechnology
             parts.Clear();
             root = new GameObject(nameof(LazyUI), typeof(RectTransform));
             UIParts.Get<Canvas>(root);
+            UIParts.Get<UnityEngine.EventSystems.EventSystem>(root);
             UnityEngine.Object.DontDestroyOnLoad(root);
             Get<HUD>();
             Get<UIObjectBubbleManager>();
