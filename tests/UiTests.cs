@@ -155,7 +155,7 @@ public class UiTests
         LazyInput.IsGamepadActive = true;
         game.Step();
         LazyInput.IsGamepadActive = false;
-        Assert.EndsWith("Leave", Window("TaldatiaKeyHints").GetComponentInChildren<LazyButtonTipsStr>().GetComponent<TMP_Text>().text);
+        Assert.Equal("[pad_Back] Leave", Window("TaldatiaKeyHints").GetComponentInChildren<LazyButtonTipsStr>().GetComponent<TMP_Text>().text);
 
         game.Dispose();
         Assert.False(bubbles.TryGetDisplayedBubble(((IBubbleDrawable)hint).BubbleDrawableUniqueId, out _));
@@ -322,7 +322,7 @@ public class UiTests
 
             Press(game, GameKey.NextTab);
             game.Step();
-            Assert.Contains("The extra tab", Texts(screen));
+            Assert.Contains("The extra tab", screen.GetComponentsInChildren<TMP_Text>().Select(t => t.text));
             Press(game, GameKey.PrevTab);
             game.Step();
             Assert.DoesNotContain("The extra tab", Texts(screen));
