@@ -225,6 +225,10 @@ public class UiTests
         GameObject screen = OpenModsScreen(game);
         List<string> entries = Entries(screen);
         Assert.Equal("Taldatia Core", entries[0]);
+        // each entry stands below the one before it, not all on one spot
+        List<float> tops = screen.GetComponentsInChildren<GamepadNavigationItem>().Where(i => i.transform.parent.name == "List").Select(i => ((RectTransform)i.transform).anchoredPosition.y).ToList();
+        Assert.Equal(entries.Count, tops.Count);
+        Assert.Equal(tops.OrderByDescending(y => y).Distinct(), tops);
         Assert.Contains("Test Pack", entries);
         Assert.DoesNotContain("Pack One", entries);
 

@@ -34,6 +34,7 @@ namespace UnityEngine
             foreach (MonoBehaviour b in Live()) if (Runs(b)) Send(b, "Update");
             RunRoutines(false);
             foreach (MonoBehaviour b in Live()) if (Runs(b)) Send(b, "LateUpdate");
+            Canvas.ForceUpdateCanvases();
             foreach (MonoBehaviour b in Live()) if (Runs(b)) Send(b, "OnGUI");
             RunRoutines(true);
             DestroyDue();

@@ -54,6 +54,9 @@ namespace UnityEngine.UI
 
         protected RectTransform rectTransform => GetComponent<RectTransform>();
 
+        // As in Unity, a group that turns on is laid out at the next canvas update.
+        protected void OnEnable() => LayoutRebuilder.MarkLayoutForRebuild(rectTransform);
+
         /// <summary>The active children that do not ignore layout, found by the horizontal pass.</summary>
         protected List<RectTransform> rectChildren => _rectChildren;
 
@@ -306,6 +309,8 @@ namespace UnityEngine.UI
         }
 
         public FitMode verticalFit { get; set; } = FitMode.Unconstrained;
+
+        protected void OnEnable() => LayoutRebuilder.MarkLayoutForRebuild(GetComponent<RectTransform>());
 
         // Only the vertical fit is kept here; widths are left to the parent.
         internal void Fit(int axis)
