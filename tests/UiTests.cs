@@ -242,6 +242,13 @@ public class UiTests
         Pick(screen, "Back to Group");
         game.Step(2);
         Assert.Contains("2 mods", Texts(screen.transform.Find("GenericWIndowLayout/Content/Page").gameObject).Take(8));
+
+        // the window is the set share of the screen's width: 70% is 15% of the screen narrower than 85%
+        var page = (RectTransform)screen.transform.Find("GenericWIndowLayout/Content/Page");
+        float wide = page.rect.width;
+        TaldatiaCorePlugin.Instance.Config.Bind("Mods Window", "WidthPercent", 85, "").Value = 70;
+        game.Step(2);
+        Assert.Equal(Screen.width * 0.15f, wide - page.rect.width, 0);
     }
 
     [Fact]

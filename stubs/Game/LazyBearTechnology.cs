@@ -121,6 +121,7 @@ namespace LazyBearTechnology
             if (IsInitialized) return;
             parts.Clear();
             root = new GameObject(nameof(LazyUI), typeof(RectTransform));
+            ((RectTransform)root.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
             UIParts.Get<Canvas>(root);
             UnityEngine.Object.DontDestroyOnLoad(root);
             Get<HUD>();
