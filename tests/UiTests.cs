@@ -164,11 +164,13 @@ public class UiTests
     public void TheMenusModSettingsButtonOpensTheModsScreenAndFollowsItsSetting()
     {
         using var game = new TestGame();
+        new LLBase("en", new Dictionary<string, string>()).InitHashDictionary();
         LazyUI.Init();
         var menu = LazyUI.GetWindow<UIMainMenuWindow>();
         menu.Open(null);
         Transform buttons = menu.transform.Find("Buttons");
         Assert.Equal(buttons.Find("Settings").GetSiblingIndex() + 1, buttons.Find("TaldatiaModSettingsButton").GetSiblingIndex());
+        Assert.Equal(["Mod Settings"], Texts(buttons.Find("TaldatiaModSettingsButton").gameObject));
 
         buttons.Find("TaldatiaModSettingsButton").GetComponent<Button>().onClick.Invoke();
         Assert.False(menu.IsShown);

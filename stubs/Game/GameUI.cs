@@ -45,11 +45,12 @@ internal static class UIParts
         return Get<TextMeshProUGUI>(host);
     }
 
-    /// <summary>A button at a path under root, with the gamepad item the game's buttons carry.</summary>
+    /// <summary>A button at a path under root, with the gamepad item and the localized text label the game's buttons carry.</summary>
     internal static LazyButton Button(Transform root, string path)
     {
         GameObject host = Path(root, path).gameObject;
         Get<GamepadNavigationItem>(host);
+        Get<LocalizedLabel>(Label(host.transform, "Content/Text").gameObject);
         return Get<LazyButton>(host);
     }
 
