@@ -297,6 +297,6 @@ public class LivingTownTests : IDisposable
         Clock.Day += 7;
         game.Step();
         Assert.Equal(50, MainGame.PlayerData.GetRes("money"));
-        Assert.Contains("taldatia_living_town_errand_lapsed", (List<string>)notes.GetValue(LazySingleton<UINotificator>.Instance));
+        Assert.Contains("The parcel was never delivered. You paid its price.", (List<string>)notes.GetValue(LazySingleton<UINotificator>.Instance));
     }
 }

@@ -119,6 +119,7 @@ public class UiTests
         var game = new TestGame();
         LazyUI.Init();
         game.StartNewGame();
+        new LLBase("en", new Dictionary<string, string>()).InitHashDictionary();
         TaldatiaCorePlugin core = TaldatiaCorePlugin.Instance;
         var key = core.Config.Bind("Test", "DebugWindow", new KeyboardShortcut(KeyCode.F8, KeyCode.LeftControl), "");
         int drawn = 0;
@@ -137,8 +138,8 @@ public class UiTests
         Assert.False(ranWhileBlack);
         game.Step(60);
         Assert.True(ranWhileBlack);
-        TaldatiaUI.Notify("errand_lapsed");
-        Assert.Contains("errand_lapsed", HarmonyLib.Traverse.Create(LazySingleton<UINotificator>.Instance).Field<List<string>>("shown").Value);
+        TaldatiaUI.Notify("taldatia_living_town_errand_lapsed");
+        Assert.Contains("The parcel was never delivered. You paid its price.", HarmonyLib.Traverse.Create(LazySingleton<UINotificator>.Instance).Field<List<string>>("shown").Value);
 
         TaldatiaInteractionHint hint = core.UI.CreateHint();
         hint.Show(Vector3.zero, "Read", GameKey.Interaction);

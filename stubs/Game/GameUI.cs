@@ -704,12 +704,12 @@ public class UIMultiAnswer : MonoBehaviour
     }
 }
 
-/// <summary>The short notifications at the edge of the screen; each one shown is kept.</summary>
+/// <summary>The short notifications at the edge of the screen; each one shown is kept in the words of its language token.</summary>
 public class UINotificator : LazySingleton<UINotificator>
 {
     private readonly List<string> shown = new List<string>();
 
-    public void ShowSimpleTextNotification(string text) => shown.Add(text);
+    public void ShowSimpleTextNotification(string text) => shown.Add(LLBase.L(text));
 }
 
 /// <summary>Keeps UI elements for reuse.</summary>
