@@ -121,6 +121,7 @@ public class UiTests
         var game = new TestGame();
         LazyUI.Init();
         game.StartNewGame();
+        new LLBase("en", new Dictionary<string, string>()).InitHashDictionary();
         TaldatiaCorePlugin core = TaldatiaCorePlugin.Instance;
         var key = core.Config.Bind("Test", "DebugWindow", new KeyboardShortcut(KeyCode.F8, KeyCode.LeftControl), "");
         int drawn = 0;
@@ -139,8 +140,8 @@ public class UiTests
         Assert.False(ranWhileBlack);
         game.Step(60);
         Assert.True(ranWhileBlack);
-        TaldatiaUI.Notify("errand_lapsed");
-        Assert.Contains("errand_lapsed", HarmonyLib.Traverse.Create(LazySingleton<UINotificator>.Instance).Field<List<string>>("shown").Value);
+        TaldatiaUI.Notify("taldatia_living_town_errand_lapsed");
+        Assert.Contains("The parcel was never delivered. You paid its price.", HarmonyLib.Traverse.Create(LazySingleton<UINotificator>.Instance).Field<List<string>>("shown").Value);
 
         TaldatiaInteractionHint hint = core.UI.CreateHint();
         hint.Show(Vector3.zero, "Read", GameKey.Interaction);
@@ -166,11 +167,13 @@ public class UiTests
     public void TheMenusModSettingsButtonOpensTheModsScreenAndFollowsItsSetting()
     {
         using var game = new TestGame();
+        new LLBase("en", new Dictionary<string, string>()).InitHashDictionary();
         LazyUI.Init();
         var menu = LazyUI.GetWindow<UIMainMenuWindow>();
         menu.Open(null);
         Transform buttons = menu.transform.Find("Buttons");
         Assert.Equal(buttons.Find("Settings").GetSiblingIndex() + 1, buttons.Find("TaldatiaModSettingsButton").GetSiblingIndex());
+        Assert.Equal(["Mod Settings"], Texts(buttons.Find("TaldatiaModSettingsButton").gameObject));
 
         buttons.Find("TaldatiaModSettingsButton").GetComponent<Button>().onClick.Invoke();
         Assert.False(menu.IsShown);
@@ -227,6 +230,10 @@ public class UiTests
         GameObject screen = OpenModsScreen(game);
         List<string> entries = Entries(screen);
         Assert.Equal("Taldatia Core", entries[0]);
+        // each entry stands below the one before it, not all on one spot
+        List<float> tops = screen.GetComponentsInChildren<GamepadNavigationItem>().Where(i => i.transform.parent.name == "List").Select(i => ((RectTransform)i.transform).anchoredPosition.y).ToList();
+        Assert.Equal(entries.Count, tops.Count);
+        Assert.Equal(tops.OrderByDescending(y => y).Distinct(), tops);
         Assert.Contains("Test Pack", entries);
         Assert.DoesNotContain("Pack One", entries);
 
@@ -240,6 +247,13 @@ public class UiTests
         Pick(screen, "Back to Group");
         game.Step(2);
         Assert.Contains("2 mods", Texts(screen.transform.Find("GenericWIndowLayout/Content/Page").gameObject).Take(8));
+
+        // the window is the set share of the screen's width: 70% is 15% of the screen narrower than 85%
+        var page = (RectTransform)screen.transform.Find("GenericWIndowLayout/Content/Page");
+        float wide = page.rect.width;
+        TaldatiaCorePlugin.Instance.Config.Bind("Mods Window", "WidthPercent", 85, "").Value = 70;
+        game.Step(2);
+        Assert.Equal(Screen.width * 0.15f, wide - page.rect.width, 0);
     }
 
     [Fact]

@@ -45,11 +45,12 @@ internal static class UIParts
         return Get<TextMeshProUGUI>(host);
     }
 
-    /// <summary>A button at a path under root, with the gamepad item the game's buttons carry.</summary>
+    /// <summary>A button at a path under root, with the gamepad item and the localized text label the game's buttons carry.</summary>
     internal static LazyButton Button(Transform root, string path)
     {
         GameObject host = Path(root, path).gameObject;
         Get<GamepadNavigationItem>(host);
+        Get<LocalizedLabel>(Label(host.transform, "Content/Text").gameObject);
         return Get<LazyButton>(host);
     }
 
@@ -709,12 +710,12 @@ public class UIMultiAnswer : MonoBehaviour
     }
 }
 
-/// <summary>The short notifications at the edge of the screen; each one shown is kept.</summary>
+/// <summary>The short notifications at the edge of the screen; each one shown is kept in the words of its language token.</summary>
 public class UINotificator : LazySingleton<UINotificator>
 {
     private readonly List<string> shown = new List<string>();
 
-    public void ShowSimpleTextNotification(string text) => shown.Add(text);
+    public void ShowSimpleTextNotification(string text) => shown.Add(LLBase.L(text));
 }
 
 /// <summary>Keeps UI elements for reuse.</summary>
