@@ -14,7 +14,6 @@ public class ChestLabelsTests
     private static void Label(WgoData chest, string text)
     {
         Wgo view = View(chest);
-        view.InteractionHandler = new ChestInteractionHandler(view);
         Assert.True(view.InteractionHandler.HasInteraction2(MainGame.PlayerController) && view.InteractionHandler.Interact2(MainGame.PlayerController));
         GameObject page = UnityEngine.Object.FindObjectsByType<Transform>(FindObjectsInactive.Include, FindObjectsSortMode.None)
             .Select(t => t.gameObject).Where(o => o.name.StartsWith("TaldatiaPageWindow") && o.activeSelf).MaxBy(o => o.name);
@@ -35,8 +34,8 @@ public class ChestLabelsTests
         game.StartNewGame();
         string scene = MainGame.PlayerData.currentGameSceneId;
         // Defined, as the game's own are, so the save keeps them.
-        GameBalance.Me.wgoDefs.Add(new WGODef { id = "chest_wood" });
-        GameBalance.Me.wgoDefs.Add(new WGODef { id = "chest_stone" });
+        GameBalance.Me.wgoDefs.Add(new WGODef { id = "chest_wood", interactionType = WGODef.InteractionType.Chest });
+        GameBalance.Me.wgoDefs.Add(new WGODef { id = "chest_stone", interactionType = WGODef.InteractionType.Chest });
         MainGame.WorldData.AddWgoData("chest_wood", Vector3.zero, scene, null, out WgoData chest, true);
         MainGame.WorldData.AddWgoData("chest_stone", Vector3.one, scene, null, out WgoData other, true);
         Label(chest, " Bones ");
@@ -44,8 +43,9 @@ public class ChestLabelsTests
         Label(other, "  ");
         Assert.Equal(["Bones"], Tooltip(chest));
         Assert.Empty(Tooltip(other));
-        // The label's line is drawn without an icon.
+        // The label's line is drawn, without an icon.
         UIObjectBubbleManager.Instance.TryGetDisplayedBubble(chest.UniqueId, out UIObjectBubble bubble);
+        Assert.Contains("Bones", bubble.GetComponentsInChildren<TMP_Text>().Select(t => t.text));
         Assert.False(bubble.GetComponentInChildren<UIQualityTooltipWidget>().transform.Find("IconLabel").gameObject.activeSelf);
 
         SaveSlotData slot = game.Save("labels");
@@ -55,7 +55,7 @@ public class ChestLabelsTests
         game.Dispose();
         using var fresh = new TestGame();
         Directory.Move(kept, MainGame.SavesFolder);
-        GameBalance.Me.wgoDefs.Add(new WGODef { id = "chest_wood" });
+        GameBalance.Me.wgoDefs.Add(new WGODef { id = "chest_wood", interactionType = WGODef.InteractionType.Chest });
         fresh.Continue(slot);
         chest = MainGame.WorldData.GetWgoData(chest.UniqueId);
         Assert.Equal(["Bones"], Tooltip(chest));
@@ -71,10 +71,13 @@ public class ChestLabelsTests
         using var game = new TestGame();
         new LLBase("en", new Dictionary<string, string>()).InitHashDictionary();
         game.StartNewGame();
+        // A barrel opens as a chest does.
+        foreach (string id in new[] { "chest_wood", "barrel" })
+            GameBalance.Me.wgoDefs.Add(new WGODef { id = id, interactionType = WGODef.InteractionType.Chest });
         MainGame.WorldData.AddWgoData("chest_wood", Vector3.zero, "graveyard", null, out WgoData chest, true);
         MainGame.WorldData.AddWgoData("barrel", Vector3.zero, "graveyard", null, out WgoData barrel, true);
         List<InteractionInfo> Hints(WgoData data) =>
-            new ChestInteractionHandler(Resources.FindObjectsOfTypeAll<Wgo>().Single(w => w.Data == data)).GetInteractionInfos().list;
+            View(data).InteractionHandler.GetInteractionInfos().list;
 
         Assert.Contains(Hints(chest), hint => hint.text.EndsWith("Label"));
         Assert.DoesNotContain(Hints(barrel), hint => hint.text.EndsWith("Label"));

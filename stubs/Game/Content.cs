@@ -314,6 +314,7 @@ public class WGODef : BalanceBaseObject
         AddItemFromPlayerHandsToCraft,
         AddItemFromPlayerHandsToCraftAutomate,
         AddItemFromPlayerHandsToCraftAutomateFlexibleAmount,
+        Chest,
     }
 
     /// <summary>The asset the object is drawn with when it is not its own id.</summary>

@@ -451,13 +451,20 @@ public class UIQualityTooltipWidget : MonoBehaviour
 {
     private UIQualityTooltipWidgetData data;
     private TextMeshProUGUI iconLabel;
+    private TextMeshProUGUI label;
 
-    private void Awake() => iconLabel = UIParts.Part<TextMeshProUGUI>(transform, "IconLabel");
+    private void Awake()
+    {
+        iconLabel = UIParts.Part<TextMeshProUGUI>(transform, "IconLabel");
+        label = UIParts.Label(transform, "Label");
+    }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void Draw(UIQualityTooltipWidgetData data)
     {
         this.data = data;
+        iconLabel.text = data.IconName;
+        label.text = data.Text;
         gameObject.SetActive(true);
     }
 }

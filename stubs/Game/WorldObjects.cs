@@ -484,7 +484,9 @@ public class Wgo : MonoBehaviour, IBubbleDrawable
         data.View = this;
         gameObject.name = data.id;
         transform.position = data.Position;
-        InteractionHandler ??= new WGOInteractionHandlerBase(this);
+        InteractionHandler ??= data.Definition?.interactionType == WGODef.InteractionType.Chest
+            ? new ChestInteractionHandler(this)
+            : new WGOInteractionHandlerBase(this);
         RefreshVisuals(true);
     }
 
