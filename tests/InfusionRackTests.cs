@@ -158,7 +158,7 @@ public class InfusionRackTests
         game.Step(8);
         Assert.Null(TaldatiaWorld.RunningCraft(machine));
         Assert.Null(TaldatiaWorld.RunningCraft(stand));
-        Assert.Equal((0f, 50f), (MainGame.PlayerData.GetRes("tech_points_red"), MainGame.PlayerData.GetRes("tech_points_blue")));
+        Assert.Equal((0f, 50f), (MainGame.PlayerData.GetRes("tech_red"), MainGame.PlayerData.GetRes("tech_blue")));
         Assert.Equal(1, stand.GetGameRes(Flag));
     }
 }

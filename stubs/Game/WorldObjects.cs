@@ -221,9 +221,9 @@ public class ZombieWgoData : WgoData
             return;
         }
 
-        player.AddRes("tech_points_red", red);
-        player.AddRes("tech_points_green", green);
-        player.AddRes("tech_points_blue", blue);
+        player.AddRes("tech_red", red);
+        player.AddRes("tech_green", green);
+        player.AddRes("tech_blue", blue);
     }
 
     /// <summary>The zombie's behaviour for this frame.</summary>
