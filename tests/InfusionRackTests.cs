@@ -109,16 +109,19 @@ public class InfusionRackTests
         Assert.Equal(["taldatia_infusion_stand"], GameBalance.Me.GetDataOrNull<WGODef>("taldatia_infusion_machine").attachedWorkbenchExtensionIds);
         WGODef stand = GameBalance.Me.GetDataOrNull<WGODef>("taldatia_infusion_stand");
         Assert.Equal((1, "zombie"), (stand.inventorySize, Assert.Single(stand.inventoryWhiteList.groupsIds)));
-        var pool = new GameObject("pool").AddComponent<WgoPartPool>();
-        var rules = pool.LoadPrefabAsync(WgoPartPool.GetAddressableKey("taldatia_infusion_stand")).Result.GetComponent<ConditionalDrawer>().Rules;
-        Assert.Contains(rules, rule => rule.condition is ItemGroupCountCondition { itemGroupId: "zombie", targetCount: 1 });
-        Assert.Contains(rules, rule => rule.condition is GameResCondition { gameResId: Flag, targetValue: 1f });
 
         game.StartNewGame();
-        WgoData placed = Place("taldatia_infusion_stand");
+        MainGame.WorldData.AddWgoData(stand.id, Vector3.zero, TaldatiaPlayer.SceneId, null, out WgoData placed, true);
+        Wgo view = UnityEngine.Object.FindObjectsByType<Wgo>(FindObjectsInactive.Exclude, FindObjectsSortMode.None).Single(wgo => wgo.Data == placed);
+        var rules = view.GetComponentInChildren<ConditionalDrawer>().Rules;
+        Assert.Contains(rules, rule => rule.condition is ItemGroupCountCondition { itemGroupId: "zombie", targetCount: 1 });
+        GameObject glow = rules.First(rule => rule.condition is GameResCondition { gameResId: Flag, targetValue: 1f }).actions[0].target;
         placed.SetGameRes(Flag, 1);
+        game.Step(1);
+        Assert.True(glow.activeInHierarchy);
         stand.customInteraction2.execution.Last().Evaluate(placed);
-        Assert.Equal(0, placed.GetGameRes(Flag));
+        game.Step(1);
+        Assert.Equal((0f, false), (placed.GetGameRes(Flag), glow.activeInHierarchy));
     }
 
     [Fact]

@@ -564,6 +564,7 @@ public class CraftStatusCondition : IConditionalDrawerCondition
 }
 
 /// <summary>One condition and what its answer switches.</summary>
+[System.Serializable]
 public class ConditionalDrawerRule
 {
     public IConditionalDrawerCondition condition;
@@ -574,4 +575,38 @@ public class ConditionalDrawerRule
 public class ConditionalDrawer : UnityEngine.MonoBehaviour
 {
     public List<ConditionalDrawerRule> Rules { get; } = new List<ConditionalDrawerRule>();
+
+    /// <summary>Each frame, switches each rule's targets by its condition on the object shown; a condition the stand-in cannot answer leaves them as they are.</summary>
+    private void Update()
+    {
+        WgoData data = GetComponentInParent<Wgo>()?.Data;
+        if (data == null)
+        {
+            return;
+        }
+
+        foreach (ConditionalDrawerRule rule in Rules)
+        {
+            bool? holds = rule.condition switch
+            {
+                ItemCountCondition item => Compare(data.inventory?.Data.Inventory.Where(held => held.id == item.itemId).Sum(held => held.Count) ?? 0, item.comparison, item.targetCount),
+                GameResCondition res => Compare(data.GetGameRes(res.gameResId), res.comparison, res.targetValue),
+                CraftStatusCondition _ => data.CurrentCraft != null,
+                _ => null,
+            };
+            if (holds is bool answer)
+            {
+                rule.actions.ForEach(action => action.Apply(answer));
+            }
+        }
+    }
+
+    private static bool Compare(float value, ComparisonOperator comparison, float target) => comparison switch
+    {
+        ComparisonOperator.LESS => value < target,
+        ComparisonOperator.LESS_OR_EQUAL => value <= target,
+        ComparisonOperator.EQUAL => value == target,
+        ComparisonOperator.GREATER_OR_EQUAL => value >= target,
+        _ => value > target,
+    };
 }

@@ -63,6 +63,7 @@ public class Flow_MultiAnswer : FlowNode
 }
 
 /// <summary>Switches a look on or off as its rule's condition says.</summary>
+[System.Serializable]
 public class SetActiveAction
 {
     public GameObject target;

@@ -746,11 +746,13 @@ public class WgoPartPool : MonoBehaviour
         return idle;
     }
 
+    /// <summary>A copy of the key's loaded prefab, or a bare part when the load gives nothing.</summary>
     private static WgoPart NewPart(string key, Transform parent)
     {
-        GameObject view = new GameObject(key);
+        GameObject prefab = LazyBearTechnology.LazySingleton<WgoPartPool>.Instance.LoadPrefabAsync(key).Result;
+        GameObject view = prefab != null ? UnityEngine.Object.Instantiate(prefab, parent) : new GameObject(key);
         view.transform.SetParent(parent, false);
-        WgoPart part = view.AddComponent<WgoPart>();
+        WgoPart part = view.GetComponent<WgoPart>() ?? view.AddComponent<WgoPart>();
         part.PooledAddressableKey = key;
         part.WgoPartData = new WgoPartData { id = key };
         return part;

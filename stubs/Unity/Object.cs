@@ -628,13 +628,24 @@ namespace UnityEngine
                 foreach (object item in (IList)value) listCopy.Add(Remap(item, map));
                 return listCopy;
             }
-            // Other collections keep what the copy was made with; plain objects are shared.
+            // Other collections keep what the copy was made with; plain objects are shared, but serializable ones are copied.
             if (type.Namespace != null && type.Namespace.StartsWith("System.Collections")) return own;
-            return value;
+            return Remap(value, map);
         }
 
-        private static object Remap(object item, Dictionary<Object, Object> map) =>
-            item is Object obj && map.TryGetValue(obj, out Object mapped) ? mapped : item;
+        private static object Remap(object item, Dictionary<Object, Object> map)
+        {
+            if (item is Object obj) return map.TryGetValue(obj, out Object mapped) ? mapped : obj;
+            Type type = item?.GetType();
+            // As in Unity, a [Serializable] object of the game's is copied, field by field as a component is.
+            if (type == null || !type.IsDefined(typeof(SerializableAttribute), false) || type.Namespace?.StartsWith("System") == true) return item;
+            object copy = Activator.CreateInstance(type, true);
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (!field.IsNotSerialized) field.SetValue(copy, CopyValue(field.GetValue(item), field.GetValue(copy), map));
+            }
+            return copy;
+        }
     }
 }
 
