@@ -221,9 +221,9 @@ public class ZombieWgoData : WgoData
             return;
         }
 
-        player.AddRes("tech_points_red", red);
-        player.AddRes("tech_points_green", green);
-        player.AddRes("tech_points_blue", blue);
+        player.AddRes("tech_red", red);
+        player.AddRes("tech_green", green);
+        player.AddRes("tech_blue", blue);
     }
 
     /// <summary>The zombie's behaviour for this frame.</summary>
@@ -748,11 +748,13 @@ public class WgoPartPool : MonoBehaviour
         return idle;
     }
 
+    /// <summary>A copy of the key's loaded prefab, or a bare part when the load gives nothing.</summary>
     private static WgoPart NewPart(string key, Transform parent)
     {
-        GameObject view = new GameObject(key);
+        GameObject prefab = LazyBearTechnology.LazySingleton<WgoPartPool>.Instance.LoadPrefabAsync(key).Result;
+        GameObject view = prefab != null ? UnityEngine.Object.Instantiate(prefab, parent) : new GameObject(key);
         view.transform.SetParent(parent, false);
-        WgoPart part = view.AddComponent<WgoPart>();
+        WgoPart part = view.GetComponent<WgoPart>() ?? view.AddComponent<WgoPart>();
         part.PooledAddressableKey = key;
         part.WgoPartData = new WgoPartData { id = key };
         return part;
