@@ -37,9 +37,10 @@ internal static class OutdatedFishingPatch
     [HarmonyPatch(nameof(FishingDef.GetAvailableBaits))]
     private static void Added(List<Item> baits) => baits.Add(new Item("from_the_broken_feature", 1));
 
+    // The game's method no longer has the argument the patch asks for.
     [HarmonyPostfix]
-    [HarmonyPatch("GetAvailableLures")]
-    private static void Gone() { }
+    [HarmonyPatch(typeof(Item), nameof(Item.CanAddItemCountToInventory))]
+    private static void Gone(int noSuchArgument) { }
 }
 
 [HarmonyPatch(typeof(FishingDef))]

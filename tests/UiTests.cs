@@ -318,6 +318,16 @@ public class UiTests
         game.Step(2);
         Input.SetKey(KeyCode.Backspace, false);
         Assert.Contains("None", Texts(row));
+        // Bound back to the saved keys, nothing is left unsaved.
+        ClickNamed(row, "Art");
+        Input.SetKey(KeyCode.LeftShift, true);
+        Input.SetKey(KeyCode.L, true);
+        game.Step(2);
+        Input.SetKey(KeyCode.LeftShift, false);
+        Input.SetKey(KeyCode.L, false);
+        game.Step();
+        Pick(screen, "Taldatia Core");
+        Assert.DoesNotContain("Unsaved changes", Texts(Page()));
     }
 
     [Fact]

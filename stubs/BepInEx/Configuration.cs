@@ -168,7 +168,7 @@ namespace BepInEx.Configuration
             _entries[configDefinition] = entry;
             if (OrphanedEntries.TryGetValue(configDefinition, out string stored))
             {
-                try { entry.SetSerializedValue(stored); } catch (FormatException) { }
+                try { entry.SetSerializedValue(stored); } catch (Exception) { }
                 OrphanedEntries.Remove(configDefinition);
             }
             if (SaveOnConfigSet) Save();
