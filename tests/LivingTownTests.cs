@@ -196,11 +196,14 @@ public class LivingTownTests : IDisposable
         Until(game, 0.75f);
         Assert.Equal(0, Spawned);
 
-        // Day 6 is Wrath, the sermon day.
+        // Day 6 is Wrath, the sermon day: half again the crowd that gratitude 70 brings at 35 a visitor.
+        Set("Crowds", "GratitudePerVisitor", 35);
+        Set("Crowds", "MinimumChurchVisitors", 2);
+        Set("Crowds", "MaximumChurchVisitors", 30);
         Clock.Day = 6;
         Clock.TimeOfDay = 0.25f;
         game.Step();
-        Assert.Contains(_log, line => line.EndsWith(", the sermon day, 30 visitor(s) today."));
+        Assert.Contains(_log, line => line.EndsWith(", the sermon day, 3 visitor(s) today."));
     }
 
     [Fact]
