@@ -65,19 +65,22 @@ public class InteractionTests
         Interactions.Register(wgo => wgo.Id.StartsWith("shrine") || wgo.Id == "crate")
             .AddPrimary(() => "Pray", wgo => heard.Add("pray " + wgo.Id))
             .AddSecondary(() => "Light", wgo => heard.Add("light " + wgo.Id));
-        Wgo Add(string id)
+        Wgo Add(string id, float x)
         {
-            MainGame.WorldData.AddWgoData(id, Vector3.zero, MainGame.PlayerData.currentGameSceneId, null, out WgoData data, true);
+            MainGame.WorldData.AddWgoData(id, new Vector3(x, 0, 0), MainGame.PlayerData.currentGameSceneId, null, out WgoData data, true);
             return Resources.FindObjectsOfTypeAll<Wgo>().Single(w => w.Data == data);
         }
-        Wgo shrine = Add("shrine_small"), barrel = Add("barrel"), chest = Add("crate");
+        Wgo shrine = Add("shrine_small", 1), barrel = Add("barrel", 5), chest = Add("crate", 9);
         chest.InteractionHandler = new ChestInteractionHandler(chest);
         PlayerController player = MainGame.PlayerController;
+        player.MovablePosition = Vector3.zero;
 
         Assert.True(shrine.InteractionHandler.HasInteraction(player) && shrine.InteractionHandler.HasInteraction2(player));
         Assert.Equal([ControllerIconLibrary.GetIconId(GameKey.Interaction) + "Pray", ControllerIconLibrary.GetIconId(GameKey.Action) + "Light"],
             shrine.InteractionHandler.GetInteractionInfos().list.Select(i => i.text));
-        Assert.True(shrine.InteractionHandler.Interact(player) && shrine.InteractionHandler.Interact2(player));
+        // Beside the shrine, the player's keys reach it through the game's interaction handler.
+        Press(game, GameKey.Interaction);
+        Press(game, GameKey.Action);
         Assert.False(barrel.InteractionHandler.HasInteraction(player) || barrel.InteractionHandler.Interact(player));
 
         // A crate opens like a chest on the primary key as the game has it; the mod adds only its second action.

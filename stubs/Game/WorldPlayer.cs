@@ -1,9 +1,12 @@
 // Stand-in for the game's player in the world: PlayerController and the parts it puts on the
 // player (physical body, view and animation, local area movement, interaction reach, input) and
 // the player's states. Plain: the body moves by the direction it is given, the controller walks
-// its movement each frame and keeps the save's player position up to date.
+// its movement each frame and keeps the save's player position up to date; the interaction reach
+// tints the nearest object and hands it the interaction keys.
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.CompilerServices;
+using LazyBearTechnology;
 using Pathfinding;
 using UnityEngine;
 
@@ -226,8 +229,29 @@ public class PlayerLocalAreaMovement : MonoBehaviour
     }
 }
 
-/// <summary>What the player can reach to interact with.</summary>
+/// <summary>What the player can reach to interact with: the nearest object in reach is tinted and takes the interaction keys.</summary>
 public class PlayerInteractionComponent : MonoBehaviour
 {
+    private const float _reach = 1.5f;
+
     private BoxCollider interactionCollider;
+    private Wgo _selected;
+
+    private void Update()
+    {
+        float Distance(Wgo wgo) => Vector3.Distance(wgo.transform.position, transform.position);
+        Wgo nearest = FindObjectsByType<Wgo>(FindObjectsInactive.Exclude, FindObjectsSortMode.None)
+            .Where(wgo => wgo.InteractionHandler != null && Distance(wgo) <= _reach).OrderBy(Distance).FirstOrDefault();
+        if (nearest != _selected)
+        {
+            if (_selected != null) _selected.SetSelectionTint(Color.white, 0f);
+            if (nearest != null) nearest.SetSelectionTint(Color.yellow, 0.3f);
+            _selected = nearest;
+        }
+
+        if (nearest == null) return;
+        PlayerController player = GetComponent<PlayerController>();
+        if (LazyInput.GetKeyDown(GameKey.Interaction) && nearest.InteractionHandler.HasInteraction(player)) nearest.InteractionHandler.Interact(player);
+        else if (LazyInput.GetKeyDown(GameKey.Action) && nearest.InteractionHandler.HasInteraction2(player)) nearest.InteractionHandler.Interact2(player);
+    }
 }
