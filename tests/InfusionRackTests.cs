@@ -19,7 +19,7 @@ public class InfusionRackTests
         GameBalance.Me = new GameBalance
         {
             techDefs = { new TechDef { id = "body_places_2" }, new TechDef { id = "body_places_3", parents = { "body_places_2" } } },
-            itemDefinitions = { new ItemDef { id = "embalm_white:1", whiteSkulls = 2, quality = 1 } },
+            itemDefinitions = { new ItemDef { id = "embalm_white:1", whiteSkulls = 2, quality = 1 }, new ItemDef { id = "zombie", groupsIds = { "zombie" } } },
             craftDefs = { new CraftDef { id = "fragrance" }, new CraftDef { id = "pocket_extract_item_craft" } },
             wgoDefs = { new WGODef { id = "zombie", isMovable = true }, new WGODef { id = "kitchen_oven" }, new WGODef { id = "resurrection_table_1" }, new WGODef { id = "woodworking_workbench_1_place" } },
             buildingDefs = { new BuildingDef { id = "woodworking_workbench_1_place_p" }, new BuildingDef { id = "woodworking_workbench_1_r" },
@@ -114,7 +114,14 @@ public class InfusionRackTests
         MainGame.WorldData.AddWgoData(stand.id, Vector3.zero, TaldatiaPlayer.SceneId, null, out WgoData placed, true);
         Wgo view = UnityEngine.Object.FindObjectsByType<Wgo>(FindObjectsInactive.Exclude, FindObjectsSortMode.None).Single(wgo => wgo.Data == placed);
         var rules = view.GetComponentInChildren<ConditionalDrawer>().Rules;
-        Assert.Contains(rules, rule => rule.condition is ItemGroupCountCondition { itemGroupId: "zombie", targetCount: 1 });
+        GameObject lid = rules.Single(rule => rule.condition is ItemGroupCountCondition { itemGroupId: "zombie", targetCount: 1 }).actions[0].target;
+        placed.inventory = Inventory.Create(stand.inventorySize, false, stand.inventoryWhiteList, placed.UniqueId.Id, null);
+        Assert.True(placed.inventory.AddItemToInventory(new Item("zombie", 1), null));
+        game.Step(1);
+        Assert.True(lid.activeInHierarchy);
+        placed.inventory.RemoveItems("zombie", 1);
+        game.Step(1);
+        Assert.False(lid.activeInHierarchy);
         GameObject glow = rules.First(rule => rule.condition is GameResCondition { gameResId: Flag, targetValue: 1f }).actions[0].target;
         placed.SetGameRes(Flag, 1);
         game.Step(1);

@@ -591,6 +591,7 @@ public class ConditionalDrawer : UnityEngine.MonoBehaviour
             bool? holds = rule.condition switch
             {
                 ItemCountCondition item => Compare(data.inventory?.Data.Inventory.Where(held => held.id == item.itemId).Sum(held => held.Count) ?? 0, item.comparison, item.targetCount),
+                ItemGroupCountCondition group => Compare(data.inventory?.Data.Inventory.Where(held => held.Definition?.groupsIds.Contains(group.itemGroupId) == true).Sum(held => held.Count) ?? 0, group.comparison, group.targetCount),
                 GameResCondition res => Compare(data.GetGameRes(res.gameResId), res.comparison, res.targetValue),
                 CraftStatusCondition _ => data.CurrentCraft != null,
                 _ => null,

@@ -29,6 +29,9 @@ public class ItemDef : BalanceBaseObject
     /// <summary>The sprite the item is shown with when it is not its own id.</summary>
     public string customIconId;
 
+    /// <summary>The groups the item belongs to, by id.</summary>
+    public List<string> groupsIds = new List<string>();
+
     /// <summary>What using the item changes, by resource.</summary>
     public List<ItemUseEffect> gameResOnUse = new List<ItemUseEffect>();
 }

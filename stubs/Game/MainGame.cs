@@ -307,7 +307,8 @@ public class Inventory
     /// <summary>Puts the item in a free slot, when one is free and the filter lets it in.</summary>
     public bool AddItemToInventory(Item item, List<Item> added)
     {
-        if (item == null || item.IsEmpty || (_filter != null && !_filter.itemsIds.Contains(item.id))
+        if (item == null || item.IsEmpty || (_filter != null && !_filter.itemsIds.Contains(item.id)
+            && !_filter.groupsIds.Intersect(item.Definition?.groupsIds ?? new List<string>()).Any())
             || (!_unlimited && Data.Inventory.Count >= _size))
         {
             return false;
