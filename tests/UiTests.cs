@@ -106,10 +106,12 @@ public class UiTests
         using var game = new TestGame();
         LazyUI.Init();
         var panel = LazyUI.Get<UIMainMenuInfoPanel>();
-        IDisposable popup = TaldatiaCorePlugin.Instance.MainMenu.AddPopup("News", "A new version is out");
-        panel.SetMenuOnlyLabelsVisible(true);
-
+        LazyUI.GetWindow<UIMainMenuWindow>().Open(null);
         Assert.Equal("Taldatia Core 2.2.0", panel.transform.Find("MenuOnlyLabels/TaldatiaCoreLine").GetComponent<TMP_Text>().text);
+        LazyUI.GetWindow<UIGamePauseWindow>().Open(null);
+        Assert.False(panel.transform.Find("MenuOnlyLabels").gameObject.activeSelf);
+
+        IDisposable popup = TaldatiaCorePlugin.Instance.MainMenu.AddPopup("News", "A new version is out");
         Assert.Equal(["News", "A new version is out"], Texts(panel.transform.Find("TaldatiaPopups").gameObject));
         popup.Dispose();
         Assert.Null(panel.transform.Find("TaldatiaPopups"));

@@ -27,7 +27,11 @@ public class UIMainMenuWindow : LazyWindow<LazyWidgetDataBase>
     public override void Init() => base.Init();
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public override void Open(LazyWidgetDataBase data) => base.Open(data);
+    public override void Open(LazyWidgetDataBase data)
+    {
+        base.Open(data);
+        LazyUI.Get<UIMainMenuInfoPanel>().SetMenuOnlyLabelsVisible(true);
+    }
 }
 
 /// <summary>The menu the Esc key brings up in a game; a spacer sits above its Settings button.</summary>
@@ -47,7 +51,11 @@ public class UIGamePauseWindow : LazyWindow<LazyWidgetDataBase>
     public override void Init() => base.Init();
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public override void Open(LazyWidgetDataBase data) => base.Open(data);
+    public override void Open(LazyWidgetDataBase data)
+    {
+        base.Open(data);
+        LazyUI.Get<UIMainMenuInfoPanel>().SetMenuOnlyLabelsVisible(false);
+    }
 }
 
 /// <summary>The panel beside the title menu, with labels shown on the menu only.</summary>
