@@ -131,11 +131,8 @@ public class ContentPresentationTests
     {
         using var game = new TestGame(typeof(ContentPlugin).Assembly);
         game.StartNewGame();
-        var gameplay = new GameObject("gameplay").AddComponent<PlaylistController>();
-        gameplay.Initialize(new Playlist { id = "gameplay", tracks = { new Track { id = "theme", clip = new GameObject("clip") } } });
-        new GameObject("audio").AddComponent<LazyAudio>();
-        LazyAudio.GetPlaylistControllers().Add(gameplay);
-        LazyAudio.PlayPlaylist("gameplay");
+        PlaylistController gameplay = LazyAudio.GetPlaylistControllers().Single(c => c.Id == "gameplay");
+        gameplay.Playlist.tracks.Add(new Track { id = "theme", clip = new GameObject("clip") });
         TaldatiaPluginAudio audio = ContentPlugin.Instance.Audio;
 
         IDisposable music = audio.PlayMusic("theme");

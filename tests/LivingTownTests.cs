@@ -121,10 +121,8 @@ public class LivingTownTests : IDisposable
         Complete("27_port_astrologer_meet");
         Complete("29_port_linda_meet");
         Complete("68_port_concert_start");
-        var gameplay = new GameObject("gameplay").AddComponent<PlaylistController>();
-        gameplay.Initialize(new Playlist { id = "gameplay", tracks = { new Track { id = "violin", clip = new GameObject("clip") } } });
-        new GameObject("audio").AddComponent<LazyAudio>();
-        LazyAudio.GetPlaylistControllers().Add(gameplay);
+        PlaylistController gameplay = LazyAudio.GetPlaylistControllers().Single(c => c.Id == "gameplay");
+        gameplay.Playlist.tracks.Add(new Track { id = "violin", clip = new GameObject("clip") });
         var scene = MainGame.WorldData.GetGameSceneDataById(TaldatiaPlayer.SceneId);
         WgoData club = Npc("club_corner", new Vector3(30, 0, 30));
         scene.worldZones.Add(new WorldZoneData { id = "club", wgoDataList = [linda.UniqueId, club.UniqueId] });

@@ -74,6 +74,15 @@ public class MainGame : MonoBehaviour
         if (AstarPath.active == null) new GameObject("Pathfinding").AddComponent<AstarPath>();
         if (EnvironmentEngine.Instance == null) new GameObject("Environment").AddComponent<EnvironmentEngine>();
         if (WgoDataScriptsManager.Instance == null) new GameObject("WgoDataScriptsManager").AddComponent<WgoDataScriptsManager>();
+        // The game's audio, its gameplay playlist playing; the stand-in has no music, so the playlist holds no tracks.
+        if (FindObjectsByType<LazyBearTechnology.LazyAudio>(FindObjectsInactive.Include, FindObjectsSortMode.None).Length == 0)
+        {
+            var gameplay = new GameObject("gameplay").AddComponent<LazyBearTechnology.PlaylistController>();
+            gameplay.Initialize(new LazyBearTechnology.Playlist { id = "gameplay", loop = true });
+            gameplay.transform.SetParent(new GameObject("Audio").AddComponent<LazyBearTechnology.LazyAudio>().transform);
+            LazyBearTechnology.LazyAudio.GetPlaylistControllers().Add(gameplay);
+            LazyBearTechnology.LazyAudio.PlayPlaylist("gameplay");
+        }
         LazyBearTechnology.LazyUI.Init();
         // The player's scene is loaded: its objects are shown.
         foreach (WgoData data in save.worldData.GetGameSceneDataById(save.playerData.currentGameSceneId)?.wgoDataList.Where(data => data != null && data.View == null).ToList() ?? new List<WgoData>())
