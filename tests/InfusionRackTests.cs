@@ -115,7 +115,6 @@ public class InfusionRackTests
         Wgo view = UnityEngine.Object.FindObjectsByType<Wgo>(FindObjectsInactive.Exclude, FindObjectsSortMode.None).Single(wgo => wgo.Data == placed);
         var rules = view.GetComponentInChildren<ConditionalDrawer>().Rules;
         GameObject lid = rules.Single(rule => rule.condition is ItemGroupCountCondition { itemGroupId: "zombie", targetCount: 1 }).actions[0].target;
-        placed.inventory = Inventory.Create(stand.inventorySize, false, stand.inventoryWhiteList, placed.UniqueId.Id, null);
         Assert.True(placed.inventory.AddItemToInventory(new Item("zombie", 1), null));
         game.Step(1);
         Assert.True(lid.activeInHierarchy);

@@ -61,6 +61,9 @@ public class WorldData
         }
 
         wgoData = new WgoData(id, position, sceneId) { CustomTag = customTag };
+        // An object whose definition has slots gets its inventory, taking what the definition's whitelist lets in.
+        WGODef def = GameBalance.Me?.GetDataOrNull<WGODef>(id);
+        if (def?.inventorySize > 0) wgoData.inventory = Inventory.Create(def.inventorySize, false, def.inventoryWhiteList, wgoData.UniqueId.Id, id);
         scene.wgoDataList.Add(wgoData);
         Cache.wgoDataByUidCache[wgoData.UniqueId] = wgoData;
         // A villager joins the life simulator group its definition names.
