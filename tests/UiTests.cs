@@ -299,13 +299,17 @@ public class UiTests
         using var game = new TestGame(typeof(PackOnePlugin).Assembly);
         GameObject screen = OpenPackOne(game);
         GameObject row = Row(screen, "LightKey");
-        ClickNamed(row, "Art");
-        Input.SetKey(KeyCode.LeftShift, true);
-        Input.SetKey(KeyCode.L, true);
-        game.Step(2);
-        Input.SetKey(KeyCode.LeftShift, false);
-        Input.SetKey(KeyCode.L, false);
-        game.Step();
+        void BindShiftL()
+        {
+            ClickNamed(row, "Art");
+            Input.SetKey(KeyCode.LeftShift, true);
+            Input.SetKey(KeyCode.L, true);
+            game.Step(2);
+            Input.SetKey(KeyCode.LeftShift, false);
+            Input.SetKey(KeyCode.L, false);
+            game.Step();
+        }
+        BindShiftL();
         Assert.Contains("LeftShift + L", Texts(row));
         ClickNamed(row, "Art");
         Input.SetKey(KeyCode.Escape, true);
@@ -321,13 +325,7 @@ public class UiTests
         Input.SetKey(KeyCode.Backspace, false);
         Assert.Contains("None", Texts(row));
         // Bound back to the saved keys, nothing is left unsaved.
-        ClickNamed(row, "Art");
-        Input.SetKey(KeyCode.LeftShift, true);
-        Input.SetKey(KeyCode.L, true);
-        game.Step(2);
-        Input.SetKey(KeyCode.LeftShift, false);
-        Input.SetKey(KeyCode.L, false);
-        game.Step();
+        BindShiftL();
         Pick(screen, "Taldatia Core");
         Assert.DoesNotContain("Unsaved changes", Texts(Page()));
     }
