@@ -85,9 +85,14 @@ public static class TaldatiaBalance
         List<Entry> held = _held;
         _held = null;
         if (held == null || Loaded == null) return;
-        for (int i = held.Count - 1; i >= 0; i--) held[i].Remove(Loaded);
-        // What was registered again is put back over what the held removals took out.
-        foreach (Entry entry in _entries.Where(entry => held.Any(old => old.Type == entry.Type && old.Id == entry.Id)).ToList())
+        Remove(held);
+    }
+
+    /// <summary>Takes the entries out of the loaded balance, last first; what is still registered under their ids is put back over them.</summary>
+    private static void Remove(List<Entry> removed)
+    {
+        for (int i = removed.Count - 1; i >= 0; i--) removed[i].Remove(Loaded);
+        foreach (Entry entry in _entries.Where(entry => removed.Any(old => old.Type == entry.Type && old.Id == entry.Id)).ToList())
             entry.Reapply(Loaded);
     }
 
@@ -99,13 +104,7 @@ public static class TaldatiaBalance
         {
             _entries.Remove(entry);
             if (_held != null) _held.Add(entry);
-            else if (Loaded != null)
-            {
-                entry.Remove(Loaded);
-                // What else stands under that id is put back over what the removal brought back.
-                foreach (Entry other in _entries.Where(other => other.Type == entry.Type && other.Id == entry.Id).ToList())
-                    other.Reapply(Loaded);
-            }
+            else if (Loaded != null) Remove([entry]);
         });
     }
 
