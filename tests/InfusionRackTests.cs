@@ -88,7 +88,7 @@ public class InfusionRackTests
 
         Assert.Equal(14, GameBalance.Me.craftDefs.Count(craft => craft.craftIn.SequenceEqual(["distillation_cube"])));
         foreach ((string craftId, string organ, string solution, int count) in new[] { ("heart_1_2_2", "heart_1_2:2", "red", 2),
-            ("guts_2_1_2", "guts_2_1:2", "green", 1), ("brain_0_3_3", "brain_0_3:3", "blue", 3) })
+            ("guts_2_1_2", "guts_2_1:2", "green", 1), ("guts_2_2_2", "guts_2_2:2", "green", 2), ("brain_0_3_3", "brain_0_3:3", "blue", 3) })
         {
             CraftDef craft = GameBalance.Me.GetDataOrNull<CraftDef>("taldatia_spirit_" + craftId);
             Assert.Equal([(organ, 1), ("fire", 20), ("alchemy_bottle_1", 1)], craft.needItems.Select(item => (item.id, item.count)));

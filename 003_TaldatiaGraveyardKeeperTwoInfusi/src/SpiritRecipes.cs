@@ -21,7 +21,7 @@ internal static class SpiritRecipes
         ("heart_2_2:2", TechColor.Red, 2),
         ("heart_0_3:3", TechColor.Red, 3),
         ("guts_2_1:2", TechColor.Green, 1),
-        ("guts_2_2:2", TechColor.Green, 1),
+        ("guts_2_2:2", TechColor.Green, 2),
         ("guts_1_3:3", TechColor.Green, 3),
         ("brain_0_1:1", TechColor.Blue, 1),
         ("brain_2_1:2", TechColor.Blue, 1),
