@@ -462,8 +462,8 @@ public sealed class TaldatiaQuestBuilder
         }
 
         var wants = new TaldatiaWants();
-        foreach (var _cost in _costs) {
-            _cost(new TaldatiaCost(wants), run);
+        foreach (var cost in _costs) {
+            cost(new TaldatiaCost(wants), run);
         }
 
         return wants;

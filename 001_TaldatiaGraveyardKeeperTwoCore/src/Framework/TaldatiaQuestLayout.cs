@@ -210,29 +210,29 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework {
           .OrderBy(a => _cells[a.parent].Y)
           .ToList();
         foreach (var (root, gameParent) in underGamequests) {
-          var origin2 = _cells[gameParent];
+          var anchorCell = _cells[gameParent];
           var shape = Shape(root, out var shapeWidth);
           // The shape's depth in rows. For example, a root with grandchildren gives 3.
           var depth = shape.Values.Max(c => c.Y) + 1;
 
           Cell? spot;
           // Within two rows below the anchor.
-          if (!TryNextTo(root, shape, shapeWidth, origin2, maxRows: 2, out var fit)) {
+          if (!TryNextTo(root, shape, shapeWidth, anchorCell, maxRows: 2, out var fit)) {
             // Make room: everything below the anchor moves down by the family's depth.
             foreach (var q in _game.Concat(_placed)) {
               // Only cells strictly below the anchor move, so the anchor and its row keep their
               // place. Already placed families move with the game quests, which keeps their links
               // intact.
-              if (_cells[q].Y > origin2.Y) _cells[q] += new Cell(0, depth);
+              if (_cells[q].Y > anchorCell.Y) _cells[q] += new Cell(0, depth);
             }
 
             // Then the row right below the anchor.
-            if (!TryNextTo(root, shape, shapeWidth, origin2, maxRows: 1, out fit)) {
+            if (!TryNextTo(root, shape, shapeWidth, anchorCell, maxRows: 1, out fit)) {
               // Otherwise the nearest free spot further down.
               var blocked = BlockedCells();
               blocked.UnionWith(_band);
               blocked.UnionWith(_placed.Select(q => _cells[q]));
-              fit = FindSpot(shape, shapeWidth, blocked, startY: origin2.Y + 1, preferX: origin2.X);
+              fit = FindSpot(shape, shapeWidth, blocked, startY: anchorCell.Y + 1, preferX: anchorCell.X);
             }
           }
           spot = fit;

@@ -33,11 +33,11 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             var next = new Dictionary<string, string>();
             foreach (Step q in quests)
             {
-                string nextId = q.Continued;
-                if (nextId != null && byId.ContainsKey(nextId) &&
-                    !next.ContainsKey(nextId))
+                string continuedId = q.Continued;
+                if (continuedId != null && byId.ContainsKey(continuedId) &&
+                    !next.ContainsKey(continuedId))
                 {
-                    next[nextId] = q.Id;
+                    next[continuedId] = q.Id;
                 }
             }
 

@@ -644,10 +644,10 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             // The accept answer carries what it asks for; if the quest then does
             // not start, that is given back.
             TaldatiaAnswer accept = new TaldatiaAnswer(offer.AcceptKey);
-            TaldatiaWants action = offer.AcceptWants;
-            if (action != null)
+            TaldatiaWants wants = offer.AcceptWants;
+            if (wants != null)
             {
-                action.ApplyTo(accept, ReputationFor(action, GiverNow));
+                wants.ApplyTo(accept, ReputationFor(wants, GiverNow));
             }
 
             TaldatiaAnswer[] answers = offer.DeclineKey == null
