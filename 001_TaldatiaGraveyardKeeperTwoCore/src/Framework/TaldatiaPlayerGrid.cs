@@ -391,20 +391,20 @@ internal static class TaldatiaPlayerGrid
         var a = (Vector3)triangle.GetVertex(0);
         var b = (Vector3)triangle.GetVertex(1);
         var c = (Vector3)triangle.GetVertex(2);
-        var from = layout.InverseTransform(a);
-        var to = layout.InverseTransform(b);
-        var third = layout.InverseTransform(c);
+        var localA = layout.InverseTransform(a);
+        var localB = layout.InverseTransform(b);
+        var localC = layout.InverseTransform(c);
         // The box is widened by one cell on the low side and clamped to the grid; a triangle
         // wholly outside leaves it empty.
-        var left = Mathf.Max(0, Mathf.FloorToInt(Mathf.Min(from.x, Mathf.Min(to.x, third.x)) - 1));
-        var right = Mathf.Min(width - 1, Mathf.CeilToInt(Mathf.Max(from.x, Mathf.Max(to.x, third.x))));
-        var bottom = Mathf.Max(0, Mathf.FloorToInt(Mathf.Min(from.z, Mathf.Min(to.z, third.z)) - 1));
-        var top = Mathf.Min(depth - 1, Mathf.CeilToInt(Mathf.Max(from.z, Mathf.Max(to.z, third.z))));
+        var left = Mathf.Max(0, Mathf.FloorToInt(Mathf.Min(localA.x, Mathf.Min(localB.x, localC.x)) - 1));
+        var right = Mathf.Min(width - 1, Mathf.CeilToInt(Mathf.Max(localA.x, Mathf.Max(localB.x, localC.x))));
+        var bottom = Mathf.Max(0, Mathf.FloorToInt(Mathf.Min(localA.z, Mathf.Min(localB.z, localC.z)) - 1));
+        var top = Mathf.Min(depth - 1, Mathf.CeilToInt(Mathf.Max(localA.z, Mathf.Max(localB.z, localC.z))));
         if (left > right || bottom > top) return;
 
-        var a2 = new Vector2(from.x, from.z);
-        var b2 = new Vector2(to.x, to.z);
-        var c2 = new Vector2(third.x, third.z);
+        var a2 = new Vector2(localA.x, localA.z);
+        var b2 = new Vector2(localB.x, localB.z);
+        var c2 = new Vector2(localC.x, localC.z);
         for (var z = bottom; z <= top; z++)
             for (var x = left; x <= right; x++)
             {

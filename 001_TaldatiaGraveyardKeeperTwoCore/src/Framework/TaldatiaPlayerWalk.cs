@@ -127,8 +127,8 @@ internal sealed class TaldatiaPlayerWalk : IDisposable
     internal static TaldatiaPlayerWalk Start(Vector3 position, Action? arrived, ManualLogSource logger)
     {
         TaldatiaPlayerWalk walk = new(position, arrived, logger);
-        PlayerController? start = TaldatiaGame.IsInGame ? MainGame.PlayerController : null;
-        if (start == null)
+        PlayerController? player = TaldatiaGame.IsInGame ? MainGame.PlayerController : null;
+        if (player == null)
         {
             walk.IsDone = true;
             return walk;
@@ -144,7 +144,7 @@ internal sealed class TaldatiaPlayerWalk : IDisposable
 
         _latest = walk;
 
-        TaldatiaPlayerControl.ReleaseFacing(start);
+        TaldatiaPlayerControl.ReleaseFacing(player);
         // Records whether a plugin held the controls when the walk was asked for. A walk the
         // player started is stopped if a plugin takes hold later.
         walk._held = TaldatiaPlayerControl.HasPluginHolds;
@@ -918,10 +918,10 @@ internal sealed class TaldatiaPlayerWalk : IDisposable
         // Progress along the route that has already been won is never given back.
         _progress = Mathf.Max(_progress, route.Project(position, _progress, _searchAhead));
         // Near the end means within the lookahead of the leg's end along the route.
-        bool onRoute = route.Length - _progress <= _lookahead;
+        bool nearEnd = route.Length - _progress <= _lookahead;
         Vector3 p = position, end = route.Points[^1];
         float gap = TaldatiaWorld.FlatDistance(p, end);
-        if (onRoute && gap < (_final ? _arriveRadius : _legEndRadius))
+        if (nearEnd && gap < (_final ? _arriveRadius : _legEndRadius))
         {
             if (_final && _cutShort)
             {
@@ -957,7 +957,7 @@ internal sealed class TaldatiaPlayerWalk : IDisposable
             // The player has stopped close to the end of the last leg, which is as near
             // as they get, so that is where the walk ends.
             if (Time.fixedTime - _lastProgress > _stuckSeconds && _final && !_cutShort
-                && onRoute && gap < _endTolerance)
+                && nearEnd && gap < _endTolerance)
             {
                 _logger.LogDebug(
                     $"{Where} Stopped {gap:0.00} short of the spot, as near as the player gets.");
