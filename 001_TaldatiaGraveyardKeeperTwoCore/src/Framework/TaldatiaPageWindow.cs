@@ -655,9 +655,9 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
         // the focused item.
         private bool PressSelect()
         {
-            var first = ActionFor(TaldatiaFaceButton.Primary);
+            var primary = ActionFor(TaldatiaFaceButton.Primary);
             var focused = GamepadNavigationController.FocusedItem;
-            var ownControl = first?.Button is { Root: { } root } &&
+            var ownControl = primary?.Button is { Root: { } root } &&
                              (focused == null || focused.transform.IsChildOf(root));
             // PressSlot runs inside the condition and only when nothing takes the select, so the
             // primary runs once either way.

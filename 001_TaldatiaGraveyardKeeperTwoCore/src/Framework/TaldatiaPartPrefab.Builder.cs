@@ -354,9 +354,9 @@ internal sealed partial class TaldatiaPartPrefab : IDisposable
 
     private static Collider AddBox(TaldatiaPartBox box, Transform parent)
     {
-        var obj = new GameObject(box.Name) { layer = box.Layer };
-        obj.transform.SetParent(parent, false);
-        var collider = obj.AddComponent<BoxCollider>();
+        var boxObject = new GameObject(box.Name) { layer = box.Layer };
+        boxObject.transform.SetParent(parent, false);
+        var collider = boxObject.AddComponent<BoxCollider>();
         collider.center = box.Center;
         collider.size = box.Size;
         collider.isTrigger = box.IsTrigger;

@@ -21,8 +21,8 @@ public sealed class TaldatiaPluginSprites
 	{
 		// The extension check ignores case. Any other type is logged and gets TaldatiaUndo.None
 		// rather than an exception.
-		string text = Path.GetExtension(fileName).ToLowerInvariant();
-		if (text != ".png" && text != ".jpg" && text != ".jpeg")
+		string extension = Path.GetExtension(fileName).ToLowerInvariant();
+		if (extension != ".png" && extension != ".jpg" && extension != ".jpeg")
 		{
 			TaldatiaFrameworkPlugin<TaldatiaCorePlugin>.Logger.LogWarning("TaldatiaPluginSprites|" + fileName + " is not a png or jpg. It was not added.");
 			return TaldatiaUndo.None;
