@@ -350,7 +350,7 @@ internal sealed partial class TaldatiaPartPrefab : IDisposable
         wgo.AdditionalWgoParts.Any(part => part != null && part.PooledAddressableKey == Key);
 
     private static TDelegate WgoMethod<TDelegate>(string name) where TDelegate : Delegate =>
-        (TDelegate)AccessTools.MethodDelegate<TDelegate>(AccessTools.Method(typeof(Wgo), name));
+        AccessTools.MethodDelegate<TDelegate>(AccessTools.Method(typeof(Wgo), name));
 
     private static Collider AddBox(TaldatiaPartBox box, Transform parent)
     {
