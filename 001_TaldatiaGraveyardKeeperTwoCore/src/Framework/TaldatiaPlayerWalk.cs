@@ -919,8 +919,8 @@ internal sealed class TaldatiaPlayerWalk : IDisposable
         _progress = Mathf.Max(_progress, route.Project(position, _progress, _searchAhead));
         // Near the end means within the lookahead of the leg's end along the route.
         bool nearEnd = route.Length - _progress <= _lookahead;
-        Vector3 p = position, end = route.Points[^1];
-        float gap = TaldatiaWorld.FlatDistance(p, end);
+        Vector3 end = route.Points[^1];
+        float gap = TaldatiaWorld.FlatDistance(position, end);
         if (nearEnd && gap < (_final ? _arriveRadius : _legEndRadius))
         {
             if (_final && _cutShort)

@@ -215,7 +215,6 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework {
           // The shape's depth in rows. For example, a root with grandchildren gives 3.
           var depth = shape.Values.Max(c => c.Y) + 1;
 
-          Cell? spot;
           // Within two rows below the anchor.
           if (!TryNextTo(root, shape, shapeWidth, anchorCell, maxRows: 2, out var fit)) {
             // Make room: everything below the anchor moves down by the family's depth.
@@ -235,11 +234,10 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework {
               fit = FindSpot(shape, shapeWidth, blocked, startY: anchorCell.Y + 1, preferX: anchorCell.X);
             }
           }
-          spot = fit;
 
           // A throwaway set is passed because blocked cells are rebuilt from _placed on every
           // search.
-          Place(shape, spot.Value, new HashSet<Cell>());
+          Place(shape, fit, new HashSet<Cell>());
           _placed.AddRange(shape.Keys);
         }
       }
