@@ -350,13 +350,13 @@ internal sealed partial class TaldatiaPartPrefab : IDisposable
         wgo.AdditionalWgoParts.Any(part => part != null && part.PooledAddressableKey == Key);
 
     private static TDelegate WgoMethod<TDelegate>(string name) where TDelegate : Delegate =>
-        (TDelegate)AccessTools.MethodDelegate<TDelegate>(AccessTools.Method(typeof(Wgo), name));
+        AccessTools.MethodDelegate<TDelegate>(AccessTools.Method(typeof(Wgo), name));
 
     private static Collider AddBox(TaldatiaPartBox box, Transform parent)
     {
-        var obj = new GameObject(box.Name) { layer = box.Layer };
-        obj.transform.SetParent(parent, false);
-        var collider = obj.AddComponent<BoxCollider>();
+        var boxObject = new GameObject(box.Name) { layer = box.Layer };
+        boxObject.transform.SetParent(parent, false);
+        var collider = boxObject.AddComponent<BoxCollider>();
         collider.center = box.Center;
         collider.size = box.Size;
         collider.isTrigger = box.IsTrigger;
