@@ -138,7 +138,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             if (widget.iconImage != null)
             {
                 Sprite original = _icon?.Invoke(widget);
-                if (original != null && original != null)
+                if (original != null)
                 {
                     widget.iconImage.sprite = Recolored(original, color);
 
@@ -159,7 +159,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
                 // This sprite may already be a tinted one from an earlier call. Recolored maps it
                 // back to its source through _sourceOf.
                 Sprite original = widget.pointerImage.sprite;
-                if (original != null && original != null)
+                if (original != null)
                 {
                     widget.pointerImage.sprite = Recolored(original, color);
                 }
