@@ -10,7 +10,7 @@ internal static class WorldDataPatch
     /// Nesting depth of scene moves; removals while it is above zero are part of a move, not a real
     /// removal.
     /// </summary>
-    private static int _putBack;
+    private static int _sceneMoveDepth;
 
     [HarmonyPatch(nameof(WorldData.MoveWgoDataToAnotherGameScene))]
     [HarmonyPrefix]
@@ -18,14 +18,14 @@ internal static class WorldDataPatch
     {
         // Counted in the prefix and undone in the finalizer so an exception cannot leave it
         // raised.
-        _putBack++;
+        _sceneMoveDepth++;
     }
 
     [HarmonyPatch(nameof(WorldData.MoveWgoDataToAnotherGameScene))]
     [HarmonyFinalizer]
     private static void MoveWgoDataToAnotherGameSceneFinalizer()
     {
-        _putBack--;
+        _sceneMoveDepth--;
     }
 
     [HarmonyPatch(nameof(WorldData.RemoveWgoDataFromGameScene), [typeof(WgoData), typeof(bool)])]
@@ -65,7 +65,7 @@ internal static class WorldDataPatch
     private static void Removed(WgoData data)
     {
         // A null means the id was unknown; no event is raised while a scene move is in progress.
-        if (data != null && _putBack == 0)
+        if (data != null && _sceneMoveDepth == 0)
         {
             TaldatiaPatchedEvents.RaiseWorldObjectRemoved(data);
         }
