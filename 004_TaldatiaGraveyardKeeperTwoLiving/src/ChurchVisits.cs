@@ -133,8 +133,8 @@ internal sealed class ChurchVisits
             return;
         // Shuffled so each group is a random mix of kinds; with fewer kinds than members the kinds
         // repeat.
-        var sizes = Kinds().OrderBy(_ => _random.Next()).ToList();
-        if (sizes.Count == 0)
+        var kinds = Kinds().OrderBy(_ => _random.Next()).ToList();
+        if (kinds.Count == 0)
         {
             _toArrive = 0;
             GraveyardVisitors.Log("nobody lives in the village or the town yet, so nobody comes today.");
@@ -161,7 +161,7 @@ internal sealed class ChurchVisits
             return;
         }
         // Arrive only queues the group; SpawnNext brings out its first member at once.
-        Arrive(size, sizes);
+        Arrive(size, kinds);
         _toArrive -= size;
         _settled += size;
         SpawnNext();
@@ -242,10 +242,10 @@ internal sealed class ChurchVisits
     private TaldatiaNpcSteps WayOut(TaldatiaNpc npc)
     {
         var steps = new TaldatiaNpcSteps();
-        var gate = TaldatiaWorld.Point(_road);
-        if (gate != null)
+        var road = TaldatiaWorld.Point(_road);
+        if (road != null)
             // the road runs right alongside the fence: don't walk a straight line that could run into it
-            _driver.Paths.Walk(npc, steps, gate.Position);
+            _driver.Paths.Walk(npc, steps, road.Position);
         else
             steps.WalkNavmesh(_road);
         // Every way out ends at the donkey, where visitors first came in.

@@ -175,10 +175,10 @@ namespace Taldatia.GraveyardKeeperTwo.LivingTown
                 return;
             }
 
-            var paid = run.Item("parcel");
-            var owed = TaldatiaItems.SalePrice(paid);
-            var refunded = TaldatiaPlayer.TakeMoney(owed);
-            TaldatiaFrameworkPlugin<Plugin>.Logger.LogInfo("Deliveries: " + paid + " was never delivered, the player paid " + refunded + " for it.");
+            var parcelItem = run.Item("parcel");
+            var owed = TaldatiaItems.SalePrice(parcelItem);
+            var charged = TaldatiaPlayer.TakeMoney(owed);
+            TaldatiaFrameworkPlugin<Plugin>.Logger.LogInfo("Deliveries: " + parcelItem + " was never delivered, the player paid " + charged + " for it.");
             TaldatiaUI.Notify(_lapsedKey);
         }
     }

@@ -208,16 +208,16 @@ internal sealed class GraveyardPaths
         Vector3 routeTo = to;
         // An end outside the graveyard routes through the entrance instead, so visitors from
         // outside never cut across the grass to the nearest path.
-        if (Entrance is { } ground)
+        if (Entrance is { } entrance)
         {
             if (!Inside(from))
             {
-                add(ground);
-                routeFrom = ground;
+                add(entrance);
+                routeFrom = entrance;
             }
             if (!Inside(to))
             {
-                routeTo = ground;
+                routeTo = entrance;
             }
         }
 

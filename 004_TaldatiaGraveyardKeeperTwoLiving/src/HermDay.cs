@@ -124,10 +124,10 @@ namespace Taldatia.GraveyardKeeperTwo.LivingTown {
                                && TaldatiaRolls.ThisMinute("npc_herm/rare").NextDouble() < _rareChance
                 ? rare
                 : null;
-            double rareRoll;
+            double roll;
             System.Random random = herm.RollChance(
                 rareOffer != null ? 1f : secondThatDay ? _chainChance : _goChance,
-                out rareRoll,
+                out roll,
                 secondThatDay ? "another trip" : "a trip");
             if (random == null) {
                 return null;
@@ -159,7 +159,7 @@ namespace Taldatia.GraveyardKeeperTwo.LivingTown {
                 _lastRoute = route;
                 Log((route == rareOffer
                         ? $"Rolled the {route} route (once a day)."
-                        : $"Rolled {rareRoll:0.00}, the {route} route.")
+                        : $"Rolled {roll:0.00}, the {route} route.")
                     + (secondThatDay ? " Going straight on from the last trip." : "")
                     + (passedOver.Count > 0 ? $" Passed over {string.Join(", ", passedOver)}." : ""));
                 // The day is marked done only when the rare route is actually taken; a blocked

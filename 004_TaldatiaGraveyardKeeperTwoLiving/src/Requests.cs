@@ -70,22 +70,22 @@ namespace Taldatia.GraveyardKeeperTwo.LivingTown
 
         private bool Pick(TaldatiaQuestRun run)
         {
-            var houses = Areas.FreeInVillage();
+            var villagers = Areas.FreeInVillage();
             var towns = Areas.FreeInTowns();
             var dishes = KnownDishes();
             // Each open town district is its own entry, but all free villagers share one, so a
             // villager is no likelier to be picked than any single district.
             var places = towns.Select(people => (people, "taldatia_living_town_where_town")).ToList();
-            if (houses.Count > 0)
+            if (villagers.Count > 0)
             {
-                places.Add((houses, "taldatia_living_town_where_village"));
+                places.Add((villagers, "taldatia_living_town_where_village"));
             }
 
             // Returning false makes no run today; it is logged so an empty day can be told from
             // bad luck.
             if (places.Count == 0 || dishes.Count == 0)
             {
-                TaldatiaFrameworkPlugin<Plugin>.Logger.LogInfo($"Requests: no request today, {houses.Count} free villagers, {towns.Count} open town districts and {dishes.Count} known dishes.");
+                TaldatiaFrameworkPlugin<Plugin>.Logger.LogInfo($"Requests: no request today, {villagers.Count} free villagers, {towns.Count} open town districts and {dishes.Count} known dishes.");
                 return false;
             }
 
