@@ -63,7 +63,7 @@ internal sealed class ChurchVisits
     /// On a funeral day the arrivals window closes at 0.375 (9:00) instead of 13:00.
     /// </summary>
     private bool IsOpen => TaldatiaClock.TimeOfDay >= _opens
-                           && TaldatiaClock.TimeOfDay < (_funeral.IsOn ? 0.375f : _closes);
+                           && TaldatiaClock.TimeOfDay < (_funeral.IsOn ? Funeral.LastArrival : _closes);
     private static bool IsSermonDay => TaldatiaClock.Weekday == TaldatiaWeekday.Wrath;
     /// <summary>
     /// Absolute game minutes; day 3 gives (3 + 0.6667) * 1440 = 5280.
@@ -232,7 +232,7 @@ internal sealed class ChurchVisits
             : 0; // only the funeral is on: nobody is moved to come twice
         if (_funeral.IsOn)
             // the whole village and town: the limit is the gate to the graveyard
-            return Mathf.Min(Mathf.Max(crowd, 5), Funeral.Capacity);
+            return Mathf.Min(Mathf.Max(crowd, Funeral.MinimumMourners), Funeral.Capacity);
         if (IsSermonDay)
             crowd = Mathf.Min(Mathf.FloorToInt(crowd * _sermonDayCrowd), highest);
         // Limited to what the stops can hold plus 3 spare, but never below the configured minimum.
@@ -275,9 +275,9 @@ internal sealed class ChurchVisits
     {
         _funeralArrivals.Clear();
         // Mourners come from 6:00, or from now if the plan is made later.
-        var start = Math.Max(TaldatiaClock.Minutes, (TaldatiaClock.Day + 0.25) * 24d * 60d);
+        var start = Math.Max(TaldatiaClock.Minutes, (TaldatiaClock.Day + (double)_opens) * 24d * 60d);
         // Last arrival at 8:59; if that has passed, end equals start and everyone comes at once.
-        var end = Math.Max(start, (TaldatiaClock.Day + 0.375) * 24d * 60d - 1);
+        var end = Math.Max(start, (TaldatiaClock.Day + (double)Funeral.LastArrival) * 24d * 60d - 1);
         // mourners keep coming for as long as there are any, in groups of one to five
         var sizes = new List<int>();
         var gaps = new List<double>();

@@ -60,7 +60,7 @@ namespace Taldatia.GraveyardKeeperTwo.LivingTown {
 
         public TaldatiaNpcDay Build() {
             return new TaldatiaNpcDay()
-                .Block("working", _rareChance, block => block
+                .Block("working", VendorHours.Working, block => block
                     .Origin(_stand)
                     .Intro(steps => steps.FireEvent("go_to_spawn"))
                     .LateIntro(steps => steps.FireEvent("tp_to_spawn"))
@@ -70,14 +70,14 @@ namespace Taldatia.GraveyardKeeperTwo.LivingTown {
                             TaldatiaWorld.IsRaining
                                 ? RollRaining(previous)
                                 : Roll(herm, previous))))
-                .Block("evening", 0.8f, block => block
+                .Block("evening", VendorHours.Evening, block => block
                     .Origin(_stand)
                     .Intro(steps => steps
                         .WalkNavmesh(_ramp)
                         .GoToFreePoint("villagers_day_all", "npc_sim_village_tavern_", false))
                     .LateIntro(steps => steps
                         .GoToFreePoint("villagers_day_all", "npc_sim_village_tavern_", true)))
-                .Block("night", 0.9166667f, block => block
+                .Block("night", VendorHours.Night, block => block
                     .Origin(_stand)
                     .Intro(steps => steps
                         .Walk("npc_sim_village_tavern_road_02")
