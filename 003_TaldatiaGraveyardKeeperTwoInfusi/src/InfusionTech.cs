@@ -18,7 +18,7 @@ internal static class InfusionTech
                 .At(column: 8f, row: 2f)
                 .After("body_places_2")
                 .Cost(red: 50, green: 50, blue: 20)
-                .Shows(SpiritSolution.ItemId(TechColor.Red), "taldatia_infusion_machine", "taldatia_infusion_stand");
+                .Shows(SpiritSolution.ItemId(TechColor.Red), InfusionMachine.StationId, InfusionStand.StationId);
         });
     }
 }

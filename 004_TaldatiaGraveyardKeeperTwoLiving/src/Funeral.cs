@@ -180,8 +180,8 @@ namespace Taldatia.GraveyardKeeperTwo.LivingTown
         /// </summary>
         public TaldatiaNpcSteps Welcome(TaldatiaNpc npc, Func<TaldatiaNpc, TaldatiaNpcSteps> wayOut)
         {
-            if (!(ChurchStop.Landing("tp_RT_church_enter") is Vector3 front)
-                || !(ChurchStop.Landing("tp_RT_church_exit") is Vector3 back))
+            if (!(ChurchStop.Landing(ChurchStop.OutsideLanding) is Vector3 front)
+                || !(ChurchStop.Landing(ChurchStop.InsideLanding) is Vector3 back))
             {
                 GraveyardVisitors.Log($"funeral, the church door can't be found, so {npc.Id} goes home.");
                 return wayOut(npc);
@@ -412,8 +412,8 @@ namespace Taldatia.GraveyardKeeperTwo.LivingTown
             {
                 _line.Add(mourner);
             }
-            if (!(ChurchStop.Landing("tp_RT_church_enter") is Vector3 front)
-                || !(ChurchStop.Landing("tp_RT_church_exit") is Vector3 back))
+            if (!(ChurchStop.Landing(ChurchStop.OutsideLanding) is Vector3 front)
+                || !(ChurchStop.Landing(ChurchStop.InsideLanding) is Vector3 back))
             {
                 return wayOut(mourner.Npc);
             }
@@ -506,7 +506,7 @@ namespace Taldatia.GraveyardKeeperTwo.LivingTown
             {
                 return _stand;
             }
-            Vector3 front = ChurchStop.Landing("tp_RT_church_enter") is Vector3 door ? door : _stand;
+            Vector3 front = ChurchStop.Landing(ChurchStop.OutsideLanding) is Vector3 door ? door : _stand;
             // E.g. place 3 is 3 * 0.8 = 2.4 units from the grave along the way to the door.
             return Paths.PointAlong(grave.Position, front, place * _lineGap);
         }

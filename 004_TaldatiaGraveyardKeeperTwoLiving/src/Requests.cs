@@ -75,10 +75,10 @@ namespace Taldatia.GraveyardKeeperTwo.LivingTown
             var dishes = KnownDishes();
             // Each open town district is its own entry, but all free villagers share one, so a
             // villager is no likelier to be picked than any single district.
-            var places = towns.Select(people => (people, "taldatia_living_town_where_town")).ToList();
+            var places = towns.Select(people => (people, Areas.TownKey)).ToList();
             if (villagers.Count > 0)
             {
-                places.Add((villagers, "taldatia_living_town_where_village"));
+                places.Add((villagers, Areas.VillageKey));
             }
 
             // Returning false makes no run today; it is logged so an empty day can be told from
