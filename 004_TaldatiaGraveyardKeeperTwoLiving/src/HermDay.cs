@@ -60,7 +60,7 @@ namespace Taldatia.GraveyardKeeperTwo.LivingTown {
 
         public TaldatiaNpcDay Build() {
             return new TaldatiaNpcDay()
-                .Block("working", _rareChance, block => block
+                .Block("working", VendorHours.Working, block => block
                     .Origin(_stand)
                     .Intro(steps => steps.FireEvent("go_to_spawn"))
                     .LateIntro(steps => steps.FireEvent("tp_to_spawn"))
@@ -70,14 +70,14 @@ namespace Taldatia.GraveyardKeeperTwo.LivingTown {
                             TaldatiaWorld.IsRaining
                                 ? RollRaining(previous)
                                 : Roll(herm, previous))))
-                .Block("evening", 0.8f, block => block
+                .Block("evening", VendorHours.Evening, block => block
                     .Origin(_stand)
                     .Intro(steps => steps
                         .WalkNavmesh(_ramp)
                         .GoToFreePoint("villagers_day_all", "npc_sim_village_tavern_", false))
                     .LateIntro(steps => steps
                         .GoToFreePoint("villagers_day_all", "npc_sim_village_tavern_", true)))
-                .Block("night", 0.9166667f, block => block
+                .Block("night", VendorHours.Night, block => block
                     .Origin(_stand)
                     .Intro(steps => steps
                         .Walk("npc_sim_village_tavern_road_02")
@@ -124,10 +124,10 @@ namespace Taldatia.GraveyardKeeperTwo.LivingTown {
                                && TaldatiaRolls.ThisMinute("npc_herm/rare").NextDouble() < _rareChance
                 ? rare
                 : null;
-            double rareRoll;
+            double roll;
             System.Random random = herm.RollChance(
                 rareOffer != null ? 1f : secondThatDay ? _chainChance : _goChance,
-                out rareRoll,
+                out roll,
                 secondThatDay ? "another trip" : "a trip");
             if (random == null) {
                 return null;
@@ -159,7 +159,7 @@ namespace Taldatia.GraveyardKeeperTwo.LivingTown {
                 _lastRoute = route;
                 Log((route == rareOffer
                         ? $"Rolled the {route} route (once a day)."
-                        : $"Rolled {rareRoll:0.00}, the {route} route.")
+                        : $"Rolled {roll:0.00}, the {route} route.")
                     + (secondThatDay ? " Going straight on from the last trip." : "")
                     + (passedOver.Count > 0 ? $" Passed over {string.Join(", ", passedOver)}." : ""));
                 // The day is marked done only when the rare route is actually taken; a blocked
