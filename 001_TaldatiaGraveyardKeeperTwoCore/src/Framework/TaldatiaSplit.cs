@@ -55,11 +55,11 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
                 // Four units between the top block and the header.
                 builder.Add<TaldatiaSpace>(new TaldatiaSpace(0, 4));
             }
-            TaldatiaWidgets.SplitHeaderParts split_header = TaldatiaWidgets.SplitHeader(split, leftTitle, RightTitle, leftWidth, RightHeader != null);
+            TaldatiaWidgets.SplitHeaderParts header = TaldatiaWidgets.SplitHeader(split, leftTitle, RightTitle, leftWidth, RightHeader != null);
             if (LeftKey != null || RightKey != null)
-                TaldatiaWidgets.SectionKeys(split_header.LeftPlate, LeftKey, RightKey, Watcher);
+                TaldatiaWidgets.SectionKeys(header.LeftPlate, LeftKey, RightKey, Watcher);
             // The slot is only asked for when RightHeader is set, so RightHeader is not null here.
-            if (split_header.RightSlot != null) RightHeader(BuilderFor(split_header.RightSlot));
+            if (header.RightSlot != null) RightHeader(BuilderFor(header.RightSlot));
             TaldatiaRow row = builder.Add<TaldatiaRow>(new TaldatiaRow(row =>
             {
                 LeftColumn(row, new TaldatiaColumn(left) { Gap = 0, Panel = true })
@@ -70,7 +70,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             // The plates' row stretches down the height the split was given.
             TaldatiaUi.Element(row.Root).flexibleHeight = 1f;
             // The divider is handed the row that holds both plates.
-            split_header.Divider.Columns = row.Root;
+            header.Divider.Columns = row.Root;
             return split;
         }
 
@@ -80,9 +80,9 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             // The 7 extra units are taken back by the right padding. Example: leftWidth 200 gives
             // a column 207 wide with 200 for its items.
             column.Width = leftWidth + 7f;
-            RectTransform split = row.Add<TaldatiaColumn>(column).Root;
-            split.GetComponent<VerticalLayoutGroup>().padding.right = 7;
-            return split;
+            RectTransform root = row.Add<TaldatiaColumn>(column).Root;
+            root.GetComponent<VerticalLayoutGroup>().padding.right = 7;
+            return root;
         }
     }
 }

@@ -106,14 +106,14 @@ internal sealed class TaldatiaTabsWidget : TaldatiaWidget
 
         // The two "..." tabs turn the pager a page at a time; their measured width counts toward where a page ends.
         if (titles.Count > 0) _back = MoreTab(template, "Back", -1);
-        for (int point = 0; point < titles.Count; point++)
+        for (int i = 0; i < titles.Count; i++)
         {
-            int index = point;
+            int index = i;
             GameObject copy = UnityEngine.Object.Instantiate(template.gameObject, _row, false);
             copy.SetActive(true);
             copy.transform.SetAsLastSibling();
             CharPageTabButton button = copy.GetComponent<CharPageTabButton>();
-            button.Init(titles[point], () => Pick(index), point == titles.Count - 1);
+            button.Init(titles[i], () => Pick(index), i == titles.Count - 1);
             _buttons.Add(button);
         }
         if (titles.Count > 0) _next = MoreTab(template, "Next", 1);
@@ -141,7 +141,7 @@ internal sealed class TaldatiaTabsWidget : TaldatiaWidget
     public override void Refresh()
     {
         int selected = _get();
-        for (int point = 0; point < _buttons.Count; point++) _buttons[point].UpdateState(point == selected);
+        for (int i = 0; i < _buttons.Count; i++) _buttons[i].UpdateState(i == selected);
 
         // The pager is dressed again on the next frame.
         _dirty = true;
@@ -185,12 +185,12 @@ internal sealed class TaldatiaTabsWidget : TaldatiaWidget
         bool back = First > 0;
         bool next = Last < _buttons.Count - 1;
 
-        for (int point = 0; point < _buttons.Count; point++)
+        for (int i = 0; i < _buttons.Count; i++)
         {
-            _buttons[point].gameObject.SetActive(point >= First && point <= Last);
+            _buttons[i].gameObject.SetActive(i >= First && i <= Last);
 
             // The native edge tab keeps every separator and its last boundary is shared with the extra tab beyond.
-            _separator(_buttons[point]).SetActive(point < Last || point == Last && next);
+            _separator(_buttons[i]).SetActive(i < Last || i == Last && next);
         }
         Show(_back, back);
         Show(_next, next);
@@ -295,15 +295,15 @@ internal sealed class TaldatiaTabsWidget : TaldatiaWidget
     private float Width(int first, int last)
     {
         float total = 0;
-        for (int point = first; point <= last; point++) total += _widths[point];
+        for (int i = first; i <= last; i++) total += _widths[i];
         // Spacing counts only the gaps between tabs, so two tabs of 50 with spacing 4 come to 104.
         return total + _spacing * (last - first);
     }
 
     private void Step(int direction)
     {
-        int point = Mathf.Clamp(_get() + direction, 0, _buttons.Count - 1);
-        if (point != _get()) Pick(point);
+        int target = Mathf.Clamp(_get() + direction, 0, _buttons.Count - 1);
+        if (target != _get()) Pick(target);
     }
 
     // The tab bumpers, whose step the native pager shares.

@@ -229,9 +229,9 @@ internal static class TaldatiaTheme
     /// <summary>A copy of the settings slider's track, at its own height.</summary>
     internal static UnityEngine.UI.Slider? SliderTrack(UnityEngine.Transform parent)
     {
-        var parts = (UnityEngine.RectTransform)Part(SliderRow, "Slider");
-        var copy = Clone(parts.gameObject, parent);
-        TaldatiaUi.Fixed(copy.transform, -1, parts.rect.height);
+        var track = (UnityEngine.RectTransform)Part(SliderRow, "Slider");
+        var copy = Clone(track.gameObject, parent);
+        TaldatiaUi.Fixed(copy.transform, -1, track.rect.height);
         return copy.GetComponent<UnityEngine.UI.Slider>();
     }
 

@@ -87,16 +87,16 @@ internal static class TaldatiaWalkProbe
         }
         int lost = 0;
         // Caches colliders by instance ID across all parts, so each one is looked up once.
-        var identical = new Dictionary<int, Collider?>();
+        var colliders = new Dictionary<int, Collider?>();
         foreach (var part in _parts)
         {
-            int box = mask & part.Mask;
+            int layers = mask & part.Mask;
             // Skips a part that collides with none of the asked layers, and never builds an empty
             // batch.
-            if (box == 0 || tested.Count == 0) continue;
+            if (layers == 0 || tested.Count == 0) continue;
             // The asked layers only, with triggers ignored, one hit per collider and no back
             // faces.
-            var staticParams = new QueryParameters(box, false, QueryTriggerInteraction.Ignore, false);
+            var staticParams = new QueryParameters(layers, false, QueryTriggerInteraction.Ignore, false);
             var boxes = new NativeArray<OverlapBoxCommand>(tested.Count, Allocator.TempJob);
             var hits = new NativeArray<ColliderHit>(tested.Count * _maxHits, Allocator.TempJob);
             try
@@ -122,9 +122,9 @@ internal static class TaldatiaWalkProbe
                         var hit = hits[t * _maxHits + h];
                         // An instance ID of 0 ends a point's hits.
                         if (hit.instanceID == 0) break;
-                        if (!identical.TryGetValue(hit.instanceID, out var other))
+                        if (!colliders.TryGetValue(hit.instanceID, out var other))
                         {
-                            identical[hit.instanceID] = other = hit.collider;
+                            colliders[hit.instanceID] = other = hit.collider;
                         }
                         // A collider destroyed since the query comes back null and is skipped, as
                         // are the player's own colliders.
@@ -473,17 +473,17 @@ internal static class TaldatiaWalkProbe
         /// The colliders the part would sink into, named.
         public void Describe(Vector3 feet, int mask, List<string> found)
         {
-            int box = mask & Mask;
-            Vector3 neutral = feet + _offset;
+            int layers = mask & Mask;
+            Vector3 position = feet + _offset;
             var rotation = _collider.transform.rotation;
-            int near = Physics.OverlapBoxNonAlloc(feet + BoundsOffset, SearchExtents, _nearby, Quaternion.identity, box,
+            int near = Physics.OverlapBoxNonAlloc(feet + BoundsOffset, SearchExtents, _nearby, Quaternion.identity, layers,
                 QueryTriggerInteraction.Ignore);
             for (int i = 0; i < near; i++)
             {
                 var other = _nearby[i];
                 // Lists any overlap, even one within the tolerance Fits allows, so this may name
                 // colliders that Fits ignored.
-                if (IsPlayer(other) || !Physics.ComputePenetration(_collider, neutral, rotation, other,
+                if (IsPlayer(other) || !Physics.ComputePenetration(_collider, position, rotation, other,
                         other.transform.position, other.transform.rotation, out _, out float depth))
                 {
                     continue;
@@ -496,19 +496,19 @@ internal static class TaldatiaWalkProbe
         /// <paramref name="feet"/>.
         public bool Penetrates(Vector3 feet, int mask, float tolerance)
         {
-            int box = mask & Mask;
-            if (box == 0)
+            int layers = mask & Mask;
+            if (layers == 0)
             {
                 return false;
             }
-            Vector3 neutral = feet + _offset;
+            Vector3 position = feet + _offset;
             var rotation = _collider.transform.rotation;
-            int near = Physics.OverlapBoxNonAlloc(feet + BoundsOffset, SearchExtents, _nearby, Quaternion.identity, box,
+            int near = Physics.OverlapBoxNonAlloc(feet + BoundsOffset, SearchExtents, _nearby, Quaternion.identity, layers,
                 QueryTriggerInteraction.Ignore);
             for (int i = 0; i < near; i++)
             {
                 var other = _nearby[i];
-                if (IsPlayer(other) || !Physics.ComputePenetration(_collider, neutral, rotation, other,
+                if (IsPlayer(other) || !Physics.ComputePenetration(_collider, position, rotation, other,
                         other.transform.position, other.transform.rotation, out _, out float depth))
                 {
                     continue;

@@ -297,11 +297,11 @@ internal static class TaldatiaWidgets
 
     internal static SettingParts InputRow(Transform parent)
     {
-        RectTransform parts = TaldatiaUi.Fill(TaldatiaUi.Row(parent, "Input", 0f));
+        RectTransform row = TaldatiaUi.Fill(TaldatiaUi.Row(parent, "Input", 0f));
 
-        RectTransform control = TaldatiaUi.Fill(TaldatiaUi.Row(parts, "Control", _artGap));
+        RectTransform control = TaldatiaUi.Fill(TaldatiaUi.Row(row, "Control", _artGap));
 
-        return new SettingParts(parts, null, control);
+        return new SettingParts(row, null, control);
     }
 
     // A setting's value box: the game's own ValueBox plate, with the value inset from

@@ -221,7 +221,7 @@ internal static class TaldatiaWindowFrame
         var rect = image.rectTransform;
         // The vertical position is kept, since SetNativeSize changes the size but the decor must
         // stay at its height.
-        var height = rect.anchoredPosition.y;
+        var y = rect.anchoredPosition.y;
 
         image.SetNativeSize();
 
@@ -231,7 +231,7 @@ internal static class TaldatiaWindowFrame
         // 0.5 sits at x 20, a right one at -20.
         rect.anchoredPosition = new Vector2(side == 0
             ? width * rect.pivot.x
-            : -width * (1 - rect.pivot.x), height);
+            : -width * (1 - rect.pivot.x), y);
     }
 
     /// <summary>
