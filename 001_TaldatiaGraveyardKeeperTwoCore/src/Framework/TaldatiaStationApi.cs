@@ -111,7 +111,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             // Pixels become units at 50 across and 40 deep, and the overlay's y becomes depth z
             // with height left at zero. An overlay centred at (110, 60) over a base at (60, 20)
             // moves by (1, 0, 1).
-            return new Vector3((overlay.x - baseValue.x) / 50f, 0f, (overlay.y - baseValue.y) / 40f);
+            return new Vector3((overlay.x - baseValue.x) / TaldatiaBuiltModel.PixelsAcross, 0f, (overlay.y - baseValue.y) / TaldatiaBuiltModel.PixelsDeep);
         }
 
         internal static string FindProblem(

@@ -38,7 +38,7 @@ internal sealed class TaldatiaTextBoxWidget : TaldatiaWidget
             // Only fields that type in place save on every change; the others save when editing
             // ends.
             if (typesInPlace) _set(value);
-        }, inField ? 17 : 22f, showsFrame);
+        }, inField ? TaldatiaWidgets.BoxHeight : TaldatiaWidgets.TypeBoxHeight, showsFrame);
 
         // Number-only input where the setting is numeric.
         if (wholeNumbers != null) _field.contentType = wholeNumbers.Value ? TMP_InputField.ContentType.IntegerNumber : TMP_InputField.ContentType.DecimalNumber;

@@ -112,13 +112,13 @@ internal static class TaldatiaWidgets
         left.offsetMin = new Vector2(10f, bottom);
         // The left plate ends 5 short of the divider and the right one starts 4 past it, leaving
         // the divider's own space clear.
-        left.offsetMax = new Vector2(innerMax - 5f, top);
+        left.offsetMax = new Vector2(innerMax - _leftTuck, top);
         TextMeshProUGUI label = left.Find("Header").GetComponent<TextMeshProUGUI>();
         label.text = leftTitle;
 
         right.anchorMin = new Vector2(0f, 0.5f);
         right.anchorMax = new Vector2(1f, 0.5f);
-        right.offsetMin = new Vector2(innerMax + 4f, bottom);
+        right.offsetMin = new Vector2(innerMax + _rightTuck, bottom);
         right.offsetMax = new Vector2(-10f, top);
 
         RectTransform rightSlot = null;
@@ -227,7 +227,7 @@ internal static class TaldatiaWidgets
         RectTransform row = TaldatiaUi.Fixed(TaldatiaUi.Fill(TaldatiaUi.Box(parent, "TypeBox")), -1f, height);
 
         // The game's ValueBox plate.
-        Image image = TaldatiaUi.Skin(row, TaldatiaTheme.ValueBox, 0.5f, 0f, 0.5f, 0f);
+        Image image = TaldatiaUi.Skin(row, TaldatiaTheme.ValueBox, TaldatiaTheme.ValueBoxEdge, 0f, TaldatiaTheme.ValueBoxEdge, 0f);
         // The plate must catch clicks for the field to take focus when the plate is clicked.
         image.raycastTarget = true;
 
@@ -309,7 +309,7 @@ internal static class TaldatiaWidgets
     internal static (RectTransform Root, Image Background, TextMeshProUGUI Text) ValueBox(Transform parent, TextAlignmentOptions align)
     {
         RectTransform root = TaldatiaUi.Fixed(TaldatiaUi.Fill(TaldatiaUi.Box(parent, "Box")), -1f, BoxHeight);
-        Image background = TaldatiaUi.Skin(root, TaldatiaTheme.ValueBox, 0.5f, 0f, 0.5f, 0f);
+        Image background = TaldatiaUi.Skin(root, TaldatiaTheme.ValueBox, TaldatiaTheme.ValueBoxEdge, 0f, TaldatiaTheme.ValueBoxEdge, 0f);
         TextMeshProUGUI text = TaldatiaUi.Stretch(TaldatiaUi.Text(root, TaldatiaTheme.Value, string.Empty), -_textInset, 0f, -_textInset, 0f);
         text.alignment = align;
 

@@ -104,7 +104,7 @@ internal static class TaldatiaWindowFrame
         {
             // Made with a negative inset first; the offsets are set to the real inset below every
             // time the backdrop is used.
-            art = TaldatiaUi.Stretch(TaldatiaUi.Box(frame, _backName), -13, -13, -13, -13);
+            art = TaldatiaUi.Stretch(TaldatiaUi.Box(frame, _backName), -_frameInset, -_frameInset, -_frameInset, -_frameInset);
             TaldatiaUi.Element(art).ignoreLayout = true;
             var image = art.gameObject.AddComponent<Image>();
             image.sprite = skin.Sprite;
@@ -118,8 +118,8 @@ internal static class TaldatiaWindowFrame
 
         if (on)
         {
-            art.offsetMin = new Vector2(13, 13);
-            art.offsetMax = new Vector2(-13, -13);
+            art.offsetMin = new Vector2(_frameInset, _frameInset);
+            art.offsetMax = new Vector2(-_frameInset, -_frameInset);
         }
 
         if (on)
