@@ -397,10 +397,10 @@ public sealed class TaldatiaStationBuilder
 	internal float? DockGap { get; private set; }
 	internal string? TalentId { get; private set; }
 	internal bool? AllowsZombie { get; private set; }
-	internal string TemplateId { get; private set; } = "woodworking_workbench_1";
+	internal string TemplateId { get; private set; } = TaldatiaStationRules.DefaultStationTemplate;
 	internal string IconId { get; private set; } = "";
 	internal List<(string itemId, int amount)> CostItems { get; } = [];
-	internal string BuildDeskId { get; private set; } = "builder_yard";
+	internal string BuildDeskId { get; private set; } = TaldatiaStationRules.DefaultBuildDesk;
 	internal bool SkipsConstruction { get; private set; }
 	internal bool HasZombieSpot { get; private set; }
 	internal bool ZombieTakesOrders { get; private set; }

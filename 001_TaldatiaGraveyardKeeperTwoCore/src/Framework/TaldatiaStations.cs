@@ -185,8 +185,8 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             def.isAutoCrafter = true;
             def.inventorySize = 1;
             def.inventoryWhiteList = new WhiteListItemFilter { groupsIds = new List<string>(1) { "zombie" } };
-            def.customInteraction = HoldInteraction("PlayerHasOvrhdAndCanInsert() && IsNotCraftingNow()", TaldatiaStationRules.HoldPut, "hint_put");
-            def.customInteraction2 = HoldInteraction("NoOvhdItem() && HasItemInInvByGroup(\"zombie\") && IsNotCraftingNow()", TaldatiaStationRules.HoldTake, "hint_take");
+            def.customInteraction = HoldInteraction(TaldatiaStationRules.HoldPutCondition, TaldatiaStationRules.HoldPut, "hint_put");
+            def.customInteraction2 = HoldInteraction(TaldatiaStationRules.HoldTakeCondition, TaldatiaStationRules.HoldTake, "hint_take");
         }
 
         /// <summary>Builds a custom interaction button that shows the hint's label and runs the expressions in order when it's clicked.</summary>

@@ -23,7 +23,7 @@ internal abstract class TaldatiaWidget
     /// The prompt title wins when set; otherwise the label's text, and "Edit" when the label is
     /// missing or empty.
     /// </summary>
-    protected string TitleText => PromptTitle.Length > 0 ? PromptTitle : string.IsNullOrEmpty(Label?.text) ? "Edit" : Label.text;
+    protected string TitleText => PromptTitle.Length > 0 ? PromptTitle : string.IsNullOrEmpty(Label?.text) ? TaldatiaUiText.PromptFallbackTitle : Label.text;
 
     internal bool ManagedByComponent { get; set; }
 
