@@ -139,7 +139,7 @@ internal sealed class TaldatiaStrippedStore
                 ["savedAt"] = set.SavedAt?.ToString("o", CultureInfo.InvariantCulture),
                 ["playthrough"] = set.Playthrough,
                 ["entries"] = JArray.FromObject(set.Entries)
-            }).Concat(_unreadable.Select(set => (JToken)set.DeepClone())))
+            }).Concat(_unreadable.Select(set => set.DeepClone())))
         };
     }
 
