@@ -104,7 +104,7 @@ internal static class TaldatiaWindowFrame
         {
             // Made with a negative inset first; the offsets are set to the real inset below every
             // time the backdrop is used.
-            art = TaldatiaUi.Stretch(TaldatiaUi.Box(frame, _backName), -13, -13, -13, -13);
+            art = TaldatiaUi.Stretch(TaldatiaUi.Box(frame, _backName), -_frameInset, -_frameInset, -_frameInset, -_frameInset);
             TaldatiaUi.Element(art).ignoreLayout = true;
             var image = art.gameObject.AddComponent<Image>();
             image.sprite = skin.Sprite;
@@ -118,8 +118,8 @@ internal static class TaldatiaWindowFrame
 
         if (on)
         {
-            art.offsetMin = new Vector2(13, 13);
-            art.offsetMax = new Vector2(-13, -13);
+            art.offsetMin = new Vector2(_frameInset, _frameInset);
+            art.offsetMax = new Vector2(-_frameInset, -_frameInset);
         }
 
         if (on)
@@ -221,7 +221,7 @@ internal static class TaldatiaWindowFrame
         var rect = image.rectTransform;
         // The vertical position is kept, since SetNativeSize changes the size but the decor must
         // stay at its height.
-        var height = rect.anchoredPosition.y;
+        var y = rect.anchoredPosition.y;
 
         image.SetNativeSize();
 
@@ -231,7 +231,7 @@ internal static class TaldatiaWindowFrame
         // 0.5 sits at x 20, a right one at -20.
         rect.anchoredPosition = new Vector2(side == 0
             ? width * rect.pivot.x
-            : -width * (1 - rect.pivot.x), height);
+            : -width * (1 - rect.pivot.x), y);
     }
 
     /// <summary>
