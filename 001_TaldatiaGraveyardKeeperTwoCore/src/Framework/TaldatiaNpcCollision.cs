@@ -82,10 +82,10 @@ internal static class TaldatiaNpcCollision
         }
 
         _nextCheck = Time.unscaledTime + _checkSeconds;
-        int player = PlayerLayers();
+        int playerLayers = PlayerLayers();
         // With no player there are no layers to exclude, so marks are left as they are until the
         // player exists.
-        if (player == 0)
+        if (playerLayers == 0)
         {
             return;
         }
@@ -135,9 +135,9 @@ internal static class TaldatiaNpcCollision
                 }
 
                 // Only assigned when different, so an unchanged body is not written every check.
-                if (collider.excludeLayers.value != player)
+                if (collider.excludeLayers.value != playerLayers)
                 {
-                    collider.excludeLayers = player;
+                    collider.excludeLayers = playerLayers;
                 }
 
                 if (!marked.Contains(collider))
@@ -182,14 +182,14 @@ internal static class TaldatiaNpcCollision
             return 0;
         }
 
-        PlayerPhysicalBody transform = controller.PhysicalBody;
-        if (transform == null)
+        PlayerPhysicalBody body = controller.PhysicalBody;
+        if (body == null)
         {
             return 0;
         }
 
         int layers = 0;
-        transform.GetComponentsInChildren<Collider>(true, _colliders);
+        body.GetComponentsInChildren<Collider>(true, _colliders);
         foreach (Collider collider in _colliders)
         {
             if (!collider.isTrigger)
