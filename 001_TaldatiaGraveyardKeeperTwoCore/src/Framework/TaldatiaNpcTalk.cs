@@ -16,7 +16,7 @@ internal static class TaldatiaNpcTalk
     {
         /// <summary>The animation trigger the character had, set while one of ours is holding them.</summary>
         private string _animation;
-        private NPCPointOfInterestAnimationData _roll;
+        private NPCPointOfInterestAnimationData _animationData;
 
         /// <summary>The point the character was at when the animation was held.</summary>
         private string _point;
@@ -92,10 +92,10 @@ internal static class TaldatiaNpcTalk
             _animation = trigger;
             _point = npc.occupiedPointOfInterest;
             var save = MainGame.Instance.GameSave.npcLifeSimulatorData;
-            _roll = save.AnimationDatas.Find(data => data.WgoId.Guid == npc.UniqueId.Guid);
+            _animationData = save.AnimationDatas.Find(data => data.WgoId.Guid == npc.UniqueId.Guid);
             // The saved data is removed as well as the trigger, so the game doesn't set the
             // animation again during the talk.
-            if (_roll != null) { save.TryRemoveAnimationData(npc.UniqueId); }
+            if (_animationData != null) { save.TryRemoveAnimationData(npc.UniqueId); }
             npc.SetCustomAnimationTrigger("");
             npc.SetTriggerToAnimator(AnimationComponentBase.RESET_TO_IDLE_TRIGGER);
         }
@@ -116,7 +116,7 @@ internal static class TaldatiaNpcTalk
             if (!string.IsNullOrEmpty(_customTrigger(Npc))) { return; }
 
             // Puts the saved animation data back when there was some, otherwise sets the trigger directly.
-            if (_roll != null) { MainGame.Instance.GameSave.npcLifeSimulatorData.AddAnimationData(_roll); }
+            if (_animationData != null) { MainGame.Instance.GameSave.npcLifeSimulatorData.AddAnimationData(_animationData); }
             else { Npc.SetCustomAnimationTrigger(_animation); Npc.SetTriggerToAnimator(_animation); }
         }
 
