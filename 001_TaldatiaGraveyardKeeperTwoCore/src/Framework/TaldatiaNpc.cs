@@ -736,11 +736,11 @@ public sealed class TaldatiaNpc : IDisposable
         }
 
         // At their life simulator home unless the simulator is moving them.
-        var simulator = MainGame.Instance.GameSave.npcLifeSimulatorData.ActionsData.FirstOrDefault(action => action.WgoId == Data.UniqueId);
+        var lifeAction = MainGame.Instance.GameSave.npcLifeSimulatorData.ActionsData.FirstOrDefault(action => action.WgoId == Data.UniqueId);
         if(Data.Definition?.npcLifeSimHome == pointId)
         {
             // Being on the home point counts unless the simulator has a Move action for them.
-            return simulator == null || simulator.ActionType != NPCLifeSimulatorActionType.Move;
+            return lifeAction == null || lifeAction.ActionType != NPCLifeSimulatorActionType.Move;
         }
 
         return false;
