@@ -188,13 +188,13 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
                 // any section.
                 if (IsHidden(entry)) continue;
 
-                var key = entry.Definition;
+                var definition = entry.Definition;
                 // The General/Enabled switch of a framework mod is taken out of its sections and
                 // carried as the mod's own toggle. A non-bool entry with that key stays an
                 // ordinary row.
                 if (plugin.IsTaldatia
-                    && key.Section == _enabledSection
-                    && key.Key == _enabledKey
+                    && definition.Section == _enabledSection
+                    && definition.Key == _enabledKey
                     && entry is ConfigEntry<bool> toggle)
                 {
                     enabled = toggle;
@@ -203,8 +203,8 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
 
                 // Features are checked by key alone, so two sections holding the same key share
                 // one broken state.
-                var broken = plugin.IsFeatureBroken?.Invoke(key.Key) ?? false;
-                sections.Add(key.Section, RowFor(entry, broken), OrderOf(entry));
+                var broken = plugin.IsFeatureBroken?.Invoke(definition.Key) ?? false;
+                sections.Add(definition.Section, RowFor(entry, broken), OrderOf(entry));
             }
 
             return new TaldatiaModsMod(plugin.Name, plugin.Version, plugin.Guid,
