@@ -315,7 +315,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
 				{
 					// The sampled mesh is owned here and would leak if only the object were
 					// destroyed.
-					if (shell.TryGetComponent<MeshCollider>(out var box)) UnityEngine.Object.Destroy(box.sharedMesh);
+					if (shell.TryGetComponent<MeshCollider>(out var meshCollider)) UnityEngine.Object.Destroy(meshCollider.sharedMesh);
 					UnityEngine.Object.Destroy(shell);
 				}
 			}
