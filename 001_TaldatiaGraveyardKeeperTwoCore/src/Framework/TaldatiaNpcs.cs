@@ -175,15 +175,15 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             var prefix = trigger.EndsWith("_enter", StringComparison.Ordinal) ? trigger[..^"_enter".Length]
                 : trigger.EndsWith("_exit", StringComparison.Ordinal) ? trigger[..^"_exit".Length] : trigger;
             var pairs = new List<KeyValuePair<AnimationClip, AnimationClip>>();
-            // answered notes that at least one controller was read; asset notes an animator whose
+            // answered notes that at least one controller was read; loading notes an animator whose
             // controller is still waiting on an addressable load.
-            var answered = false; var asset = false;
+            var answered = false; var loading = false;
             foreach (var animator in view.GetComponentsInChildren<Animator>(true))
             {
                 var controller = animator.runtimeAnimatorController;
                 // An animator without a controller and without an AssetReferenceAnimator is simply
                 // skipped and does not make the answer unknown.
-                if (controller == null) { asset |= animator.GetComponent<AssetReferenceAnimator>() != null; continue; }
+                if (controller == null) { loading |= animator.GetComponent<AssetReferenceAnimator>() != null; continue; }
                 answered = true;
                 if (controller is AnimatorOverrideController overriding)
                 {
@@ -195,7 +195,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
 
             // A match anywhere wins at once; otherwise false is only given when every controller
             // that could load has loaded.
-            return !asset && answered ? false : null;
+            return !loading && answered ? false : null;
         }
 
         /// <summary>whether the group has at least as many members, visitors left out, as enabled points.</summary>
