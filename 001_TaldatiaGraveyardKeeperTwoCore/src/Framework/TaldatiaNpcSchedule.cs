@@ -144,11 +144,11 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             }
 
             var waitLeft = this._routine.WaitLeft(TaldatiaClock.Minutes);
-            var blocked = this._inScene ? "held for a story scene"
+            var status = this._inScene ? "held for a story scene"
                 : this._routine.IsWaitingForArrival ? "walking (" + this._routine.Step + ")"
                 : waitLeft > 0 ? string.Format("waiting, {0:0} game minutes left ({1})", waitLeft, this._routine.Step)
                 : this._routine.IsActive ? this._routine.Step : "done for this block";
-            return string.Format("{0}: block {1} from {2:0.00}, {3}.", this._npcId, block.Name, block.Start, blocked);
+            return string.Format("{0}: block {1} from {2:0.00}, {3}.", this._npcId, block.Name, block.Start, status);
         }
 
         public void Dispose()
