@@ -18,12 +18,12 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
 		/// </summary>
 		/// <param name="meshes">Each mesh's own bounds, with the matrix that puts them in place.</param>
 		/// <returns><see cref="Fallback"/> when there are no meshes at all.</returns>
-		internal static Bounds Combine(System.Collections.Generic.IEnumerable<(Matrix4x4 Localization, Bounds Bounds)> meshes)
+		internal static Bounds Combine(System.Collections.Generic.IEnumerable<(Matrix4x4 Matrix, Bounds Bounds)> meshes)
 		{
 			// Null until the first corner is seen, so the box is not grown from the origin.
 			Bounds? combined = null;
 
-			foreach (var (localization, bounds) in meshes)
+			foreach (var (matrix, bounds) in meshes)
 			{
 				// All eight corners of the box rather than just its two extreme points: that way a rotation
 				// counts too.
@@ -32,7 +32,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
 					// Each of the three low bits of corner picks the low or high side on one axis,
 					// so 0 to 7 cover all eight corners once.
 					var sign = new Vector3((corner & 1) == 0 ? -1f : 1f, (corner & 2) == 0 ? -1f : 1f, (corner & 4) == 0 ? -1f : 1f);
-					var point = localization.MultiplyPoint3x4(bounds.center + Vector3.Scale(bounds.extents, sign));
+					var point = matrix.MultiplyPoint3x4(bounds.center + Vector3.Scale(bounds.extents, sign));
 
 					// Bounds is a struct, so Encapsulate changes a copy that has to be stored
 					// back.
