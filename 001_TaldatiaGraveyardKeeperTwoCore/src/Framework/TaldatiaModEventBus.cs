@@ -31,7 +31,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
                 var known = new List<TaldatiaModEvent>();
                 // Sorted by ordinal id so the list reads the same on every call; publishers are
                 // copied so later changes do not show.
-                known.AddRange(_entries.Values.Select(entry => new TaldatiaModEvent(entry.Id, entry.Publishers.ToArray())).OrderBy(known => known.Id, StringComparer.Ordinal));
+                known.AddRange(_entries.Values.Select(entry => new TaldatiaModEvent(entry.Id, entry.Publishers.ToArray())).OrderBy(modEvent => modEvent.Id, StringComparer.Ordinal));
                 return known;
             }
         }
