@@ -16,12 +16,11 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
 		/// </summary>
 		internal static IDisposable AddStation(string assetId, IReadOnlyList<TaldatiaSide<TaldatiaModel>> sides, float? dockDistance, bool zombieSpot = false, IReadOnlyList<TaldatiaStationOverlay> overlays = null, IReadOnlyList<TaldatiaStationSlot> slots = null)
 		{
-			var id = assetId;
 			var prefabSides = new List<TaldatiaPartPrefabSide>();
 			// A mirrored side gets no overlays or slots of its own; the others keep only those
 			// facing the same way.
 			prefabSides.AddRange(sides.Select(side => new TaldatiaPartPrefabSide(side.Model, TaldatiaPartShape.Station(side.Size, dockDistance, side.Facing), side.Facing, side.MirrorOf, side.MirrorOf.HasValue ? null : overlays?.Where(overlay => overlay.Facing == side.Facing).ToList(), side.MirrorOf.HasValue ? null : slots?.Where(slot => slot.Facing == side.Facing).ToList())));
-			var prefab = new TaldatiaPartPrefab(id, prefabSides, zombieSpot);
+			var prefab = new TaldatiaPartPrefab(assetId, prefabSides, zombieSpot);
 
 			return Register(prefab);
 		}
@@ -41,7 +40,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
 		/// </summary>
 		internal static bool TryGetPart(string key, out TaldatiaPartPrefab part) => key != null && key.Length > 0
 			? _parts.TryGetValue(key, out part)
-			: (part = null) is var nullPart && nullPart != null;
+			: (part = null) != null;
 
 		/// <summary>
 		/// The asset ids of all the models added so far.
@@ -197,16 +196,15 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
 
 			// A copy of the template, so the game's own material is never changed.
 			var material = new Material(template) { name = "Taldatia " + texture.name };
-			var properties = material;
 
 			// Normal maps and colour replacement are turned off for models.
-			properties.SetFloat("_UseNormalMap", 0);
-			properties.SetFloat("_UseLUTColorReplace", 0);
+			material.SetFloat("_UseNormalMap", 0);
+			material.SetFloat("_UseLUTColorReplace", 0);
 
 			// The shader multiplies its own colour in, and is always wanted white since the model supplies
 			// its own colours.
-			properties.SetColor("_Color", Color.white);
-			properties.mainTexture = texture;
+			material.SetColor("_Color", Color.white);
+			material.mainTexture = texture;
 			// The key is the texture, so models sharing a texture share one material.
 			_materials[texture] = material;
 
