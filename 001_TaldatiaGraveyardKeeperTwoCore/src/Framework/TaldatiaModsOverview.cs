@@ -152,7 +152,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
                 {
                     foreach (var (label, url) in links)
                         row.Add(new TaldatiaButton(label, () => TaldatiaAboutCard.OpenUrl(label, url)));
-                }, 6f, wrap: true);
+                }, TaldatiaPageBuilder.RowGap, wrap: true);
             });
         }
     }

@@ -95,7 +95,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
                 {
                     // Same width as the reset button, so controls line up across cards with and
                     // without one.
-                    trailing.Add(new TaldatiaSpace(24f));
+                    trailing.Add(new TaldatiaSpace(TaldatiaButton.ResetWidth));
                 }
                 // Broken rows are disabled through the field instead, so the control is not also
                 // marked read-only.

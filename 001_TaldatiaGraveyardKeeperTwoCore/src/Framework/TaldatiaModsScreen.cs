@@ -390,7 +390,7 @@ internal sealed class TaldatiaModsScreen : TaldatiaPage
             row.Add(defaults);
             row.Add(save);
             footer.BindPrimarySpecial(save, TaldatiaGamepadPlacement.Bottom);
-        }, 6f, null, null, null, null, null, false, TaldatiaAlign.Center));
+        }, TaldatiaPageBuilder.RowGap, null, null, null, null, null, false, TaldatiaAlign.Center));
     }
 
     /// <summary>
@@ -448,7 +448,7 @@ internal sealed class TaldatiaModsScreen : TaldatiaPage
         {
             row.Add(new TaldatiaSpace(ListInset, 0f));
             fill(row);
-        }, 6f, null, null, null, null, null, false, TaldatiaAlign.Center), 0f, null, null, CardHeight);
+        }, TaldatiaPageBuilder.RowGap, null, null, null, null, null, false, TaldatiaAlign.Center), 0f, null, null, CardHeight);
 
     private void DrawTabs(TaldatiaPageBuilder bar)
     {
