@@ -228,8 +228,8 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             // Rows that cannot be edited are read-only whether or not the tag says so.
             row.IsReadOnly = row.Kind == TaldatiaModsRowKind.Readonly
                 || (ReadTag<bool?>(tags, "ReadOnly") ?? false);
-            if (row.IsReadOnly) row.Tags.Add("Read Only");
-            if (row.IsAdvanced) row.Tags.Add("Advanced");
+            if (row.IsReadOnly) row.Tags.Add(TaldatiaModsText.ReadOnly);
+            if (row.IsAdvanced) row.Tags.Add(TaldatiaModsText.Advanced);
             return row;
         }
 

@@ -80,7 +80,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
                     // Relies on the sort having placed all members of this key next to each other,
                     // so the next sizes[key] positions are exactly the group.
                     var span = Enumerable.Range(position, sizes[key]).ToList();
-                    entries.Add(new TaldatiaModsListEntry(names[key], $"{span.Count} mods", key, span));
+                    entries.Add(new TaldatiaModsListEntry(names[key], string.Format(TaldatiaModsText.ModCount, span.Count), key, span));
                     position += span.Count;
                 }
             }

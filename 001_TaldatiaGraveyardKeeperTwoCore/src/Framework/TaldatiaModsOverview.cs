@@ -38,7 +38,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             // A mod whose page replaces the default gets neither the Enabled switch nor the
             // settings list below.
             if (!TaldatiaSettingsPages.ReplacesDefault(mod.Guid) && mod.Enabled is { } enabled)
-                page.Card(card => card.Add(new TaldatiaField("Enabled", string.Empty, new TaldatiaToggle(() => (bool)draft.Get(enabled), value => draft.Set(enabled, value)))));
+                page.Card(card => card.Add(new TaldatiaField(TaldatiaModsText.Enabled, string.Empty, new TaldatiaToggle(() => (bool)draft.Get(enabled), value => draft.Set(enabled, value)))));
 
             if (TaldatiaSettingsPages.ReplacesDefault(mod.Guid))
                 return;
@@ -48,7 +48,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             // shows the no-settings card and no search box.
             if (!mod.Sections.Any(section => section.Rows.Count > 0))
             {
-                page.Card(card => card.Add(new TaldatiaText("This mod has no settings.", TaldatiaTextKind.Label)));
+                page.Card(card => card.Add(new TaldatiaText(TaldatiaModsText.NoSettings, TaldatiaTextKind.Label)));
                 return;
             }
 
@@ -61,7 +61,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
                     _search = text;
                     _searchChangedAt = Time.unscaledTime;
                 })
-                { Placeholder = "Search settings", SetsWhileTyping = true, ShowsFocusFrame = false }), 0f, fill: _searchSide);
+                { Placeholder = TaldatiaModsText.Search, SetsWhileTyping = true, ShowsFocusFrame = false }), 0f, fill: _searchSide);
                 row.Add(new TaldatiaSpace(_searchSide));
             });
             page.Add(new TaldatiaSpace(0, _searchGap));
@@ -84,9 +84,9 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             if (!mod.HasAdvanced)
                 return;
 
-            page.Add(new TaldatiaSection("Advanced"));
-            page.Card(card => _showAdvanced = card.Add(new TaldatiaField("Show advanced settings",
-                "Settings most players never need to change. The choice is kept for every mod.",
+            page.Add(new TaldatiaSection(TaldatiaModsText.Advanced));
+            page.Card(card => _showAdvanced = card.Add(new TaldatiaField(TaldatiaModsText.ShowAdvanced,
+                TaldatiaModsText.ShowAdvancedLine,
                 new TaldatiaToggle(() => show.Value, value => { show.Value = value; _sections?.Rebuild(); _showAdvanced?.Focus(); }))));
         }
 

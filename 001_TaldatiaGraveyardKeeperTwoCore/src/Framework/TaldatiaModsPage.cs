@@ -29,7 +29,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             // The no-match notice is shown only for a non-empty filter; a mod whose rows are all
             // hidden advanced ones gets no notice.
             if (visible.Count == 0 && search.Trim().Length > 0)
-                page.Card(card => card.Add(new TaldatiaText($"No settings match \"{search.Trim()}\".", TaldatiaTextKind.Label)));
+                page.Card(card => card.Add(new TaldatiaText(string.Format(TaldatiaModsText.NoMatches, search.Trim()), TaldatiaTextKind.Label)));
         }
 
         /// The sections and their rows a filter and the show-advanced setting leave visible.
@@ -89,7 +89,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
                     // Refresh makes the control show the default immediately instead of waiting
                     // for its next read.
                     reset = () => { draft.Set(entry, entry.DefaultValue); control.Refresh(); };
-                    trailing.Add(new TaldatiaButton(TaldatiaIcon.Reset, reset) { TooltipToken = "taldatia_ui_reset", Disabled = new(() => draft.IsDefault(entry)) });
+                    trailing.Add(new TaldatiaButton(TaldatiaIcon.Reset, reset) { TooltipToken = TaldatiaModsText.ResetTooltipToken, Disabled = new(() => draft.IsDefault(entry)) });
                 }
                 else
                 {
@@ -164,7 +164,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
         {
             var description = Translate(guid, row);
             return !row.IsBroken ? description
-                : string.Join(" ", new[] { description, "Off since a game update changed what it relies on. It comes back once the mod is updated." }.Where(text => text.Length > 0));
+                : string.Join(" ", new[] { description, TaldatiaModsText.BrokenLine }.Where(text => text.Length > 0));
         }
 
         static string Translate(string guid, TaldatiaModsRow row)

@@ -180,7 +180,7 @@ internal sealed class TaldatiaModsScreen : TaldatiaPage
 
         TaldatiaPageShorthands.Split(page,
             ListWidth(page, entries),
-            $"Mods {Mods.Count}",
+            string.Format(TaldatiaModsText.ModsPlate, Mods.Count),
             left =>
             {
                 left.Add(new TaldatiaSpace(0f, Breathing));
