@@ -168,7 +168,7 @@ internal sealed class TaldatiaModsScreen : TaldatiaPage
         built = true;
         open = this;
         this.page = page;
-        modsList = TaldatiaModsList.Build(TaldatiaModsCatalog.FromChainloader(), TaldatiaModInfos.GroupOf, "Taldatia.GraveyardKeeperTwo.Core");
+        modsList = TaldatiaModsList.Build(TaldatiaModsCatalog.FromChainloader(), TaldatiaModInfos.GroupOf, MyPluginInfo.PLUGIN_GUID);
         view = new TaldatiaModsView(0, null);
         selectedTab = 0;
         BeginDraft();

@@ -49,9 +49,9 @@ internal static class TaldatiaModsWindowHost
     {
         // The button and the window share one label but keep separate keys, so each can change
         // apart.
-        plugin.Text.Add("taldatia_mod_settings", "Mod Settings");
-        plugin.Text.Add("taldatia_mods_window", "Mod Settings");
-        plugin.Text.Add("taldatia_ui_reset", "Put this setting back to its default");
+        plugin.Text.Add(TaldatiaModSettingsButton.LabelToken, TaldatiaModSettingsButton.LabelText);
+        plugin.Text.Add(TaldatiaModsScreen.TitleToken, TaldatiaModsScreen.TitleText);
+        plugin.Text.Add(TaldatiaModsText.ResetTooltipToken, TaldatiaModsText.ResetTooltip);
 
         // The factory runs each time the setting turns on, and the removal it hands back is
         // disposed when it turns off, so the button follows the setting both ways.
