@@ -168,7 +168,7 @@ internal sealed class TaldatiaModsScreen : TaldatiaPage
         built = true;
         open = this;
         this.page = page;
-        modsList = TaldatiaModsList.Build(TaldatiaModsCatalog.FromChainloader(), TaldatiaModInfos.GroupOf, "Taldatia.GraveyardKeeperTwo.Core");
+        modsList = TaldatiaModsList.Build(TaldatiaModsCatalog.FromChainloader(), TaldatiaModInfos.GroupOf, MyPluginInfo.PLUGIN_GUID);
         view = new TaldatiaModsView(0, null);
         selectedTab = 0;
         BeginDraft();
@@ -180,7 +180,7 @@ internal sealed class TaldatiaModsScreen : TaldatiaPage
 
         TaldatiaPageShorthands.Split(page,
             ListWidth(page, entries),
-            $"Mods {Mods.Count}",
+            string.Format(TaldatiaModsText.ModsPlate, Mods.Count),
             left =>
             {
                 left.Add(new TaldatiaSpace(0f, Breathing));
@@ -390,7 +390,7 @@ internal sealed class TaldatiaModsScreen : TaldatiaPage
             row.Add(defaults);
             row.Add(save);
             footer.BindPrimarySpecial(save, TaldatiaGamepadPlacement.Bottom);
-        }, 6f, null, null, null, null, null, false, TaldatiaAlign.Center));
+        }, TaldatiaPageBuilder.RowGap, null, null, null, null, null, false, TaldatiaAlign.Center));
     }
 
     /// <summary>
@@ -448,7 +448,7 @@ internal sealed class TaldatiaModsScreen : TaldatiaPage
         {
             row.Add(new TaldatiaSpace(ListInset, 0f));
             fill(row);
-        }, 6f, null, null, null, null, null, false, TaldatiaAlign.Center), 0f, null, null, CardHeight);
+        }, TaldatiaPageBuilder.RowGap, null, null, null, null, null, false, TaldatiaAlign.Center), 0f, null, null, CardHeight);
 
     private void DrawTabs(TaldatiaPageBuilder bar)
     {
