@@ -9,7 +9,7 @@ namespace Taldatia.Tests;
 
 public class InfusionRackTests
 {
-    private const string Flag = "taldatia_infusion_done";
+    private const string InfusedFlag = "taldatia_infusion_done";
 
     /// <summary>Starts the plug-ins and loads a balance with the game's definitions 003 copies from.</summary>
     private static TestGame Start()
@@ -121,13 +121,13 @@ public class InfusionRackTests
         placed.inventory.RemoveItems("zombie", 1);
         game.Step(1);
         Assert.False(lid.activeInHierarchy);
-        GameObject glow = rules.First(rule => rule.condition is GameResCondition { gameResId: Flag, targetValue: 1f }).actions[0].target;
-        placed.SetGameRes(Flag, 1);
+        GameObject glow = rules.First(rule => rule.condition is GameResCondition { gameResId: InfusedFlag, targetValue: 1f }).actions[0].target;
+        placed.SetGameRes(InfusedFlag, 1);
         game.Step(1);
         Assert.True(glow.activeInHierarchy);
         stand.customInteraction2.execution.Last().Evaluate(placed);
         game.Step(1);
-        Assert.Equal((0f, false), (placed.GetGameRes(Flag), glow.activeInHierarchy));
+        Assert.Equal((0f, false), (placed.GetGameRes(InfusedFlag), glow.activeInHierarchy));
     }
 
     [Fact]
@@ -137,15 +137,15 @@ public class InfusionRackTests
         game.StartNewGame();
         WgoData empty = Place("taldatia_infusion_stand"), held = Place("taldatia_infusion_stand");
         LayZombie(held);
-        empty.SetGameRes(Flag, 1);
-        held.SetGameRes(Flag, 1);
+        empty.SetGameRes(InfusedFlag, 1);
+        held.SetGameRes(InfusedFlag, 1);
         SaveSlotData slot = game.Save("stands");
         game.Leave();
 
         game.Continue(slot);
 
         var stands = TaldatiaWorld.FindAll("taldatia_infusion_stand");
-        Assert.Equal([0f, 1f], stands.Select(stand => stand.GetGameRes(Flag)).OrderBy(value => value));
+        Assert.Equal([0f, 1f], stands.Select(stand => stand.GetGameRes(InfusedFlag)).OrderBy(value => value));
     }
 
     [Fact]
@@ -168,6 +168,6 @@ public class InfusionRackTests
         Assert.Null(TaldatiaWorld.RunningCraft(machine));
         Assert.Null(TaldatiaWorld.RunningCraft(stand));
         Assert.Equal((0f, 50f), (MainGame.PlayerData.GetRes("tech_red"), MainGame.PlayerData.GetRes("tech_blue")));
-        Assert.Equal(1, stand.GetGameRes(Flag));
+        Assert.Equal(1, stand.GetGameRes(InfusedFlag));
     }
 }
