@@ -211,7 +211,7 @@ public class PlayerAnimation : AnimationComponentBase
 public class PlayerLocalAreaMovement : MonoBehaviour
 {
     /// <summary>The graph index of the player's grid.</summary>
-    private const int _playerGraph = 3;
+    private const int _playerGraph = (int)AstarPath.PlayerGraph;
 
     public Seeker Seeker { get; private set; }
 
