@@ -224,7 +224,7 @@ public class PlayerData
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void SetInteractingItem(Item item) => _interactingItem = item;
 
-    /// <summary>Adds to one of the player's resources (money, tech points, ...).</summary>
+    /// <summary>The player's amount of one of their resources (money, tech points, ...); 0 when they have none.</summary>
     public float GetRes(string id) => _res.TryGetValue(id, out float held) ? held : 0f;
 
     public void AddRes(string id, float value) => _res[id] = (_res.TryGetValue(id, out float held) ? held : 0f) + value;
