@@ -11,26 +11,26 @@ public static class TaldatiaConfig
 	{
 		// OrphanedEntries is read by reflection. If the property is absent or not this dictionary
 		// type, nothing is carried over.
-		if (!(AccessTools.Property(typeof(ConfigFile), "OrphanedEntries")?.GetValue(config) is Dictionary<ConfigDefinition, string> dictionary))
+		if (!(AccessTools.Property(typeof(ConfigFile), "OrphanedEntries")?.GetValue(config) is Dictionary<ConfigDefinition, string> orphaned))
 		{
 			return;
 		}
-		int num = 0;
-		foreach (var (configEntryBase, value, value2) in moves)
+		int moved = 0;
+		foreach (var (entry, section, key) in moves)
 		{
-			ConfigDefinition key = new ConfigDefinition(value, value2);
+			ConfigDefinition definition = new ConfigDefinition(section, key);
 			// Only keys still orphaned are moved. Each is removed so the old key is dropped when
 			// the file is saved.
-			if (dictionary.TryGetValue(key, out var value3))
+			if (orphaned.TryGetValue(definition, out var serialized))
 			{
-				configEntryBase.SetSerializedValue(value3);
-				dictionary.Remove(key);
-				num++;
+				entry.SetSerializedValue(serialized);
+				orphaned.Remove(definition);
+				moved++;
 			}
 		}
 		// The file is saved only when at least one value moved, so an untouched config is not
 		// rewritten.
-		if (num > 0)
+		if (moved > 0)
 		{
 			config.Save();
 		}
