@@ -38,37 +38,37 @@ internal static class TaldatiaConstructionSite
 		int width = Width(size);
 		int height = Depth(size);
 		int width2 = width;
-		TaldatiaModelFaces taldatiaModelFaces = new TaldatiaModelFaces(typeof(TaldatiaConstructionSite).Assembly);
+		TaldatiaModelFaces faces = new TaldatiaModelFaces(typeof(TaldatiaConstructionSite).Assembly);
 		// The outline is drawn only on the top face.
-		taldatiaModelFaces.Top(Png(Outline(width2, height), width2, height), 0, 1, 0, stationId + " outline");
-		var (taldatiaModel, dispose) = TaldatiaBuiltModel.Create(stationId + "Site", taldatiaModelFaces.Pictures);
-		taldatiaModel.Decorate = delegate (GameObject site)
+		faces.Top(Png(Outline(width2, height), width2, height), 0, 1, 0, stationId + " outline");
+		var (model, dispose) = TaldatiaBuiltModel.Create(stationId + "Site", faces.Pictures);
+		model.Decorate = delegate (GameObject site)
 		{
 			TaldatiaVanillaSign.AddTo(site, size);
 		};
-		return (Model: taldatiaModel, Dispose: dispose);
+		return (Model: model, Dispose: dispose);
 	}
 
 	internal static Color32[] Outline(int width, int depth)
 	{
-		Color32[] array = new Color32[width * depth];
-		Array.Fill(array, _clear);
+		Color32[] pixels = new Color32[width * depth];
+		Array.Fill(pixels, _clear);
 		for (int i = 0; i < width; i++)
 		{
 			// Dashes change colour every 4 pixels: 0–3 yellow, 4–7 dark, 8–11 yellow.
 			Color32 color = i / 4 % 2 == 0 ? _yellow : _dark;
-			array[i] = color;
+			pixels[i] = color;
 			// Row-major layout, where row r starts at r * width. This line writes the last row.
-			array[(depth - 1) * width + i] = color;
+			pixels[(depth - 1) * width + i] = color;
 		}
 		// The side columns overwrite the corner pixels, so corners follow the row count.
 		for (int j = 0; j < depth; j++)
 		{
-			Color32 color2 = j / 4 % 2 == 0 ? _yellow : _dark;
-			array[j * width] = color2;
-			array[j * width + width - 1] = color2;
+			Color32 color = j / 4 % 2 == 0 ? _yellow : _dark;
+			pixels[j * width] = color;
+			pixels[j * width + width - 1] = color;
 		}
-		return array;
+		return pixels;
 	}
 
 	/// <summary>
@@ -77,16 +77,16 @@ internal static class TaldatiaConstructionSite
 	/// </summary>
 	internal static byte[] Png(Color32[] picture, int width, int height)
 	{
-		Texture2D texture2D = new Texture2D(width, height, TextureFormat.RGBA32, false);
+		Texture2D texture = new Texture2D(width, height, TextureFormat.RGBA32, false);
 		try
 		{
-			texture2D.SetPixels32(picture);
-			texture2D.Apply();
-			return texture2D.EncodeToPNG();
+			texture.SetPixels32(picture);
+			texture.Apply();
+			return texture.EncodeToPNG();
 		}
 		finally
 		{
-			UnityEngine.Object.DestroyImmediate(texture2D);
+			UnityEngine.Object.DestroyImmediate(texture);
 		}
 	}
 }
