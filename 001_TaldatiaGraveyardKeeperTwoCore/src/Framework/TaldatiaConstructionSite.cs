@@ -22,7 +22,7 @@ internal static class TaldatiaConstructionSite
 	/// </summary>
 	internal static int Width(Vector3 size)
 	{
-		return Mathf.Max(12, Mathf.RoundToInt(size.x * 50f));
+		return Mathf.Max(MinimumSide, Mathf.RoundToInt(size.x * TaldatiaBuiltModel.PixelsAcross));
 	}
 
 	/// <summary>
@@ -30,7 +30,7 @@ internal static class TaldatiaConstructionSite
 	/// </summary>
 	internal static int Depth(Vector3 size)
 	{
-		return Mathf.Max(12, Mathf.RoundToInt(size.z * 40f));
+		return Mathf.Max(MinimumSide, Mathf.RoundToInt(size.z * TaldatiaBuiltModel.PixelsDeep));
 	}
 
 	internal static (TaldatiaModel Model, IDisposable Dispose) Create(string stationId, Vector3 size)
@@ -40,7 +40,7 @@ internal static class TaldatiaConstructionSite
 		int width2 = width;
 		TaldatiaModelFaces faces = new TaldatiaModelFaces(typeof(TaldatiaConstructionSite).Assembly);
 		// The outline is drawn only on the top face.
-		faces.Top(Png(Outline(width2, height), width2, height), 0, 1, 0, stationId + " outline");
+		faces.Top(Png(Outline(width2, height), width2, height), 0, Lift, 0, stationId + " outline");
 		var (model, dispose) = TaldatiaBuiltModel.Create(stationId + "Site", faces.Pictures);
 		model.Decorate = delegate (GameObject site)
 		{
@@ -56,7 +56,7 @@ internal static class TaldatiaConstructionSite
 		for (int i = 0; i < width; i++)
 		{
 			// Dashes change colour every 4 pixels: 0–3 yellow, 4–7 dark, 8–11 yellow.
-			Color32 color = i / 4 % 2 == 0 ? _yellow : _dark;
+			Color32 color = i / DashLength % 2 == 0 ? _yellow : _dark;
 			pixels[i] = color;
 			// Row-major layout, where row r starts at r * width. This line writes the last row.
 			pixels[(depth - 1) * width + i] = color;
@@ -64,7 +64,7 @@ internal static class TaldatiaConstructionSite
 		// The side columns overwrite the corner pixels, so corners follow the row count.
 		for (int j = 0; j < depth; j++)
 		{
-			Color32 color = j / 4 % 2 == 0 ? _yellow : _dark;
+			Color32 color = j / DashLength % 2 == 0 ? _yellow : _dark;
 			pixels[j * width] = color;
 			pixels[j * width + width - 1] = color;
 		}
