@@ -41,17 +41,15 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
                 LayoutRebuilder.ForceRebuildLayoutImmediate(t);
             }
 
-            RectTransform wrap = root;
-            TaldatiaUi.Fixed(wrap, content.rect.width, 22f);
-            TaldatiaUi.TrimArt(wrap, 2f);
-            foreach (ContentSizeFitter fitter in wrap.GetComponentsInChildren<ContentSizeFitter>(true))
+            TaldatiaUi.Fixed(root, content.rect.width, 22f);
+            TaldatiaUi.TrimArt(root, 2f);
+            foreach (ContentSizeFitter fitter in root.GetComponentsInChildren<ContentSizeFitter>(true))
             {
                 UnityEngine.Object.DestroyImmediate(fitter);
             }
-            UnityEngine.Object.DestroyImmediate(wrap.GetComponent<HorizontalLayoutGroup>());
+            UnityEngine.Object.DestroyImmediate(root.GetComponent<HorizontalLayoutGroup>());
             UnityEngine.Object.DestroyImmediate(content.GetComponent<HorizontalLayoutGroup>());
-            var side = 2f;
-            TaldatiaUi.Stretch(content, 2f, side, 2f, side);
+            TaldatiaUi.Stretch(content, 2f, 2f, 2f, 2f);
             if (content.Find("Back") is RectTransform back)
             {
                 TaldatiaUi.Stretch(back);

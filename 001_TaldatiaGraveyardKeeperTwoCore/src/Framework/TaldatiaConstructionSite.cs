@@ -37,10 +37,9 @@ internal static class TaldatiaConstructionSite
 	{
 		int width = Width(size);
 		int height = Depth(size);
-		int width2 = width;
 		TaldatiaModelFaces faces = new TaldatiaModelFaces(typeof(TaldatiaConstructionSite).Assembly);
 		// The outline is drawn only on the top face.
-		faces.Top(Png(Outline(width2, height), width2, height), 0, Lift, 0, stationId + " outline");
+		faces.Top(Png(Outline(width, height), width, height), 0, Lift, 0, stationId + " outline");
 		var (model, dispose) = TaldatiaBuiltModel.Create(stationId + "Site", faces.Pictures);
 		model.Decorate = delegate (GameObject site)
 		{

@@ -20,8 +20,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
                     $"{type.Name} has no {(source == null ? "static" : "instance")} "
                     + $"event named {eventName}.");
 
-            EventInfo definition = found;
-            Type eventType = definition.EventHandlerType;
+            Type eventType = found.EventHandlerType;
             Type[] passed = Parameters(eventType);
             // The handler type may be a different delegate type, but it must return void and take
             // the same parameter types in the same order.
@@ -32,8 +31,8 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
                     + $", so its handler has to take exactly those.");
 
             // nonPublic is set so events with non-public accessors can still be hooked.
-            MethodInfo add = definition.GetAddMethod(nonPublic: true);
-            MethodInfo remove = definition.GetRemoveMethod(nonPublic: true);
+            MethodInfo add = found.GetAddMethod(nonPublic: true);
+            MethodInfo remove = found.GetRemoveMethod(nonPublic: true);
 
             // The delegate actually added to the event is kept per handler, so
             // that removing the handler later takes that same delegate off.
