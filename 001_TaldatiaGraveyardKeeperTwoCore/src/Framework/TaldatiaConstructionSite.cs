@@ -10,11 +10,11 @@ internal static class TaldatiaConstructionSite
 
 	internal const int DashLength = 4;
 
-	private static readonly Color32 _clear = new Color32((byte)0, (byte)0, (byte)0, (byte)0);
+	private static readonly Color32 _clear = new Color32(0, 0, 0, 0);
 
-	private static readonly Color32 _yellow = new Color32((byte)232, (byte)178, (byte)40, byte.MaxValue);
+	private static readonly Color32 _yellow = new Color32(232, 178, 40, byte.MaxValue);
 
-	private static readonly Color32 _dark = new Color32((byte)70, (byte)50, (byte)30, byte.MaxValue);
+	private static readonly Color32 _dark = new Color32(70, 50, 30, byte.MaxValue);
 
 	/// <summary>
 	/// Width is 50 pixels per unit of x, with a floor of 12. E.g. x 2 gives 100, and x 0.1 gives 5,
