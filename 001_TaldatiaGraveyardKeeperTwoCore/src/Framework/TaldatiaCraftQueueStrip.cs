@@ -31,18 +31,18 @@ internal static class TaldatiaCraftQueueStrip
         }
 
         var kept = craftIds.Count - removed.Count;
-        // Despite its name, this holds "current index lies inside the queue". In the branches that
-        // use it for the result, being in range means the current craft was removed.
-        var currentRemoved = currentIndex >= 0 && currentIndex < craftIds.Count;
+        // Whether the current index lies inside the queue. In the branches that use it for the
+        // result, being in range means the current craft was removed.
+        var currentInQueue = currentIndex >= 0 && currentIndex < craftIds.Count;
         if (kept == 0)
         {
-            return new TaldatiaCraftQueuePlan(removed, -1, CraftComponentStatus.Idle, currentRemoved);
+            return new TaldatiaCraftQueuePlan(removed, -1, CraftComponentStatus.Idle, currentInQueue);
         }
 
         // For example, with [mod, B, mod, D] and current 3, two removed entries come first, so the
         // new index is 1.
         var removedBefore = removed.Count(index => index < currentIndex);
-        if (currentRemoved && removed.Contains(currentIndex) == false)
+        if (currentInQueue && removed.Contains(currentIndex) == false)
         {
             return new TaldatiaCraftQueuePlan(removed, currentIndex - removedBefore, status, false);
         }
@@ -50,7 +50,7 @@ internal static class TaldatiaCraftQueueStrip
         // Reached when the current craft was removed or the index was out of range. With current 2
         // in that queue, the index is clamped into 0..1 and the status is forced.
         var adjusted = Math.Clamp(currentIndex - removedBefore, 0, kept - 1);
-        return new TaldatiaCraftQueuePlan(removed, adjusted, CraftComponentStatus.UnfinishedFood, currentRemoved);
+        return new TaldatiaCraftQueuePlan(removed, adjusted, CraftComponentStatus.UnfinishedFood, currentInQueue);
     }
 }
 
