@@ -137,7 +137,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
 		/// Which rows of the picture a face shows, as fractions of the picture's height counted from its
 		/// bottom row.
 		/// </summary>
-		internal static (float Top, float Bottom) PictureRows(TaldatiaFace face, int imageHeight) =>
+		internal static (float Bottom, float Top) PictureRows(TaldatiaFace face, int imageHeight) =>
 			((float)face.FirstRow / imageHeight, (float)(face.FirstRow + face.Height) / imageHeight);
 
 		/// <summary>How many pixels are neither fully clear nor fully solid.</summary>
