@@ -14,20 +14,20 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
         // fields while the child is inactive and then activates it.
         internal static T Add<T>(Transform parent, params (string Field, object Value)[] fields) where T : MonoBehaviour
         {
-            var clone = new GameObject(typeof(T).Name, typeof(RectTransform));
+            var child = new GameObject(typeof(T).Name, typeof(RectTransform));
             // The child stays inactive until every field is set, so its Awake and OnEnable see the
             // final values.
-            clone.SetActive(false);
-            clone.transform.SetParent(parent, false);
+            child.SetActive(false);
+            child.transform.SetParent(parent, false);
             // Ignoring layout keeps the helper object from taking a slot in the parent's layout
             // group.
-            clone.AddComponent<LayoutElement>().ignoreLayout = true;
-            var script = clone.AddComponent<T>();
+            child.AddComponent<LayoutElement>().ignoreLayout = true;
+            var script = child.AddComponent<T>();
             foreach (var (field, value) in fields)
             {
                 Set(script, field, value);
             }
-            clone.SetActive(true);
+            child.SetActive(true);
             return script;
         }
 

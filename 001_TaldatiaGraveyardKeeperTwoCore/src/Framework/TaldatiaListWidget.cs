@@ -99,12 +99,12 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             {
                 return;
             }
-            var groups = Root.GetComponentInParent<GamepadNavigationController>();
-            GamepadNavigationItem current = groups?.FocusedItem;
+            var controller = Root.GetComponentInParent<GamepadNavigationController>();
+            GamepadNavigationItem current = controller?.FocusedItem;
             Choose(index, picked: false);
-            if (groups != null && current != null)
+            if (controller != null && current != null)
             {
-                groups.SetFocusedItem(current);
+                controller.SetFocusedItem(current);
             }
         }
 
