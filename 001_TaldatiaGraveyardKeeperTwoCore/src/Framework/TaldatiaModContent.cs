@@ -118,16 +118,16 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             // The save is picked by its stamp, by its date read in the slot's own culture, and by
             // the playthrough. This keeps two playthroughs with equal stamps apart.
             var picked = _store.Pick(slot.saveDateTime, ReadDate(slot), PlaythroughOf(save));
-            _toRestore = picked?.Item1;
-            // When Item3 is false, the content comes from an earlier save than the slot being
+            _toRestore = picked?.Entries;
+            // When ExactStamp is false, the content comes from an earlier save than the slot being
             // loaded. The game's state has moved on without it, so buffs end instead of resuming
             // and craft queue states are not written back.
-            _restoringAfterGap = picked.HasValue && !picked.Value.Item3;
-            if(picked.HasValue && !picked.Value.Item3)
+            _restoringAfterGap = picked.HasValue && !picked.Value.ExactStamp;
+            if(picked.HasValue && !picked.Value.ExactStamp)
             {
                 TaldatiaFrameworkPlugin<TaldatiaCorePlugin>.Logger.LogWarning(
                     $"{nameof(TaldatiaModContent)}|The save of {slot.saveDateTime} was made without Taldatia Core, so the mod content of " +
-                    $"{picked.Value.Item2}, the last save made with it, goes back, and its buffs end rather than pick up again.");
+                    $"{picked.Value.Replaces}, the last save made with it, goes back, and its buffs end rather than pick up again.");
                 // A pick made after a gap has already been reported, so the "nothing for this
                 // save" warning below is skipped.
                 return;
