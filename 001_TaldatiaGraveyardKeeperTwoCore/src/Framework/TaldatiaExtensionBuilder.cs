@@ -108,12 +108,12 @@ public sealed class TaldatiaExtensionBuilder
 	internal string Description { get; }
 	internal TaldatiaModel? ExtensionModel { get; private set; }
 	internal Vector3 Size { get; private set; }
-	internal float ReachDistance { get; private set; } = 0.64f;
-	internal string TemplateId { get; private set; } = "tool_rack";
+	internal float ReachDistance { get; private set; } = TaldatiaStationRules.DefaultReach;
+	internal string TemplateId { get; private set; } = TaldatiaStationRules.DefaultExtensionTemplate;
 	internal string IconId { get; private set; } = "";
 	internal List<(string itemId, int amount)> CostItems { get; } = [];
 	internal List<(string itemId, int amount)>? RefundItems { get; private set; }
-	internal string BuildDeskId { get; private set; } = "builder_yard";
+	internal string BuildDeskId { get; private set; } = TaldatiaStationRules.DefaultBuildDesk;
 	internal string? AreaId { get; private set; }
 	internal string? InSlotId { get; private set; }
 	internal string? TechId { get; private set; }
