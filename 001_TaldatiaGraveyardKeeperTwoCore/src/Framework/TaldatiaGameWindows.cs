@@ -42,7 +42,7 @@ internal static class TaldatiaGameWindows
 
         // The window opens where the cursor is, but only when the cursor is on the screen and
         // the mouse is what's being used. Otherwise it goes in the middle of the screen.
-        Rect screen = new Rect(0f, 0f, (float)Screen.width, (float)Screen.height);
+        Rect screen = new Rect(0f, 0f, Screen.width, Screen.height);
         Vector2 cursor = Input.mousePosition;
         Vector2 place = position
                         ?? (!LazyInput.IsGamepadActive && screen.Contains(cursor) ? cursor : screen.center);

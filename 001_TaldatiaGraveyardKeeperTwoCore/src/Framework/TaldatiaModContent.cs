@@ -252,7 +252,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             // store is left to match on the stamp alone.
             DateTime? date = DateTime.TryParse(stamp, CultureInfo.CurrentCulture, DateTimeStyles.None, out DateTime parsed)
                 ? parsed
-                : (DateTime?)null;
+                : null;
             // Carried entries go into every new save, so content whose mod is still missing
             // survives any number of saves.
             _store.Add(stamp, date, _pendingPlaythrough, entries);
@@ -1682,7 +1682,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             {
                 culture = CultureInfo.CurrentCulture;
             }
-            return DateTime.TryParse(slot.saveDateTime, culture, DateTimeStyles.None, out DateTime date) ? date : (DateTime?)null;
+            return DateTime.TryParse(slot.saveDateTime, culture, DateTimeStyles.None, out DateTime date) ? date : null;
         }
 
         private static bool Takes(Item item, Func<string, bool> take)

@@ -83,7 +83,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
                     // Only framework plugins can report broken features; for other plugins the
                     // check is null and their rows are never marked broken.
                     return new TaldatiaModsPlugin(name, version, guid, config, isTaldatia,
-                        framework != null ? (Func<string, bool>)framework.IsFeatureBroken : null);
+                        framework != null ? framework.IsFeatureBroken : null);
                 });
         }
 

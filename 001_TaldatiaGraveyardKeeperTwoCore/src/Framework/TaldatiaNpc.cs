@@ -172,7 +172,7 @@ public sealed class TaldatiaNpc : IDisposable
 
         // Only the first attempt can retry from Origin, so a villager with no path from there
         // either does not teleport and retry without end.
-        Func<bool> fromOriginAgain = fromOrigin ? null : (Func<bool>)(() => WalkTo(pointId, walk, arrived, failed, fromOrigin: true));
+        Func<bool> fromOriginAgain = fromOrigin ? null : () => WalkTo(pointId, walk, arrived, failed, fromOrigin: true);
 
         var doorway = DoorwayOut(pointId);
         if(doorway != null)

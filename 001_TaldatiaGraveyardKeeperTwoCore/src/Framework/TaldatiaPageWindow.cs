@@ -444,7 +444,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
         /// inactive or destroyed watchers are filtered on every read.
         /// </summary>
         private IEnumerable<TaldatiaPageWatcher> Watchers => _area == null
-                                                                      ? (IEnumerable<TaldatiaPageWatcher>)Array.Empty<TaldatiaPageWatcher>()
+                                                                      ? Array.Empty<TaldatiaPageWatcher>()
                                                                       : (_watchers ??= _area.GetComponentsInChildren<TaldatiaPageWatcher>(true).ToList())
                                                                        .Where(watcher => watcher != null &&
                                                                                          watcher.isActiveAndEnabled);

@@ -14,7 +14,7 @@ public sealed class TaldatiaPluginSaves
 
 	public TaldatiaSaveData<T> Register<T>(Action<T> loaded = null) where T : class, new()
 	{
-		return Register<T>((string)null, loaded);
+		return Register<T>(null, loaded);
 	}
 
 	public TaldatiaSaveData<T> Register<T>(string name, Action<T> loaded = null) where T : class, new()
@@ -27,7 +27,7 @@ public sealed class TaldatiaPluginSaves
 
 	public TaldatiaGlobalData<T> RegisterGlobal<T>(Action<T> loaded = null) where T : class, new()
 	{
-		return RegisterGlobal<T>((string)null, loaded);
+		return RegisterGlobal<T>(null, loaded);
 	}
 
 	public TaldatiaGlobalData<T> RegisterGlobal<T>(string name, Action<T> loaded = null) where T : class, new()

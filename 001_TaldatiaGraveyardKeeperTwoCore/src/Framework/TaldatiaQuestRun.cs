@@ -105,7 +105,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             {
                 // Numbers are formatted in the current culture, so the quest text shows the
                 // separators the player's locale expects rather than fixed invariant digits.
-                return number.ToString((IFormatProvider)System.Globalization.CultureInfo.CurrentCulture);
+                return number.ToString(System.Globalization.CultureInfo.CurrentCulture);
             }
             if (Data.Texts.TryGetValue(name, out string textKey))
             {

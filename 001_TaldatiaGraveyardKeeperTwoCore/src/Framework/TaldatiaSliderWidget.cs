@@ -42,7 +42,7 @@ internal sealed class TaldatiaSliderWidget : TaldatiaWidget
         _decimals = TaldatiaSliderSteps.DecimalPlaces(_stepSize);
 
         // A range that is not finite gets a single notch; otherwise the notch count is capped at 2^30-1.
-        int steps = float.IsFinite(max - min) ? Math.Clamp(Mathf.RoundToInt(Math.Min((max - min) / _stepSize, (float)1073741823)), 1, 1073741823) : 1;
+        int steps = float.IsFinite(max - min) ? Math.Clamp(Mathf.RoundToInt(Math.Min((max - min) / _stepSize, 1073741823)), 1, 1073741823) : 1;
 
         LazyButton decrease = TaldatiaTheme.Minus(parts.Control);
         _slider = Track(parts.Control, steps);

@@ -130,7 +130,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             return Step(c => c.When(
                 () => condition.IsTrueFor(c.Npc),
                 t => yes.Script.Replay(t),
-                no == null ? (Action<TaldatiaConversation>)null : o => no.Script.Replay(o)));
+                no == null ? null : o => no.Script.Replay(o)));
         }
 
         /// <summary>
@@ -186,7 +186,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
             return Step(c => c.When(
                 condition,
                 t => yes.Script.Replay(t),
-                no == null ? (Action<TaldatiaConversation>)null : o => no.Script.Replay(o)));
+                no == null ? null : o => no.Script.Replay(o)));
         }
 
         /// <summary>

@@ -32,7 +32,7 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework
         protected internal override RectTransform Build(Transform parent)
         {
             TextMeshProUGUI label = TaldatiaUi.Text(parent, Style(kind), text, Wrap,
-                Size is { } size ? (float)(int)size : (float?)null);
+                Size is { } size ? (int)size : null);
             // Start and any value not listed both come out as left aligned.
             label.alignment = Align switch
             {

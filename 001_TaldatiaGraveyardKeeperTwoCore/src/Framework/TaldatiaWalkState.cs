@@ -79,12 +79,12 @@ namespace Taldatia.GraveyardKeeperTwo.Core.Framework {
         /// Null means the status field could not be bound, not that the character is idle.
         /// </summary>
         internal static bool? IsUnderWay(MovementComponent movement)
-            => Status == null ? (bool?)null : Status(movement) is MovementComponent.Status.IsWalkingOnPath or MovementComponent.Status.IsWalkingAnywhere;
+            => Status == null ? null : Status(movement) is MovementComponent.Status.IsWalkingOnPath or MovementComponent.Status.IsWalkingAnywhere;
 
         /// <summary>
         /// Compares delegates by equality; null when the field is unavailable.
         /// </summary>
         internal static bool? IsWalkFinishing(MovementComponent movement, Action onFinish)
-            => _onFinishPath == null ? (bool?)null : _onFinishPath(movement) == onFinish;
+            => _onFinishPath == null ? null : _onFinishPath(movement) == onFinish;
     }
 }
