@@ -60,6 +60,13 @@ public class NpcTests
         Assert.True(TaldatiaNpcs.IsFree("b") && npc.Claim("b"));
         Assert.False(Npcs.Find("linda").Claim("b"));
         Assert.False(TaldatiaNpcs.IsFree("b"));
+
+        // A run that takes over from one holding a point, and claims it again, lets it go when it ends.
+        npc.RunSteps(new TaldatiaNpcSteps().GoToFreePoint(["c"], true).WaitGameMinutes(600));
+        game.Step(2);
+        npc.RunSteps(new TaldatiaNpcSteps().GoToFreePoint(["c"], true));
+        game.Step(2);
+        Assert.True(Npcs.Find("linda").Claim("c"));
     }
 
     [Fact]

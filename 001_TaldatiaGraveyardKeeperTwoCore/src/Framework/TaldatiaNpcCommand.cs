@@ -37,13 +37,14 @@ internal sealed class TaldatiaNpcCommand : IDisposable
         _done = done;
         _id = npc.Data.UniqueId;
         _run = new TaldatiaNpcRun(npc);
-        _claimedBefore = npc.ClaimedPoint;
 
         // A routine given to an NPC already having one is the one to have it, the previous one only ends.
         if (_running.TryGetValue(_id, out var previous)) { previous.End(); }
         // Registered after ending the previous run, so that run's Dispose finds this one and
         // doesn't remove it.
         _running[_id] = this;
+        // Read once the previous run has let go of what it took.
+        _claimedBefore = npc.ClaimedPoint;
 
         // A talk already on with the NPC predates this run.
         _startedInTalk = TaldatiaNpcTalk.IsTalkingTo(npc.Data) ? TaldatiaNpcTalk.Session : -1;
