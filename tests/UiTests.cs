@@ -159,6 +159,10 @@ public class UiTests
         game.Step();
         LazyInput.IsGamepadActive = false;
         Assert.Equal("[pad_Back] Leave", Window("TaldatiaKeyHints").GetComponentInChildren<LazyButtonTipsStr>().GetComponent<TMP_Text>().text);
+        // A bar whose panel is gone is built again and drawn.
+        UnityEngine.Object.Destroy(Window("TaldatiaKeyHints"));
+        game.Step(2);
+        Assert.Contains("Leave", Texts(Window("TaldatiaKeyHints")));
 
         game.Dispose();
         Assert.False(bubbles.TryGetDisplayedBubble(((IBubbleDrawable)hint).BubbleDrawableUniqueId, out _));

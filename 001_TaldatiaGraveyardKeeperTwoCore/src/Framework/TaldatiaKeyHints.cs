@@ -182,6 +182,9 @@ internal static class TaldatiaKeyHints
 
         _keys = (RectTransform)UnityEngine.Object.Instantiate(keys, _holder!, false).transform;
         Raise(_keys);
+        // The rows and hints drawn into a bar that is gone are drawn again into this one.
+        _rows.Clear();
+        _printed = string.Empty;
         // The copied rows are hidden; DrawKeys adds the rows it needs from the template.
         foreach (Transform child in _keys)
             child.gameObject.SetActive(false);
