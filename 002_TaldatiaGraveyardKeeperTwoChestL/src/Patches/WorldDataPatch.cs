@@ -6,12 +6,26 @@ namespace Taldatia.GraveyardKeeperTwo.ChestLabels.Patches;
 [HarmonyPatch(typeof(WorldData))]
 internal static class WorldDataPatch
 {
+    /// <summary>
+    /// Nesting depth of scene moves; a removal while it is above zero is part of a move, and the
+    /// chest keeps its label.
+    /// </summary>
+    private static int _sceneMoveDepth;
+
+    [HarmonyPatch(nameof(WorldData.MoveWgoDataToAnotherGameScene))]
+    [HarmonyPrefix]
+    private static void MoveWgoDataToAnotherGameScenePreFix() => _sceneMoveDepth++;
+
+    [HarmonyPatch(nameof(WorldData.MoveWgoDataToAnotherGameScene))]
+    [HarmonyFinalizer]
+    private static void MoveWgoDataToAnotherGameSceneFinalizer() => _sceneMoveDepth--;
+
     [HarmonyPatch(nameof(WorldData.RemoveWgoDataFromGameScene), typeof(WgoData), typeof(bool))]
     [HarmonyPostfix]
     private static void RemoveWgoDataFromGameScenePostFix(WgoData wgoData, bool clearCraftComponent)
     {
-        // Only removals that clear the craft component drop the label. Other removals keep it.
-        if (clearCraftComponent)
+        // Only removals that clear the craft component, outside a scene move, drop the label. Other removals keep it.
+        if (clearCraftComponent && _sceneMoveDepth == 0)
             Plugin.Instance?.Board.ChestRemoved(wgoData.UniqueId);
     }
 
@@ -19,7 +33,8 @@ internal static class WorldDataPatch
     [HarmonyPostfix]
     private static void RemoveWgoDataFromGameScenePostFix(SGuid sGuid)
     {
-        // This overload always drops the label.
-        Plugin.Instance?.Board.ChestRemoved(sGuid);
+        // This overload drops the label, unless it is part of a scene move.
+        if (_sceneMoveDepth == 0)
+            Plugin.Instance?.Board.ChestRemoved(sGuid);
     }
 }
