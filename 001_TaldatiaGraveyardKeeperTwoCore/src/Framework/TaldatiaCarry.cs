@@ -53,7 +53,7 @@ internal static class TaldatiaCarry
 	/// </summary>
 	internal static bool HandsLocked
 		=> TaldatiaGame.IsInGame
-			&& _carried.Exists(carried => carried.Rule != TaldatiaCarryRule.Drop
+			&& _carried.Exists(carried => carried.Rule != TaldatiaCarryRule.Vanilla
 				&& IsCarried(carried.Item));
 
 	/// <summary>
@@ -83,7 +83,7 @@ internal static class TaldatiaCarry
 			carried.End();
 			return carried;
 		}
-		if (rule != TaldatiaCarryRule.Drop)
+		if (rule != TaldatiaCarryRule.Vanilla)
 			foreach (Item displaced in MainGame.PlayerData.OverheadItems.ToList())
 				MainGame.PlayerData.DropOverheadItem(displaced);
 
