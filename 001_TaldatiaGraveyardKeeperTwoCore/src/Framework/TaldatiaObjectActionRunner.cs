@@ -93,7 +93,7 @@ internal sealed class TaldatiaObjectActionRunner : IDisposable
 		if (player != null)
 		{
 			player.View.PlayerAnimation.SetState(AnimationState.Idle);
-			player.PhysicalBody.SetDirectionLock(false);
+			TaldatiaPlayerControl.ReleaseFacing(player);
 		}
 		_walking = false;
 		_acting = false;
